@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Android.Util;
+using Microsoft.Maui.Controls;
+using VelmeRix;
+using VelmeRix.Models;
+
+namespace VelmeRix.Maui.Common
+{
+    public class FixTools
+    {
+        private static List<MaBiaoItem>? _singleWordMb = null;
+        public static string AutoFix(string str, out bool haveFixed)
+        {
+            if (_singleWordMb == null)
+            {
+                _singleWordMb = TrieTree.MainSingleWords;
+            }
+
+            haveFixed = false;
+            Log.Debug("VelmeRix", "AutoFix Start");
+            List<FixMbItem>? fixMbs = ConfigManager.Current.FixMb;
+            int length = ConfigManager.Current.FixLength;
+            if (fixMbs == null)
+            {
+                haveFixed = false;
+                return str;
+            }
+
+            if (str.Length <= length)
+            {
+                bool isConfitionMatch = false;
+                foreach (FixMbItem item in fixMbs)
+                {
+                    if (item.Syntax.Contains("#") && !item.Fix.Contains("$1") && str.Length < item.Fix.Length)
+                    {
+                        //匹配条件不够长，直接略
+                        continue;
+                    }
+
+                    bool hasLas = false;
+                    string pettern = string.Empty;
+                    List<string> conditions = new List<string>();
+                    if (item.Syntax.Contains("#"))
+                    {
+
+                        string[] strs = item.Syntax.Split('#');
+                        foreach (string t in strs)
+                        {
+                            if (t.Length == 1 && (t[0] >= 0x4E00 && t[0] <= 0x9FA5))//是汉字
+                            {
+                                pettern += t;
+                                conditions.Add("");
+                            }
+                            else if (!t.Contains("_") && t.Length >= 1)
+                            {
+                                hasLas = true;
+                                pettern += "[\\w\\W]";
+                                conditions.Add(t);
+                            }
+                            else if (t.Contains("_"))
+                            {
+                                conditions.Add("");
+                                pettern += "(";
+                                foreach (char t1 in t)
+                                {
+                                    if (t1 == '_')
+                                    {
+                                        pettern += "[\\w\\W]";
+                                    }
+                                }
+
+                                pettern += ")";
+                            }
+                        }
+                    }
+                    else
+                    {
+                        pettern = item.Syntax;
+                    }
+
+                    Regex regex = new Regex(pettern);
+                    MatchCollection matchs = regex.Matches(str);
+                    if (matchs.Count > 0)
+                    {
+                        foreach (Match match in matchs)
+                        {
+                            if (match.Success)
+                            {
+                                string value = match.Value;
+                                Log.Debug("VelmeRix", "AutoFix Prcoess:" + value);
+                                if (hasLas)
+                                {
+                                    isConfitionMatch = true;
+                                    for (int i = 0; i < conditions.Count; i++)
+                                    {
+                                        string condition = conditions[i];
+                                        char fixPosWord = item.Syntax.Replace("#", "")[i];
+                                        char matchWord = value[i];
+                                        if (string.IsNullOrEmpty(condition) && fixPosWord != matchWord)
+                                        {
+                                            isConfitionMatch = false;
+                                            break;
+                                        }
+                                        if (!string.IsNullOrEmpty(condition))
+                                        {
+                                            IEnumerable<MaBiaoItem>? matchWords = _singleWordMb.Where(t => t.Chinese == matchWord.ToString());
+                                            if (matchWords == null)
+                                            {
+                                                isConfitionMatch = false;
+                                                break;
+                                            }
+                                            else
+                                            {
+                                                isConfitionMatch = false;
+                                                foreach (MaBiaoItem t in matchWords)
+                                                {
+                                                    if (t.Code.Contains(condition))
+                                                    {
+                                                        isConfitionMatch = true;
+                                                        break;
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+
+                                    if (isConfitionMatch)
+                                    {
+                                        Log.Debug("VelmeRix", "AutoFix " + value + "->" + item.Fix);
+                                        str = str.Replace(value, item.Fix);
+                                    }
+
+                                    isConfitionMatch = true;
+                                    if (isConfitionMatch)
+                                    {
+                                        haveFixed = isConfitionMatch;
+                                    }
+                                }
+                                else
+                                {
+                                    string f = item.Fix;
+                                    if (f.Contains("$1"))
+                                    {
+                                        Regex regex2 = new Regex(pettern);
+                                        f = regex2.Replace(value, f);
+                                    }
+                                    Log.Debug("VelmeRix", "AutoFix " + value + "->" + f);
+                                    str = str.Replace(value, f);
+                                    isConfitionMatch = true;
+                                    if (isConfitionMatch)
+                                    {
+                                        haveFixed = isConfitionMatch;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+
+            return str;
+        }
+    }
+}

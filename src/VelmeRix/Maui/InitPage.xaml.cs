@@ -1,0 +1,12 @@
+namespace VelmeRix.Maui;
+
+public partial class InitPage : ContentPage
+{
+    /// <summary>
+    /// This page's XAML declares no content.
+    /// </summary>
+    public InitPage()
+    {
+        InitializeComponent();
+    }
+}
