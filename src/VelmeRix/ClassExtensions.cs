@@ -312,6 +312,7 @@ public static class ClassExtensions
         float fontScale = Android.App.Application.Context.Resources.DisplayMetrics.Density;
         return (spValue * fontScale + 0.5f);
     }
+    public static float Dpi2Px(this int spValue) => ((float)spValue).Dpi2Px();
 
     /// <summary>
     /// 把像素转换成DPi

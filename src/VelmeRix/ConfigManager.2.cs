@@ -10,6 +10,7 @@ using Android.Views.InputMethods;
 using Java.Lang;
 using Microsoft.Maui.ApplicationModel;
 using VelmeRix.Db;
+using VelmeRix.Maui.Common;
 using SharpCompress.Common;
 using JsonSerializer = System.Text.Json.JsonSerializer;
 
@@ -667,7 +668,7 @@ public partial class ConfigManager
                     {
                         pos = posStr.Split('-')[1].ToInt32() - 1;
                     }
-                    var list = mabiao.Search(rawCode).ToList();
+                    var list = mabiao.Search(rawCode, int.MaxValue, false, true).ToList();
                     if(list.Any())
                     {
                         // Replacing and deleting apply only to TrieTreeDb tables. For other table

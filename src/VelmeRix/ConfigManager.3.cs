@@ -2,6 +2,8 @@ using System.Collections.Concurrent;
 using System.Collections.Immutable;
 using System.Diagnostics;
 using System.Xml.Serialization;
+using VelmeRix.Maui.Common;
+using VelmeRix.Db;
 
 namespace VelmeRix;
 using MemoryPack;

@@ -13,6 +13,7 @@ using Newtonsoft.Json.Linq;
 using VelmeRix.MIUI;
 using VelmeRix.Translate;
 using VelmeRix.Utils;
+using VelmeRix.Maui.Common;
 using SharpCompress.Common;
 using SharpCompress.Readers;
 using System.Collections.Concurrent;

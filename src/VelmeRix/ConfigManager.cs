@@ -5,6 +5,7 @@ using ZXing.Mobile;
 using Jint;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
+using VelmeRix.Db;
 
 namespace VelmeRix;
 

@@ -2,6 +2,7 @@ using System.IO;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using VelmeRix.Maui.Common;
 
 namespace VelmeRix.Common;
 

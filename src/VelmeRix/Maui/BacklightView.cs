@@ -50,6 +50,22 @@ namespace VelmeRix.Maui
             }
         }
 
+        public void ShowBacklightAt(RectF rect)
+        {
+            // Like HideBacklight, this changes nothing when ShowBackLight is off. The paint is
+            // made anew each time because OnDraw changes its colour, filter and shader.
+            if (ConfigManager.Current.ShowBackLight)
+            {
+                var keyboard = (Context as InputService)?.CandiView?.Keyboard ?? Common.KeyboardLoader.Keyboards[0];
+                _currentKeyRect = rect;
+                _backlightPaint = new Paint(PaintFlags.AntiAlias);
+                _backlightPaint.Color = keyboard.BackLightColor[ConfigManager.Current.IsNightMode ? 1 : 0];
+                _shouldDrawBacklight = true;
+                Visibility = ViewStates.Visible;
+                Invalidate();
+            }
+        }
+
         protected override void OnDraw(Canvas canvas)
         {
             base.OnDraw(canvas);

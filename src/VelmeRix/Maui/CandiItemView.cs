@@ -24,6 +24,7 @@ public partial class CandiItemView<T> : TextView
         {
             return _value;
         }
+        set { _value = value; IsValueSeted = true; ShowValue(); }
     }
     #endregion
 
@@ -166,13 +167,13 @@ new Android.Graphics.Fonts.Font.Builder(new Java.IO.File(filePath)).Build()).Bui
             var fullList = ImeEngine.Current.FullCandiList?.ToList();
             var index = fullList?.IndexOf(item);
             // If the item is not in the full list (index -1, or null when the list is null),
-            // nothing is pushed, but the main keyboard is still restored with clearCond.
+            // nothing is pushed, but the main keyboard is still restored.
             if (fullList != null && index >= 0)
             {
                 _inputService.PushScreen(fullList, index.Value, true, "", false, false, true);
             }
 
-            _inputService.ReturnToMainKeyboard(clearCond: true);
+            _inputService.ReturnToMainKeyboard(force: true);
             return;
         }
         // 符号

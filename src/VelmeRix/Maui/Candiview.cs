@@ -278,8 +278,8 @@ class CandiView : BaseCandiView
 
    protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
    {
-      int width = ResolveSize(Keyboard.Width, widthMeasureSpec);
-      int height = ResolveSize(Keyboard.CandiHeight, heightMeasureSpec);
+      int width = ResolveSize((int)Keyboard.Width, widthMeasureSpec);
+      int height = ResolveSize((int)Keyboard.CandiHeight, heightMeasureSpec);
 
       if (width != _oldWidth || height != _oldHeight)
       {

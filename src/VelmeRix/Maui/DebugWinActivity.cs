@@ -2,6 +2,7 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
+using VelmeRix.Maui.Platforms.Android;
 
 namespace VelmeRix.Maui;
 

@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using CommunityToolkit.Maui.Alerts;
+using Microsoft.Maui.Controls;
 
 namespace VelmeRix.Maui;
 

@@ -1,3 +1,5 @@
+using Microsoft.Maui.Controls;
+
 namespace VelmeRix.Maui;
 
 public partial class InitPage : ContentPage

@@ -1,4 +1,5 @@
 using CommunityToolkit.Maui;
+using Microsoft.Maui.Controls;
 using VelmeRix.Core.Helpers;
 
 namespace VelmeRix.Maui;

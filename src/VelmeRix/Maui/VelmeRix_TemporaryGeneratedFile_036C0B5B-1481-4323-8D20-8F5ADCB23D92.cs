@@ -77,7 +77,9 @@ namespace VelmeRix
         //添加了一个字或词到已有Code里
         PUSH_WORD = 0,
         //添加了一个Code，该Code里不包含任何词
-        KEYDOWN = 1
+        KEYDOWN = 1,
+        // Another name for PUSH_WORD: the history reads commits as DOWN.
+        DOWN = 0
     }
     public enum CrossInputCommand
     {
@@ -88,7 +90,8 @@ namespace VelmeRix
     public enum ImeMode
     {
         Normal,
-        Leader
+        Leader,
+        Embed = 2
     }
     public enum KeyType
     {
@@ -102,9 +105,9 @@ namespace VelmeRix
         void Add(MaBiaoItem item);
         EmptyCutModel Cut(string text);
         /// <summary>
-        /// main defaults to true when the caller omits it.
+        /// phrase defaults to false (single characters only) and main to true when the caller omits them.
         /// </summary>
-        IEnumerable<MaBiaoItem> Search(string text, int maxCount, bool all, bool phrase, bool main = true);
+        IEnumerable<MaBiaoItem> Search(string text, int maxCount, bool all, bool phrase = false, bool main = true);
     }
     /// <summary>
     /// Each hook receives the engine instance it runs in. The Before hooks return a bool or a
@@ -316,5 +319,6 @@ namespace VelmeRix.Maui
     internal class CustomButtonView : Android.Widget.Button
     {
         Context _context;
+        public CustomButtonView(Context context, SubLayoutType layoutType) : base(context) { _context = context; }
     }
 }

@@ -17,7 +17,7 @@ namespace VelmeRix.Maui.Common
         {
             if (_singleWordMb == null)
             {
-                _singleWordMb = TrieTree.MainSingleWords;
+                _singleWordMb = ConfigManager.Current.MainSingleWords;
             }
 
             haveFixed = false;
@@ -35,7 +35,7 @@ namespace VelmeRix.Maui.Common
                 bool isConfitionMatch = false;
                 foreach (FixMbItem item in fixMbs)
                 {
-                    if (item.Syntax.Contains("#") && !item.Fix.Contains("$1") && str.Length < item.Fix.Length)
+                    if (item.Syntax.Contains("#") && !item.Chinese.Contains("$1") && str.Length < item.Chinese.Length)
                     {
                         //匹配条件不够长，直接略
                         continue;
@@ -130,8 +130,8 @@ namespace VelmeRix.Maui.Common
 
                                     if (isConfitionMatch)
                                     {
-                                        Log.Debug("VelmeRix", "AutoFix " + value + "->" + item.Fix);
-                                        str = str.Replace(value, item.Fix);
+                                        Log.Debug("VelmeRix", "AutoFix " + value + "->" + item.Chinese);
+                                        str = str.Replace(value, item.Chinese);
                                     }
 
                                     isConfitionMatch = true;
@@ -142,7 +142,7 @@ namespace VelmeRix.Maui.Common
                                 }
                                 else
                                 {
-                                    string f = item.Fix;
+                                    string f = item.Chinese;
                                     if (f.Contains("$1"))
                                     {
                                         Regex regex2 = new Regex(pettern);

@@ -8,7 +8,7 @@ namespace VelmeRix.Maui.Common;
 public class IniTools
 {
     /// <summary>
-    /// Path that Save writes back to. It is set only by Init.
+    /// Path that Save writes back to. It is set only by Init, and InitFromStream clears it.
     /// </summary>
     static string _configPath;
     static ConcurrentDictionary<string, List<string>> _sectionKeys = null;
@@ -33,6 +33,27 @@ public class IniTools
     }
 
     /// <summary>
+    /// Parses ini text like Init, from the start of stream (an archive entry arrives written to its
+    /// end). Save has no file for this text, so _configPath is cleared.
+    /// </summary>
+    public static void InitFromStream(Stream stream)
+    {
+        _configPath = null;
+        stream.Position = 0;
+        using StreamReader lineReader = new StreamReader(stream, Encoding.UTF8, true, 1024, true);
+        _lines = new();
+        while (lineReader.ReadLine() is { } line)
+        {
+            _lines.Add(line);
+        }
+        stream.Position = 0;
+        using StreamReader sr = new StreamReader(stream, Encoding.UTF8, true, 1024, true);
+        _sectionKeys = new();
+        _data = new();
+        ReadLines(sr, _data);
+    }
+
+    /// <summary>
     /// 读文件
     /// </summary>
     /// <param name="fileName"></param>
@@ -50,6 +71,19 @@ public class IniTools
         _sectionKeys = new();
         using FileStream fs = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite);
         using StreamReader sr = new StreamReader(fs, Encoding.UTF8);
+        ReadLines(sr, _data);
+        sr.Close();
+        sr.Dispose();
+        fs.Close();
+        fs.Dispose();
+        return _data;
+    }
+
+    /// <summary>
+    /// Parses the ini text of sr into _data and _sectionKeys (shared by Init and InitFromStream).
+    /// </summary>
+    static void ReadLines(StreamReader sr, ConcurrentDictionary<string, ConcurrentDictionary<string, string>> _data)
+    {
         bool hasSection = false;
         ConcurrentDictionary<string, string> section = null;
         List<string> keys = null;
@@ -96,11 +130,6 @@ public class IniTools
                 hasSection = true;
             }
         }
-        sr.Close();
-        sr.Dispose();
-        fs.Close();
-        fs.Dispose();
-        return _data;
     }
     /// <summary>
     /// 删除某个section下的某个值

@@ -3,7 +3,6 @@ using Android.Graphics;
 using Android.Content;
 using Android.Content.Res;
 using VelmeRix.Core.Management;
-using VelmeRix.Maui.Resources.Values;
 using SharpCompress.Archives;
 using SharpCompress.Archives.Zip;
 using SharpCompress.Readers;

@@ -1,5 +1,6 @@
 using System.Collections.Immutable;
 using VelmeRix.Maui.Common;
+using Microsoft.Maui.Controls;
 using static System.String;
 
 namespace VelmeRix.Maui.Pages;

@@ -1,4 +1,7 @@
 using System.Globalization;
+using VelmeRix.Maui.Common;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
 
 namespace VelmeRix.Maui.Pages;
 

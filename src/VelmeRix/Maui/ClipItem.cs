@@ -1,0 +1,33 @@
+namespace VelmeRix.Maui;
+
+/// <summary>
+/// One clipboard history entry.
+/// </summary>
+public class ClipItem
+{
+    public string Content { get; set; }
+
+    public DateTime ClipTime { get; set; }
+
+    public bool Pined { get; set; }
+}
+
+/// <summary>
+/// One grapheme of a clipboard text in the split view.
+/// </summary>
+public class ClipSpiltItem
+{
+    public string Value { get; init; }
+
+    public int Position { get; init; }
+
+    public bool IsSelected { get; set; }
+}
+
+/// <summary>
+/// One symbol in the symbol panel.
+/// </summary>
+public class SymbolItem
+{
+    public string Value { get; set; }
+}

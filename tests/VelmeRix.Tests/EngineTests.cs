@@ -1,0 +1,31 @@
+using Device;
+using VelmeRix;
+
+namespace VelmeRix.Tests;
+
+/// <summary>The engine reads a scheme from the config folder and its table answers codes.</summary>
+[Collection("phone")]
+public class EngineTests
+{
+    [Fact]
+    public void SchemeLoadsAndMainTableAnswersCodes()
+    {
+        var data = Path.Combine(Path.GetTempPath(), "velmerix-test-" + Guid.NewGuid().ToString("N"));
+        var basePath = Path.Combine(data, "files-external", "velmerix");
+        Directory.CreateDirectory(Path.Combine(basePath, "wubi"));
+        File.WriteAllText(Path.Combine(basePath, "ime.ini"), "[scheme]\n1=wubi\n[ime]\nactive=1\n[skin]\nandroid=none.xpa\n[color]\nandroid=none.xp\n");
+        File.WriteAllText(Path.Combine(basePath, "wubi", "ime.android.ini"), "[ime]\ncompress=0\n[main_mb]\n1=main.txt\n");
+        File.WriteAllText(Path.Combine(basePath, "wubi", "main.txt"), "工\ta\n戈\tagnt\n式\taa\n工工\taaaa\n藏\taa\n");
+
+        Phone.Start(data);
+        var config = ConfigManager.Current;
+        config.LoadConfig();
+
+        Assert.Equal(basePath, ConfigManager.BASE_PATH);
+        Assert.Equal("wubi", ConfigManager.ActiveSchemeName);
+        var main = config.MainDb[ConfigManager.MAIN_MB_NAME];
+        Assert.Equal(new[] { "工" }, main.Search("a", 10, false, true).Select(i => i.Chinese));
+        Assert.Equal(new[] { "式", "藏" }, main.Search("aa", 10, false, true).Select(i => i.Chinese));
+        Assert.Empty(main.Search("zz", 10, false, true) ?? []);
+    }
+}
