@@ -1,23 +1,15 @@
-using Device;
-using VelmeRix;
-
 namespace VelmeRix.Tests;
 
 /// <summary>The engine reads a scheme from the config folder and its table answers codes.</summary>
-[Collection("phone")]
 public class EngineTests
 {
     [Fact]
     public void SchemeLoadsAndMainTableAnswersCodes()
     {
-        var data = Path.Combine(Path.GetTempPath(), "velmerix-test-" + Guid.NewGuid().ToString("N"));
-        var basePath = Path.Combine(data, "files-external", "velmerix");
-        Directory.CreateDirectory(Path.Combine(basePath, "wubi"));
-        File.WriteAllText(Path.Combine(basePath, "ime.ini"), "[scheme]\n1=wubi\n[ime]\nactive=1\n[skin]\nandroid=none.xpa\n[color]\nandroid=none.xp\n");
-        File.WriteAllText(Path.Combine(basePath, "wubi", "ime.android.ini"), "[ime]\ncompress=0\n[main_mb]\n1=main.txt\n");
-        File.WriteAllText(Path.Combine(basePath, "wubi", "main.txt"), "工\ta\n戈\tagnt\n式\taa\n工工\taaaa\n藏\taa\n");
+        var basePath = TestPhone.Boot();
+        TestPhone.WriteScheme(basePath, "[ime]\ncompress=0\n[main_mb]\n1=main.txt\n",
+            ("main.txt", "工\ta\n戈\tagnt\n式\taa\n工工\taaaa\n藏\taa\n"));
 
-        Phone.Start(data);
         var config = ConfigManager.Current;
         config.LoadConfig();
 
