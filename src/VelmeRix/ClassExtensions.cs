@@ -25,7 +25,7 @@ public static class ClassExtensions
         try
         {
             var data = TrieSerializer.Serialize(node);
-            File.WriteAllBytesAsync(path, data);
+            File.WriteAllBytes(path, data);
         }
         catch (Exception) { }
     }
@@ -42,11 +42,11 @@ public static class ClassExtensions
             if (compress)
             {
                 var data2 = data.Compress();
-                File.WriteAllBytesAsync(path, data2);
+                File.WriteAllBytes(path, data2);
             }
             else
             {
-                File.WriteAllBytesAsync(path, data);
+                File.WriteAllBytes(path, data);
             }
             
         }
@@ -321,9 +321,9 @@ public static class ClassExtensions
     /// <returns></returns>
     public static float Px2Dpi(this float pxValue)
     {
-        // Example: 100px at density 2.625 gives 38.095 + 0.5 = 38.595.
+        // Example: 100px at density 2.625 gives 38.095, shown as 38 (whole dp, so values typed and re-saved do not drift).
         float fontScale = Android.App.Application.Context.Resources.DisplayMetrics.Density;
-        return (pxValue / fontScale + 0.5f);
+        return MathF.Round(pxValue / fontScale);
     }
 
     /// <summary>

@@ -67,7 +67,7 @@ public partial class ConfigManager
                 }
             }
         }
-        var path = Path.Combine(BASE_PATH, ActiveSchemeName, "ime.android.ini");
+        var path = Path.Combine(BASE_PATH, ActiveSchemeName ?? "", "ime.android.ini"); // no active scheme on a fresh install
         if(File.Exists(path))
         {
             // This leaves IniTools pointing at the scheme file for the later reads in LoadMbFile.

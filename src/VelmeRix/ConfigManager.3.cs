@@ -16,6 +16,7 @@ public partial class ConfigManager
     /// </summary>
     public void ClearMb()
     {
+        if (MainDb == null || LeadDb == null) return; // no table loaded yet (fresh install)
         foreach (TrieTreeDb item in MainDb.Values)
         {
             item.MbItems?.Clear();

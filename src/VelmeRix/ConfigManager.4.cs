@@ -1215,11 +1215,15 @@ public partial class ConfigManager
 
             #region webdav配置
             // Empty or missing WebDAV strings keep the previous values, so clearing a value in the
-            // file does not clear it here.
+            // file does not clear it here; only a missing basedir becomes the config folder's name.
             string basedir = IniTools.ReadValue<string>("webdav", "basedir");
             if (!string.IsNullOrEmpty(basedir))
             {
                 WebDavBaseDir = basedir;
+            }
+            else
+            {
+                WebDavBaseDir = Path.GetFileName(BASE_PATH);
             }
             string server = IniTools.ReadValue<string>("webdav", "server");
             if (!string.IsNullOrEmpty(server))

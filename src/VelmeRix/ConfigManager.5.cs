@@ -362,7 +362,7 @@ public partial class ConfigManager
                         var currLastWriteTime = sLastWriteTime;
                         //文件已经下载了将比较时间检查是否需要下载，这里要获取UID以防止覆盖第三方工具创建的文件
 
-                        var currUID = ((Context)GlobalContext.InputService).ApplicationInfo.Uid;
+                        var currUID = ((Context)GlobalContext.InputService)?.ApplicationInfo.Uid;
                         var fileUID = 0;
                         try
                         {
@@ -784,6 +784,9 @@ public partial class ConfigManager
                     _instance = new ConfigManager();
                     //check base path availble or not
                     ReadBasePath(true);
+                    // A fresh install has no config folder or active scheme yet: there is no table cache to load.
+                    if (string.IsNullOrEmpty(BASE_PATH) || string.IsNullOrEmpty(ActiveSchemeName))
+                        return _instance;
 
 
                     var mbDir = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER);

@@ -825,11 +825,11 @@ public partial class ConfigManager
     /// </summary>
     void RemoveSqliteDbFiles()
     {
-        foreach (var db in MainDb.Values)
+        foreach (var db in MainDb?.Values ?? [])
         {
             (db as SqliteDb)!.CloseConntection();
         }
-        foreach (var db in LeadDb.Values)
+        foreach (var db in LeadDb?.Values ?? [])
         {
             (db as SqliteDb)!.CloseConntection();
         }
@@ -871,6 +871,14 @@ public partial class ConfigManager
 
         MbEditor.Current.LoadReset();
         ShardedInternPool.BuildCompleted();
+        // In work mode 1 the lead .db files keep the keys they were loaded under, so their list is
+        // written now, before LoadConfig applies [lead_map] to LeadKeys.
+        if (WorkMode != 0)
+        {
+            var mb_config_path = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER,
+               MB_FILE_CONFIG_BIN_NAME);
+            this.MabiaoFileConfig.SerializeToFile(mb_config_path, CompressMbFile);
+        }
         Task.Run(() =>
         {
             if (WorkMode == 0)
@@ -884,11 +892,11 @@ public partial class ConfigManager
             }
             else
             {
-                var mb_config_path = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER,
-                   MB_FILE_CONFIG_BIN_NAME);
-                this.MabiaoFileConfig.SerializeToFile(mb_config_path, CompressMbFile);
-
                 SerializeTempMb();
+                if (saveSingleWord)
+                {
+                    SerializeSingleWord();
+                }
             }
             this._mbLoading = false;
             Logger?.Log("bin文件生成完成.");

@@ -114,7 +114,7 @@ namespace VelmeRix
         /// </summary>
         private MaBiaoItem? GetDualSearchFirst(string prefix, string code)
         {
-            List<DualMbItem>? dualMb = ConfigManager.Current.DualMb["default"];
+            List<DualMbItem>? dualMb = null;
 
             var hasDefault = false;
             if (!ConfigManager.Current.DualMb.TryGetValue(code, out dualMb))
@@ -1070,7 +1070,7 @@ namespace VelmeRix
         /// ending with "#删" are never returned, and they hide plain and "#固" entries with the same
         /// Chinese and code. Entries with empty Chinese are dropped.
         /// </summary>
-        List<MaBiaoItem> ResetCandiList(IEnumerable<MaBiaoItem> list)
+        internal static List<MaBiaoItem> ResetCandiList(IEnumerable<MaBiaoItem> list)
         {
             List<MaBiaoItem> guds = list.Where(item => item.Code.EndsWith("#固")).OrderBy(item => item.Index).ToList();
             List<MaBiaoItem> dels = list.Where(item => item.Code.EndsWith("#删")).ToList();

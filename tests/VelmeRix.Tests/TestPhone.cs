@@ -12,6 +12,7 @@ public static class TestPhone
     {
         var data = Path.Combine(Path.GetTempPath(), "velmerix-test-" + Guid.NewGuid().ToString("N"));
         ConfigManager.SetInstace(null);
+        ConfigManager.ActiveSchemeName = null; // a fresh process has chosen no scheme yet
         Phone.Start(data);
         var basePath = Path.Combine(data, "files-external", "velmerix");
         Directory.CreateDirectory(basePath);

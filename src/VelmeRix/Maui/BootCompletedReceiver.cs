@@ -4,7 +4,7 @@ using Android.Content;
 namespace VelmeRix.Maui;
 
 /// <summary>
-/// Receives USER_PRESENT, BOOT_COMPLETED and MY_PACKAGE_REPLACED. Its action comes in a later issue.
+/// Receives USER_PRESENT, BOOT_COMPLETED and MY_PACKAGE_REPLACED for the running service.
 /// </summary>
 [BroadcastReceiver]
 public class BootCompletedReceiver : BroadcastReceiver
@@ -23,5 +23,11 @@ public class BootCompletedReceiver : BroadcastReceiver
 
     public override void OnReceive(Context context, Intent intent)
     {
+        // After boot, an update or an unlock the running service starts its FTP server again if it
+        // is not running (it is off when [ime] ftpport is not set).
+        if (ServiceContext != null && !ServiceContext.FtpServerRunning)
+        {
+            ServiceContext.StartFtpServer();
+        }
     }
 }

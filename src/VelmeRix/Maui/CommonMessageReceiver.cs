@@ -24,5 +24,16 @@ public class CommonMessageReceiver : BroadcastReceiver
 
     public override void OnReceive(Context context, Intent intent)
     {
+        // The barcode text comes in the "barcode" extra, the OCR text in "ocr".
+        var text = intent?.Action switch
+        {
+            "com.velmerix.result.barcode" => intent.GetStringExtra("barcode"),
+            "com.velmerix.result.ocr" => intent.GetStringExtra("ocr"),
+            _ => null,
+        };
+        if (!string.IsNullOrEmpty(text))
+        {
+            ServiceContext?.PushString(text);
+        }
     }
 }

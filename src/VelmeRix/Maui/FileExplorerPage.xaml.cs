@@ -136,8 +136,9 @@ public partial class FileExplorerPage : ContentPage
             if (item.Type == 1)
             {
                 // Each folder pushes another explorer page for its own path onto the navigation
-                // stack.
-                await Shell.Current.GoToAsync($"./explorer?path={item.RawPath}");
+                // stack. Shell unescapes the query twice (the URI, then the query property, where
+                // '+' becomes a space), so the path is escaped twice to arrive intact.
+                await Shell.Current.GoToAsync($"./explorer?path={Uri.EscapeDataString(Uri.EscapeDataString(item.RawPath))}");
             }
             else
             {
@@ -145,7 +146,7 @@ public partial class FileExplorerPage : ContentPage
                 // Only .ini and .txt open in the editor. The match is case-sensitive.
                 if (extension == ".ini" || extension == ".txt")
                 {
-                    await Shell.Current.GoToAsync($"./edit?path={item.RawPath}");
+                    await Shell.Current.GoToAsync($"./edit?path={Uri.EscapeDataString(Uri.EscapeDataString(item.RawPath))}");
                 }
                 else
                 {

@@ -65,7 +65,7 @@ namespace VelmeRix.Maui
         private Java.Lang.Object[] args = new Java.Lang.Object[0];
         private const int MSG_RECEIVE_SMS = 1001;
         private Handler _msgHandler;
-        private bool _started = true;
+        private bool _started = false;
         private static ClipboardManager _manager;
         private string _currentCode;
         private Jint.Engine _jsEngine;
@@ -463,7 +463,7 @@ namespace VelmeRix.Maui
             //初始化ini配置
             try
             {
-                ConfigManager.ReadBasePath(false); //读取数据存储路径
+                _ = ConfigManager.Current; //读取数据存储路径及当前方案
                 IniTools.Init(ConfigManager.CONFIG_FILE_PATH);
                 skins = IniTools.ReadValue("skin", "android");
                 var filePath = System.IO.Path.Combine(ConfigManager.BASE_PATH, "skins", skins);
@@ -1736,7 +1736,7 @@ namespace VelmeRix.Maui
             //【双检索且码长达到规定长度就上屏】
             if (ConfigManager.Current.AutoPush && ImeEngine.Current.CandiList != null && ConfigManager.Current.EnableDual && length >= ConfigManager.Current.DualCodeLength)
             {
-                if (ImeEngine.Current.AssocIndex[0] == 1 || ImeEngine.Current.AssocIndex[0] == 2)
+                if (ImeEngine.Current.AssocIndex.Length > 0 && (ImeEngine.Current.AssocIndex[0] == 1 || ImeEngine.Current.AssocIndex[0] == 2))
                 {
                     Log.Warn(TAG, "自动上屏【双检索唯一自动上屏】.....");
                     PushScreen(ImeEngine.Current.CandiList, 0, true, "", false, false, true);

@@ -289,7 +289,7 @@ namespace VelmeRix.Maui
                     handled = false;
                     return;
                 }
-                else if (keyChar == "back")
+                else if (keyChar == "back" && e.RepeatCount == 0)
                 {
                     // One deletion at once, then repeats from 400 ms at 50 ms steps. Held for one
                     // second this gives 1 + 13 deletions.
@@ -298,7 +298,7 @@ namespace VelmeRix.Maui
                     _handler.SendMessageDelayed(back, 400);
                     return;
                 }
-                else if (keyChar == "delete")
+                else if (keyChar == "delete" && e.RepeatCount == 0)
                 {
                     _service.CurrentInputConnection?.DeleteSurroundingText(0, 1);
                     Message del = Message.Obtain(_handler, MSG_REPEAT_DEL);

@@ -316,9 +316,74 @@ namespace Com.Google.Android.Flexbox
 }
 namespace VelmeRix.Maui
 {
+    /// <summary>
+    /// A button of the panels' menu, styled from the first keyboard's subbtn* settings: text size
+    /// and colour, back colour or image, click colour or image, border, radius, size and padding.
+    /// </summary>
     internal class CustomButtonView : Android.Widget.Button
     {
         Context _context;
-        public CustomButtonView(Context context, SubLayoutType layoutType) : base(context) { _context = context; }
+        bool _pressed;
+        readonly Android.Graphics.Paint _paint = new Android.Graphics.Paint(Android.Graphics.PaintFlags.AntiAlias);
+
+        public CustomButtonView(Context context, SubLayoutType layoutType) : base(context)
+        {
+            _context = context;
+            var keyboard = Common.KeyboardLoader.Keyboards[0];
+            if (keyboard.SubBtnTextSize > 0)
+            {
+                SetTextSize(ComplexUnitType.Sp, keyboard.SubBtnTextSize);
+            }
+            SetPadding(keyboard.SubBtnPaddingLeft, keyboard.SubBtnPaddingTop, keyboard.SubBtnPaddingRight, keyboard.SubBtnPaddingBottom);
+            LayoutParameters = new LinearLayout.LayoutParams(
+                keyboard.SubBtnWidth > 0 ? (int)keyboard.SubBtnWidth : ViewGroup.LayoutParams.WrapContent,
+                keyboard.SubBtnHeight > 0 ? (int)keyboard.SubBtnHeight : ViewGroup.LayoutParams.WrapContent);
+            Gravity = GravityFlags.Center;
+        }
+
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (e.ActionMasked == MotionEventActions.Down || e.ActionMasked == MotionEventActions.Up || e.ActionMasked == MotionEventActions.Cancel)
+            {
+                _pressed = e.ActionMasked == MotionEventActions.Down;
+                Invalidate();
+            }
+            return base.OnTouchEvent(e);
+        }
+
+        protected override void OnDraw(Android.Graphics.Canvas canvas)
+        {
+            var keyboard = Common.KeyboardLoader.Keyboards[0];
+            var night = (_context as InputService)?.CandiViewIsNightMode() == true ? 1 : 0;
+            var rect = new Android.Graphics.RectF(0, 0, Width, Height);
+            var image = _pressed && keyboard.SubBtnClickImage?[night] != null ? keyboard.SubBtnClickImage : keyboard.SubBtnBackImage;
+            var back = _pressed && keyboard.SubBtnClickColor != null ? keyboard.SubBtnClickColor : keyboard.SubBtnBackColor;
+            if (image?[night] != null)
+            {
+                canvas.DrawBitmap(image[night], null, rect, _paint);
+            }
+            else if (back != null)
+            {
+                _paint.SetStyle(Android.Graphics.Paint.Style.Fill);
+                _paint.Color = back[night];
+                canvas.DrawRoundRect(rect, keyboard.SubBtnRadius, keyboard.SubBtnRadius, _paint);
+            }
+            if (keyboard.SubBtnBorderWidth > 0 && keyboard.SubBtnBorderColor != null)
+            {
+                _paint.SetStyle(Android.Graphics.Paint.Style.Stroke);
+                _paint.StrokeWidth = keyboard.SubBtnBorderWidth;
+                _paint.Color = keyboard.SubBtnBorderColor[night];
+                canvas.DrawRoundRect(rect, keyboard.SubBtnRadius, keyboard.SubBtnRadius, _paint);
+            }
+            if (!string.IsNullOrEmpty(Text))
+            {
+                _paint.SetStyle(Android.Graphics.Paint.Style.Fill);
+                _paint.Color = keyboard.SubBtnTextColor?[night] ?? Android.Graphics.Color.Black;
+                _paint.TextSize = TextSize;
+                _paint.TextAlign = Android.Graphics.Paint.Align.Center;
+                var metrics = _paint.GetFontMetrics();
+                canvas.DrawText(Text, rect.CenterX(), rect.CenterY() - (metrics.Ascent + metrics.Descent) / 2, _paint);
+            }
+        }
     }
 }

@@ -24,6 +24,9 @@ namespace Android.App
             PackageNameValue = packageName;
             System.IO.Directory.CreateDirectory(dataDir);
             Context = application ?? new Application();
+            // A phone booted again runs none of the receivers or observers an earlier run registered.
+            lock (receivers) receivers.Clear();
+            lock (ContentResolver.Instance.observers) ContentResolver.Instance.observers.Clear();
         }
 
         public virtual void OnCreate() { }

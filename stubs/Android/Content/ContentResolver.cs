@@ -15,7 +15,7 @@ namespace Android.Content
         /// <summary>Stub-only: the rows of content://sms/inbox (columns such as _id, address, body, read, date) the device fills.</summary>
         public static readonly List<Dictionary<string, string>> SmsInbox = new List<Dictionary<string, string>>();
 
-        private readonly List<(Uri Uri, bool Descendants, ContentObserver Observer)> observers = new List<(Uri, bool, ContentObserver)>();
+        internal readonly List<(Uri Uri, bool Descendants, ContentObserver Observer)> observers = new List<(Uri, bool, ContentObserver)>();
 
         public Stream OpenInputStream(Uri uri) => File.OpenRead(uri.Path);
         public Stream OpenOutputStream(Uri uri) => File.Create(uri.Path);

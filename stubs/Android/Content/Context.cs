@@ -15,9 +15,10 @@ namespace Android.Content
         public const string InputMethodService = "input_method";
         public const string PowerService = "power";
         public const string UiModeService = "uimode";
+        public const string VibratorService = "vibrator";
 
         private static readonly Dictionary<string, object> services = new Dictionary<string, object>();
-        private static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> receivers = new List<(BroadcastReceiver, IntentFilter)>();
+        internal static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> receivers = new List<(BroadcastReceiver, IntentFilter)>();
         private static readonly Dictionary<string, SharedPreferences> preferences = new Dictionary<string, SharedPreferences>();
 
         /// <summary>Stub-only: puts (or replaces) the service GetSystemService(name) returns.</summary>
@@ -63,6 +64,7 @@ namespace Android.Content
                         ActivityService => new ActivityManager(),
                         PowerService => new Android.OS.PowerManager(),
                         UiModeService => new UiModeManager(),
+                        VibratorService => new Android.OS.Vibrator(),
                         // The views half defines InputMethodManager; made here without naming it.
                         InputMethodService => Type.GetType("Android.Views.InputMethods.InputMethodManager") is Type t ? Activator.CreateInstance(t, true) : null,
                         _ => null,
@@ -84,7 +86,7 @@ namespace Android.Content
             lock (receivers) receivers.RemoveAll(r => r.Receiver == receiver);
         }
 
-        /// <summary>Delivers to the registered receivers whose filter has the action, or to the named receiver class.</summary>
+        /// <summary>Delivers on the main thread to the registered receivers whose filter has the action, or to the named receiver class.</summary>
         public virtual void SendBroadcast(Intent intent)
         {
             Application.RaiseIntentSent("SendBroadcast", this, intent, -1);
@@ -98,7 +100,7 @@ namespace Android.Content
             if (targets.Count == 0 && intent.Component?.Class.Type != null && typeof(BroadcastReceiver).IsAssignableFrom(intent.Component.Class.Type))
                 targets.Add((BroadcastReceiver)Activator.CreateInstance(intent.Component.Class.Type));
             foreach (var receiver in targets)
-                receiver.OnReceive(this, intent);
+                new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() => receiver.OnReceive(this, intent));
         }
 
         public virtual void StartActivity(Intent intent) => Application.RaiseIntentSent("StartActivity", this, intent, -1);

@@ -19,6 +19,9 @@ namespace Android.Graphics
         }
 
         public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) { }
+        public void DrawBitmap(Bitmap bitmap, Rect src, RectF dst, Paint paint) { }
+        public void DrawRect(RectF rect, Paint paint) { }
+        public void DrawRoundRect(RectF rect, float rx, float ry, Paint paint) { }
         public void DrawCircle(float cx, float cy, float radius, Paint paint) { }
         public void DrawColor(Color color, PorterDuff.Mode mode) { }
         public int Save() => saveCount++;

@@ -15,6 +15,7 @@ namespace Android.Graphics
         public int Alpha { get => (Color.ToArgb() >> 24) & 0xFF; set => Color = Color.Argb(value, Color.GetRedComponent(Color), Color.GetGreenComponent(Color), Color.GetBlueComponent(Color)); }
         public bool AntiAlias { get; set; }
         public float TextSize { get; set; } = 12;
+        public float StrokeWidth { get; set; }
         public Align TextAlign { get; set; } = Align.Left;
         public Typeface Typeface { get; private set; }
         private Shader shader;

@@ -375,6 +375,13 @@ namespace Android.Views.InputMethods
             return true;
         }
 
-        public bool RequestCursorUpdates(int cursorUpdateMode) => true;
+        /// <summary>Stub-only: the cursor updates the input method last asked for (CursorUpdate flags; 0 = none).</summary>
+        public int CursorUpdates { get; private set; }
+
+        public bool RequestCursorUpdates(int cursorUpdateMode)
+        {
+            CursorUpdates = cursorUpdateMode;
+            return true;
+        }
     }
 }

@@ -76,7 +76,7 @@ public partial class SyncSettingPage : ContentPage
 		// The port and running state are read only when the page loads, so they are not refreshed
 		// after a start or restart.
 		TxtRestartFtpServer.Detail = ConfigManager.Current.FtpPort.ToString() + "端口：" +
-									 (GlobalContext.InputService.FtpServerRunning ? "正在运行" : "已停止");
+									 (GlobalContext.InputService?.FtpServerRunning == true ? "正在运行" : "已停止");
 	}
 
 	private void BtnUpload_OnClicked(object sender, EventArgs e)
@@ -297,6 +297,7 @@ public partial class SyncSettingPage : ContentPage
 
 	private void BtnRestartFtpServer(object? sender, EventArgs e)
 	{
+		if (GlobalContext.InputService == null) return;
 		if (!GlobalContext.InputService.FtpServerRunning)
 		{
 			GlobalContext.InputService.StartFtpServer((msg) =>

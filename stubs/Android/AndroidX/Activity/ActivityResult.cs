@@ -1,4 +1,4 @@
-// Stand-in for AndroidX.Activity.Result: a launcher whose result the device hands back to its callback.
+// Stand-in for AndroidX.Activity.Result: a launcher whose result the device hands back to its callback, and the contracts.
 using System;
 
 namespace AndroidX.Activity.Result
@@ -20,5 +20,20 @@ namespace AndroidX.Activity.Result
         public static event Action<ActivityResultLauncher, Java.Lang.Object> Launched;
 
         public virtual void Launch(Java.Lang.Object input) => Launched?.Invoke(this, input);
+    }
+}
+
+namespace AndroidX.Activity.Result.Contract
+{
+    public abstract class ActivityResultContract : Java.Lang.Object
+    {
+    }
+
+    public static class ActivityResultContracts
+    {
+        /// <summary>The system folder picker; its result is the picked tree's Uri, or null.</summary>
+        public class OpenDocumentTree : ActivityResultContract
+        {
+        }
     }
 }

@@ -3,6 +3,8 @@ namespace AndroidX.AppCompat.App
 {
     public class AppCompatActivity : Android.App.Activity
     {
+        public AndroidX.Activity.Result.ActivityResultLauncher RegisterForActivityResult(AndroidX.Activity.Result.Contract.ActivityResultContract contract, AndroidX.Activity.Result.IActivityResultCallback callback)
+            => new AndroidX.Activity.Result.ActivityResultLauncher(callback);
     }
 
     public static class AppCompatDelegate

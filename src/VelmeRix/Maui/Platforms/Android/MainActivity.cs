@@ -8,20 +8,25 @@ using Microsoft.Maui;
 using Microsoft.Maui.ApplicationModel;
 using Android.Provider;
 using Android.Net;
+using AndroidX.Activity.Result.Contract;
+using VelmeRix.Maui.Pages;
 
 namespace VelmeRix.Maui.Platforms.Android;
 
 [Activity(Theme = "@style/Maui.SplashTheme", MainLauncher = true, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation | ConfigChanges.UiMode | ConfigChanges.ScreenLayout | ConfigChanges.SmallestScreenSize | ConfigChanges.Density, NoHistory =true)]
 public class MainActivity : MauiAppCompatActivity
 {
-    string[] permissions = new string[] { global::Android.Manifest.Permission.WriteExternalStorage, global::Android.Manifest.Permission.ReadExternalStorage , global::Android.Manifest.Permission.Internet,
-        global::Android.Manifest.Permission.SystemAlertWindow, global::Android.Manifest.Permission.ReadPhoneState };
+    // Runtime permissions only: INTERNET is granted at install and SYSTEM_ALERT_WINDOW through the overlay screen.
+    string[] permissions = new string[] { global::Android.Manifest.Permission.WriteExternalStorage, global::Android.Manifest.Permission.ReadExternalStorage ,
+        global::Android.Manifest.Permission.ReadPhoneState };
 
     private string permission = global::Android.Manifest.Permission.ReadExternalStorage;
     private Handler _handler;
     protected override void OnCreate(Bundle savedInstanceState)
     {
         base.OnCreate(savedInstanceState);
+        GlobalContext.CurrentActivity = this;
+        GlobalContext.OpenTreeLauncher = RegisterForActivityResult(new ActivityResultContracts.OpenDocumentTree(), new SyncSettingPage.OpenTreeResult());
 
         // Overlay permission comes first; the runtime permissions are only requested once it is
         // held.
@@ -70,12 +75,8 @@ public class MainActivity : MauiAppCompatActivity
 
         }
    
-        // Stays false only when every listed permission is already granted.
-        if(result == false)
-        {
-            Intent intent = new Intent(this, typeof(DebugWinActivity));
-            StartActivity(intent);
-        }
+        // When every listed permission is already granted nothing more starts: DebugWinActivity, which starts this
+        // activity again, is opened only after a grant (OnRequestPermissionsResult).
     }
 
     protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)

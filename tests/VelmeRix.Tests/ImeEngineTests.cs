@@ -1,0 +1,242 @@
+using Device;
+using VelmeRix.Maui;
+
+namespace VelmeRix.Tests;
+
+/// <summary>The keyboard service types codes into the query engine and commits its candidates.</summary>
+public class ImeEngineTests
+{
+    const string Table = "工\ta\n式\taa\n藏\taa\n七\taa\n工工\taaaa\n我\tq\n们\tw\n我们\tqw\n的\tr\n";
+    const string Assoc = "我#们##1#0\n我们#的##1#0\n";
+
+    static string Boot(string ime = "", params (string Name, string Text)[] files)
+    {
+        // Tables build in the background on the static config folder: let the previous phone's finish first.
+        var previous = (ConfigManager)typeof(ConfigManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.GetValue(null);
+        WaitFor(() => previous?.IsMabiaoLading != true && ThreadPool.PendingWorkItemCount == 0);
+        var basePath = TestPhone.Boot();
+        // The shipped package gives the skin the keyboard starts with.
+        System.Formats.Tar.TarFile.ExtractToDirectory(Path.Combine(Phone.RawFolder, "velmerix.tar"), Path.GetDirectoryName(basePath)!, true);
+        Directory.CreateDirectory(Path.Combine(basePath, "wubi", "scripts"));
+        TestPhone.WriteScheme(basePath, "[ime]\ncompress=0\n" + ime + "\n[kb]\ncandicount=2\n[assoc]\nenable=1\n[main_mb]\n1=main.txt\n2=lead.txt\n[assoc_mb]\n1=assoc.txt\n[lead_map]\n39=75\n",
+            [("main.txt", Table), ("assoc.txt", Assoc), .. files]);
+        ConfigManager.Current.LoadConfig();
+        HistoryInput.ClearAutoWordList();
+        // HistoryInput keeps the single characters of the first table it coded words with.
+        typeof(HistoryInput).GetField("_singleWordMb", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.SetValue(null, null);
+        ImeEngine.Current.ResetImeEngineState();
+        return basePath;
+    }
+
+    /// <summary>The keyboard started in a text field by the device.</summary>
+    static KeyboardScreen StartKeyboard()
+    {
+        var keyboard = new KeyboardScreen();
+        keyboard.Start();
+        return keyboard;
+    }
+
+    static string[] Texts(IEnumerable<BaseItem> items) => items.Select(item => item.Chinese).ToArray();
+
+    [Fact]
+    public void TypedCodeShowsItsCandidatesInTableOrderAndSpaceCommitsTheFirst()
+    {
+        Boot();
+        var keyboard = StartKeyboard();
+
+        keyboard.Command("type aa");
+        Assert.Equal(new[] { "式", "藏" }, Texts(ImeEngine.Current.CandiList));
+
+        keyboard.Command("touch 空格");
+        Assert.Equal("式", keyboard.Field.Text);
+    }
+
+    [Fact]
+    public void ACodeWithMoreCandidatesThanAPagePages()
+    {
+        Boot();
+        var keyboard = StartKeyboard();
+        var service = keyboard.Service;
+        keyboard.Command("type aa");
+        Assert.True(ImeEngine.Current.HasNextPage);
+
+        service.NextPagce();
+        Assert.Equal(new[] { "七" }, Texts(ImeEngine.Current.CandiList));
+        service.NextPagce();
+        Assert.Equal(1, ImeEngine.Current.CurrentPage);
+        Assert.Equal(new[] { "七" }, Texts(ImeEngine.Current.CandiList));
+        service.PrevPage();
+        service.PrevPage();
+        Assert.Equal(0, ImeEngine.Current.CurrentPage);
+        Assert.Equal(new[] { "式", "藏" }, Texts(ImeEngine.Current.CandiList));
+    }
+
+    [Fact]
+    public void AnUnknownCodeShowsNoneAndIsCutWhenTheEmptyActionIsOn()
+    {
+        Boot();
+        var keyboard = StartKeyboard();
+        keyboard.Command("type aq");
+        Assert.Empty(ImeEngine.Current.CandiList);
+        Assert.True(ImeEngine.Current.EmptyMode);
+        Assert.False(ImeEngine.Current.EmptyCuted);
+
+        keyboard.Command("touch ⌫");
+        keyboard.Command("touch ⌫");
+        ConfigManager.Current.EmptyAction = 2; // [ime] empty=2
+        keyboard.Command("type aq");
+        Assert.True(ImeEngine.Current.EmptyCuted);
+        Assert.Equal("a q", ImeEngine.Current.EmptyCutDisplayCode);
+        Assert.Equal("工我", ImeEngine.Current.CandiList[0].Chinese);
+    }
+
+    [Fact]
+    public void ALeadKeySearchesItsLeadTable()
+    {
+        Boot("", ("lead.txt", "----leadkey=75\n北京\tbj\n背景\tbj\n"));
+        var keyboard = StartKeyboard();
+        keyboard.Command("touch '");
+        keyboard.Command("type bj");
+        Assert.Equal(new[] { "北京", "背景" }, Texts(ImeEngine.Current.CandiList));
+    }
+
+    [Fact]
+    public void ACommitOffersTheAssociationOfTheCommittedWord()
+    {
+        Boot();
+        var keyboard = StartKeyboard();
+        keyboard.Command("type q");
+        keyboard.Command("touch 空格");
+
+        Assert.Equal("我", keyboard.Field.Text);
+        Assert.True(ImeEngine.Current.AssocSuccess);
+        Assert.Equal(new[] { "们" }, Texts(ImeEngine.Current.CandiList));
+    }
+
+    [Fact]
+    public void AnAutomaticWordIsOfferedSavedWhenChosenAndFoundAfterRestart()
+    {
+        var basePath = Boot();
+        WaitFor(() => !ConfigManager.Current.IsMabiaoLading);
+        var keyboard = StartKeyboard();
+        foreach (var command in new[] { "type r", "touch 空格", "type a", "touch 空格", "type ra" })
+        {
+            keyboard.Command(command);
+        }
+        Assert.Equal(new[] { "的工" }, Texts(ImeEngine.Current.CandiList));
+        keyboard.Command("candi 1");
+
+        Assert.Equal("的工的工", keyboard.Field.Text);
+        Assert.Equal("的工\tra\n", File.ReadAllText(Path.Combine(basePath, "wubi", "sys-autoword.txt")));
+        ConfigManager.SetInstace(null);
+        WaitFor(() => ConfigManager.Current.MainDb?.ContainsKey(ConfigManager.MAIN_MB_NAME) == true
+            && ConfigManager.Current.MainDb[ConfigManager.MAIN_MB_NAME].Search("ra", 10, false, true)?.Any() == true);
+        ConfigManager.Current.LoadConfig();
+        ImeEngine.Current.ProcessInput("ra", "");
+        Assert.Equal(new[] { "的工" }, Texts(ImeEngine.Current.CandiList));
+    }
+
+    [Fact]
+    public void ACommitFollowedByADualCodeOffersTheDualEntryFirst()
+    {
+        Boot("", ("assoc.txt", "我#门#w#0#0\n"));
+        var keyboard = StartKeyboard();
+        keyboard.Command("type q");
+        keyboard.Command("touch 空格");
+        keyboard.Command("type w");
+
+        Assert.Equal(new[] { "门", "们" }, Texts(ImeEngine.Current.CandiList));
+        Assert.Equal(new[] { 1, 0 }, ImeEngine.Current.AssocIndex);
+    }
+
+    [Fact]
+    public void PagingStopsAtTheLastAndTheFirstPage()
+    {
+        Boot();
+        var engine = ImeEngine.Current;
+        engine.ProcessInput("q", "");
+        Assert.False(engine.HasNextPage);
+        engine.ProcessInput("aa", "");
+        engine.CurrentPage = 2;
+        engine.GetCandiList();
+        Assert.Empty(engine.CandiList);
+        Assert.Empty(engine.AssocIndex);
+        engine.CurrentPage = 1;
+        engine.GetCandiList();
+        Assert.Equal(new[] { "七" }, Texts(engine.CandiList));
+        Assert.Equal(new[] { "式", "藏", "七" }, Texts(engine.FullCandiList));
+    }
+
+    [Fact]
+    public void PinnedEntriesComeFirstAndDeletedOnesAreGone()
+    {
+        Boot("", ("main.txt", Table + "七\taa#固\n式\taa#删\n"));
+        ImeEngine.Current.ProcessInput("aa", "");
+        Assert.Equal(new[] { "七", "藏" }, Texts(ImeEngine.Current.FullCandiList));
+    }
+
+    [Fact]
+    public void OmniSearchMatchesEveryKeyAtTheBacktick()
+    {
+        Boot();
+        WaitFor(() => !ConfigManager.Current.IsMabiaoLading);
+        ImeEngine.Current.ProcessInput("a`", "");
+        Assert.True(ImeEngine.Current.OminiMode);
+        Assert.Equal(new[] { "式", "藏", "七" }, Texts(ImeEngine.Current.FullCandiList));
+    }
+
+    [Fact]
+    public void ScriptHooksRunAroundTheQueryAndTheCut()
+    {
+        Boot("empty=2", ("scripts/hooks.jsx", "#beforequery\nif (text == 'zz') return 'aa';\n#afterquery\ninstance.CandiList.Reverse();\n"
+            + "#beforecut\nif (text == 'aw') return false;\n#aftercut\ninstance.CandiList.Clear();\n"));
+        WaitFor(() => ConfigManager.Current.Engine != null);
+        var engine = ImeEngine.Current;
+
+        engine.ProcessInput("zz", "");
+        Assert.Equal(new[] { "藏", "式" }, Texts(engine.CandiList));
+        engine.ProcessInput("aw", "");
+        Assert.False(engine.EmptyCuted);
+        engine.ProcessInput("aq", "");
+        Assert.True(engine.EmptyCuted);
+        Assert.Empty(engine.CandiList);
+    }
+
+    [Fact]
+    public void MovingACandidateFirstKeepsItAfterRestart()
+    {
+        var basePath = Boot();
+        WaitFor(() => !ConfigManager.Current.IsMabiaoLading);
+        var engine = ImeEngine.Current;
+        engine.ProcessInput("aa", "");
+        MbEditor.Current.MoveOrder(engine.FullCandiList[2], engine.FullCandiList[0]);
+        engine.ProcessInput("aa", "");
+        Assert.Equal(new[] { "七", "式", "藏" }, Texts(engine.FullCandiList));
+
+        ConfigManager.SetInstace(null);
+        WaitFor(() => ConfigManager.Current.MainDb?.ContainsKey(ConfigManager.MAIN_MB_NAME) == true
+            && ConfigManager.Current.MainDb[ConfigManager.MAIN_MB_NAME].Search("aa", 10, false, true).Any(item => item.Chinese == "七" && item.Index == 0));
+        ConfigManager.Current.LoadConfig();
+        engine.ProcessInput("aa", "");
+        Assert.Equal(new[] { "七", "式", "藏" }, Texts(engine.FullCandiList));
+    }
+
+    [Fact]
+    public void Hans2HantTurnsTheCandidatesTraditional()
+    {
+        Boot("hans2hant=1", ("hans2hant.txt", "们\t們\n"));
+        VelmeRix.Maui.Converters.HansConverter.Init();
+        ImeEngine.Current.ProcessInput("qw", "");
+        Assert.Equal(new[] { "我們" }, Texts(ImeEngine.Current.CandiList));
+        Assert.Equal("我们", ConfigManager.Current.MainDb[ConfigManager.MAIN_MB_NAME].Search("qw", 10, false, true).Single().Chinese);
+    }
+
+    static void WaitFor(Func<bool> done)
+    {
+        for (var i = 0; i < 400 && !done(); i++)
+        {
+            Thread.Sleep(50);
+        }
+        Assert.True(done());
+    }
+}
