@@ -53,7 +53,7 @@ public sealed partial class KeyboardScreen
                     return false;
                 break;
             default:
-                if (!PhoneCommand(verb, rest))
+                if (!PhoneCommand(verb, rest) && !PanelCommand(verb, rest))
                     return false;
                 break;
         }
@@ -146,6 +146,7 @@ public sealed partial class KeyboardScreen
         output.WriteLine(keyboard == null ? "keyboard: (none shown)" : $"keyboard {index}: {keyboard.Name}{(unchanged ? " (unchanged)" : "")}");
         foreach (var row in unchanged ? [] : keyboard?.Keys.GroupBy(key => key.Y).OrderBy(row => row.Key) ?? Enumerable.Empty<IGrouping<float, CustomKey>>())
             output.WriteLine("  " + string.Join(" ", row.OrderBy(key => key.X).Select(key => string.IsNullOrEmpty(key.Label) ? "·" : key.Label)));
+        PrintPanel(output);
         output.WriteLine("tables: " + string.Join(", ", Tables.Select(table => $"{table.Table} {table.Entries}")));
         HardwareKeyboard.PrintWindows(output);
     }

@@ -1,9 +1,12 @@
+using MemoryPack;
+
 namespace VelmeRix.Maui;
 
 /// <summary>
-/// One clipboard history entry.
+/// One clipboard history entry; the history is saved as List&lt;ClipItem&gt; in clip.bin.
 /// </summary>
-public class ClipItem
+[MemoryPackable]
+public partial class ClipItem
 {
     public string Content { get; set; }
 

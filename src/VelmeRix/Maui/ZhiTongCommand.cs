@@ -63,6 +63,8 @@ public static class ZhiTongCommand
             "cleanscreen" => () => service.CleanScreen(),
             "repeatpush" => () => service.RepeatPush(),
             "showclipboard" => () => service.ShowClipboard(ClipTools.ClipItems),
+            "showallcandi" => () => service.ShowAllCandiView(),
+            "showsymbol" => () => service.ShowSymbolView(),
             "gourl" => () => service.GoUrl(argument),
             _ => null
         };

@@ -47,15 +47,39 @@ namespace Microsoft.Maui.Platform
 
 namespace Microsoft.Maui.Controls.Handlers.Compatibility
 {
-    /// <summary>A renderer made by the platform layer; nothing here sets its element or control.</summary>
-    public abstract class ViewRenderer<TView, TPlatformView> : Java.Lang.Object
+    /// <summary>
+    /// A renderer made by the platform layer, and MAUI's handler of its element (so it can be registered with AddHandler):
+    /// setting the element calls OnElementChanged; nothing here makes its control, so it draws nothing.
+    /// </summary>
+    public abstract class ViewRenderer<TView, TPlatformView> : Java.Lang.Object, IViewHandler
         where TView : Microsoft.Maui.Controls.View
         where TPlatformView : Android.Views.View
     {
         protected ViewRenderer(Context context) { Context = context; }
         protected Context Context { get; }
         public TPlatformView Control { get; protected set; }
+        public TView Element { get; private set; }
         protected virtual void OnElementChanged(Microsoft.Maui.Controls.Platform.ElementChangedEventArgs<TView> e) { }
+
+        IMauiContext mauiContext;
+        IMauiContext IElementHandler.MauiContext => mauiContext;
+        void IElementHandler.SetMauiContext(IMauiContext context) => mauiContext = context;
+        IElement IElementHandler.VirtualView => Element;
+        IView IViewHandler.VirtualView => Element;
+        object IElementHandler.PlatformView => Control;
+        void IElementHandler.SetVirtualView(IElement view)
+        {
+            var old = Element;
+            Element = (TView)view;
+            OnElementChanged(new Microsoft.Maui.Controls.Platform.ElementChangedEventArgs<TView>(old, Element));
+        }
+        void IElementHandler.UpdateValue(string property) { }
+        void IElementHandler.Invoke(string command, object args) { }
+        void IElementHandler.DisconnectHandler() { }
+        bool IViewHandler.HasContainer { get; set; }
+        object IViewHandler.ContainerView => null;
+        Microsoft.Maui.Graphics.Size IViewHandler.GetDesiredSize(double widthConstraint, double heightConstraint) => Microsoft.Maui.Graphics.Size.Zero;
+        void IViewHandler.PlatformArrange(Microsoft.Maui.Graphics.Rect frame) { }
     }
 
     public class TableViewRenderer : ViewRenderer<MauiTableView, Android.Widget.ListView>

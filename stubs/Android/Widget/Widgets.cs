@@ -31,6 +31,8 @@ namespace Android.Widget
         public Typeface Typeface { get; set; }
 
         public void SetTextSize(ComplexUnitType unit, float size) => TextSize = size;
+        public int CurrentTextColor { get; private set; }
+        public void SetTextColor(Color color) => CurrentTextColor = color.ToArgb();
         public void SetMinWidth(int minPixels) => _minWidth = minPixels;
         public void SetMinHeight(int minPixels) => _minHeight = minPixels;
 
