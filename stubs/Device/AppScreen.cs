@@ -284,8 +284,18 @@ public sealed class AppScreen : IDisposable
                 _activities.ForEach(activity => activity.Finish());
                 _dialog = null;
             }
-            if (!Realize())
-                break;
+            // On the main thread's context, as on Android: async work the new handlers start (MAUI's modal stack sync) is awaited there.
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(Phone.MainContext);
+            try
+            {
+                if (!Realize())
+                    break;
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
         }
         _starts = 0;
     }

@@ -72,7 +72,7 @@ public sealed class HardwareKeyboard
             case "show":
                 return true;
             default:
-                return false;
+                return Screen.Command(line); // what the phone has beside the keyboard: say, sms, scan, broadcast …
         }
     }
 

@@ -1,0 +1,74 @@
+using System.Formats.Tar;
+using Device;
+
+namespace VelmeRix.Tests;
+
+/// <summary>The panels opened by the shipped skin's keys: all candidates, clipboard history, split clipboard, symbols.</summary>
+public class PanelTests
+{
+    static KeyboardScreen StartKeyboard(bool extract = true)
+    {
+        if (extract)
+        {
+            TestPhone.Boot();
+            ConfigManager.ActiveSchemeName = null;
+            TarFile.ExtractToDirectory(Path.Combine(Phone.RawFolder, "velmerix.tar"), Android.App.Application.Context.GetExternalFilesDir("").AbsolutePath, true);
+        }
+        var screen = new KeyboardScreen();
+        screen.Start();
+        SpinWait.SpinUntil(() => !ConfigManager.Current.IsMabiaoLading, TimeSpan.FromSeconds(30));
+        return screen;
+    }
+
+    static void Run(KeyboardScreen screen, params string[] commands)
+    {
+        foreach (var command in commands)
+            Assert.True(screen.Command(command), command);
+    }
+
+    static string Print(KeyboardScreen screen)
+    {
+        var output = new StringWriter();
+        screen.Print(output);
+        return output.ToString();
+    }
+
+    /// <summary>Job 8: all candidates, the symbol tabs, and the split clipboard's drag selection.</summary>
+    [Fact]
+    public void PanelsListCandidatesSymbolsAndSplitClips()
+    {
+        var screen = StartKeyboard();
+        Run(screen, "touch n", "touch i", "touch 全部候选");
+        Assert.Contains("panel: 1.你 2.呢", Print(screen));
+        Run(screen, "item 2");
+        Assert.Equal("呢", screen.Field.Text);
+
+        Run(screen, "touch 符号表", "tab 2");
+        Assert.Contains("panel: 1.， 2.。 3.、", Print(screen));
+        Run(screen, "item 3");
+        Assert.Equal("呢、", screen.Field.Text);
+
+        Run(screen, "copy 拆分剪贴", "touch 剪贴板", "swipe 1 right", "drag 2 3", "menu 返回");
+        Assert.Equal("呢、分剪", screen.Field.Text);
+    }
+
+    /// <summary>Job 10 and 8: a copy is captured first, pasted, pinned, kept over a restart, swiped away.</summary>
+    [Fact]
+    public void ClipboardHistoryCapturesPinsSurvivesRestartAndDeletes()
+    {
+        var screen = StartKeyboard();
+        Run(screen, "copy 甲");
+        Thread.Sleep(250); // copies closer than 200 ms count as one
+        Run(screen, "copy 乙", "touch 剪贴板");
+        Assert.Contains("panel: 1.乙 2.甲", Print(screen));
+        Run(screen, "item 1");
+        Assert.Equal("乙", screen.Field.Text);
+        Run(screen, "touch 剪贴板", "itemlong 2");
+        Assert.Contains("panel: 1.乙 2.📌甲", Print(screen));
+
+        screen.Service.OnDestroy();
+        screen = StartKeyboard(extract: false);
+        Run(screen, "touch 剪贴板", "swipe 2 left", "swipe 1 left");
+        Assert.Contains("panel: 1.📌甲", Print(screen));
+    }
+}
