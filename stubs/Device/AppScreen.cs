@@ -284,9 +284,10 @@ public sealed class AppScreen : IDisposable
                 _activities.ForEach(activity => activity.Finish());
                 _dialog = null;
             }
-            // On the main thread's context, as on Android: async work the new handlers start (MAUI's modal stack sync) is awaited there.
+            // Without a context (as in the device's own run, also under a test runner's): the modal stack sync that new
+            // handlers start waits for a platform modal layer that is not here, and nothing waits for it.
             var previous = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(Phone.MainContext);
+            SynchronizationContext.SetSynchronizationContext(null);
             try
             {
                 if (!Realize())
