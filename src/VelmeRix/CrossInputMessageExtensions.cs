@@ -1,8 +1,8 @@
-// Own code missing from the first commit: the MemoryPack form of a cross-device input message (GAPS §2).
 using MemoryPack;
 
 namespace VelmeRix;
 
+/// <summary>The MemoryPack form of a cross-device input message.</summary>
 public static class CrossInputMessageExtensions
 {
     /// <summary>

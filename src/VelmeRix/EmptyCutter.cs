@@ -1,4 +1,3 @@
-// Own code missing from the first commit: the phrase check of the empty-code cut (GAPS §2), written from its callers.
 namespace VelmeRix;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// Own code missing from the first commit: the query engine (GAPS §2), written from its callers and the tables beside it.
 using System.Text.RegularExpressions;
 
 namespace VelmeRix;

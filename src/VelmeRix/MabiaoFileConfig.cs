@@ -1,4 +1,3 @@
-// Own code missing from the first commit: the code-table build bookkeeping saved as binary-mbs/mb.config.bin (GAPS §1).
 using MemoryPack;
 
 namespace VelmeRix;

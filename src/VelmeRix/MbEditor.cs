@@ -1,4 +1,3 @@
-// Own code missing from the first commit: the user-dictionary editor (GAPS §2), written from its callers.
 namespace VelmeRix;
 
 /// <summary>

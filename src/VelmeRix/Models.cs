@@ -1,4 +1,3 @@
-// Own code missing from the first commit: the candidate and code-table item types (GAPS §1), written from their callers.
 using MemoryPack;
 
 namespace VelmeRix;

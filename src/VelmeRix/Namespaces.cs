@@ -1,5 +1,5 @@
-// Namespaces the first commit's engine files import (using lines) but nothing declares; declared empty so the imports
-// resolve (GAPS §8). Those only Maui files import are in Maui/Namespaces.cs.
+// Namespaces that engine files import but that hold nothing of their own. Those only Maui files import
+// are in Maui/Namespaces.cs.
 namespace VelmeRix.MIUI { }
 namespace VelmeRix.Translate { }
 namespace VelmeRix.Utils { }

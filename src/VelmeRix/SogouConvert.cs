@@ -1,10 +1,9 @@
-// Own code missing from the first commit: the Sogou .scel import of [fix_mb] (GAPS §2), written from its caller
-// ConfigManager.DealSogouScel and the mapping the unused ConfigManager.Convert shows.
 using Cymeza.IMEWLConverter.Entities;
 using Cymeza.IMEWLConverter.IME;
 
 namespace VelmeRix;
 
+/// <summary>Imports Sogou .scel word libraries as [fix_mb] rules.</summary>
 public static class SogouConvert
 {
     /// <summary>

@@ -1,4 +1,3 @@
-// Own code missing from the first commit: the code-table trie node (GAPS §1), written from TrieTreeDb and ConfigManager.
 namespace VelmeRix;
 
 /// <summary>

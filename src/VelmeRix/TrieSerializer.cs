@@ -1,4 +1,3 @@
-// Own code missing from the first commit: the binary form of a code-table trie (mb.<key>.index.bin, GAPS §2).
 using System.Text;
 
 namespace VelmeRix;

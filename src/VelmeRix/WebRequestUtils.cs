@@ -1,10 +1,9 @@
-// Own code missing from the first commit: the synchronous HTTP helpers that scripts get as httpGet, httpPost and
-// httpPostJson (GAPS §2).
 using System.Net.Http.Headers;
 using System.Text;
 
 namespace VelmeRix;
 
+/// <summary>The synchronous HTTP helpers that scripts get as httpGet, httpPost and httpPostJson.</summary>
 public static class WebRequestUtils
 {
     private static readonly HttpClient _client = new();

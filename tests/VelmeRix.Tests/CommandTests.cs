@@ -34,7 +34,7 @@ public class CommandTests
         service.OnStartInputView(info, false);
         Phone.Settle();
         // The single-character cache that automatic words read is written in the background.
-        SpinWait.SpinUntil(() => !ConfigManager.Current.IsMabiaoLading, 10000);
+        TestPhone.Idle();
         return (service, field);
     }
 

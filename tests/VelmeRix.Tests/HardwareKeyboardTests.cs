@@ -29,7 +29,7 @@ public class HardwareKeyboardTests
         try
         {
             keyboard.Start();
-            SpinWait.SpinUntil(() => !ConfigManager.Current.IsMabiaoLading, TimeSpan.FromSeconds(30));
+            TestPhone.Idle();
             var field = keyboard.Screen.Field;
 
             Assert.True(keyboard.Command("keys nihao"));

@@ -11,9 +11,6 @@ public class ImeEngineTests
 
     static string Boot(string ime = "", params (string Name, string Text)[] files)
     {
-        // Tables build in the background on the static config folder: let the previous phone's finish first.
-        var previous = (ConfigManager)typeof(ConfigManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.GetValue(null);
-        WaitFor(() => previous?.IsMabiaoLading != true && ThreadPool.PendingWorkItemCount == 0);
         var basePath = TestPhone.Boot();
         // The shipped package gives the skin the keyboard starts with.
         System.Formats.Tar.TarFile.ExtractToDirectory(Path.Combine(Phone.RawFolder, "velmerix.tar"), Path.GetDirectoryName(basePath)!, true);

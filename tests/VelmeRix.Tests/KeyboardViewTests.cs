@@ -16,7 +16,7 @@ public class KeyboardViewTests
         var screen = new KeyboardScreen();
         screen.Start();
         // The first start writes its table caches in the background; a person types after that.
-        SpinWait.SpinUntil(() => !ConfigManager.Current.IsMabiaoLading, TimeSpan.FromSeconds(30));
+        TestPhone.Idle();
         return screen;
     }
 

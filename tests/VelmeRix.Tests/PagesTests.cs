@@ -81,11 +81,12 @@ public class PagesTests
         Assert.Contains("padleft=10", ini);
         Assert.Contains("android=blue.xpa", File.ReadAllText(Path.Combine(basePath, "ime.ini")));
 
+        TestPhone.Idle();
         ConfigManager.SetInstace(null);
         (ConfigManager.ActiveSchemeName, ConfigManager.ActiveSkinName) = (null, null);
         var keyboard = new KeyboardScreen();
         keyboard.Start();
-        SpinWait.SpinUntil(() => !ConfigManager.Current.IsMabiaoLading, TimeSpan.FromSeconds(30));
+        TestPhone.Idle();
         Assert.Equal("blue.xpa", ConfigManager.ActiveSkinName);
         Assert.True(ConfigManager.Current.EnableHansToHant);
         keyboard.Command("type zhe");

@@ -16,7 +16,7 @@ public class PanelTests
         }
         var screen = new KeyboardScreen();
         screen.Start();
-        SpinWait.SpinUntil(() => !ConfigManager.Current.IsMabiaoLading, TimeSpan.FromSeconds(30));
+        TestPhone.Idle();
         return screen;
     }
 

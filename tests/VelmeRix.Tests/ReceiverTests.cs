@@ -20,7 +20,7 @@ public class ReceiverTests
         File.WriteAllText(ini, File.ReadAllText(ini).Replace("[ime]\n", "[ime]\n" + imeSettings).Replace("[key]\n", "[key]\n" + keySettings));
         screen ??= new KeyboardScreen();
         screen.Start();
-        SpinWait.SpinUntil(() => !ConfigManager.Current.IsMabiaoLading, TimeSpan.FromSeconds(30));
+        TestPhone.Idle();
         return screen;
     }
 

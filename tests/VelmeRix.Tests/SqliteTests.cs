@@ -59,6 +59,7 @@ public class SqliteTests
 
         // A restart opens the .db files through mb.config.bin instead of reading the text tables.
         File.Delete(Path.Combine(basePath, "wubi", "main.txt"));
+        TestPhone.Idle();
         ConfigManager.SetInstace(null);
         ConfigManager.Current.LoadConfig();
         Assert.Equal(trie, Answers(ConfigManager.Current));

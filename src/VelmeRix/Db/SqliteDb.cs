@@ -1,5 +1,3 @@
-// Own code missing from the first commit: the SQLite table storage of [ime] workmode=1 (GAPS §2), written from its
-// callers in ConfigManager and from TrieTreeDb, whose answers it gives.
 using System.Text;
 using Microsoft.Data.Sqlite;
 

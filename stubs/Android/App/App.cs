@@ -24,8 +24,9 @@ namespace Android.App
             PackageNameValue = packageName;
             System.IO.Directory.CreateDirectory(dataDir);
             Context = application ?? new Application();
-            // A phone booted again runs none of the receivers or observers an earlier run registered.
+            // A phone booted again runs none of the receivers, observers or main-thread work an earlier run left.
             lock (receivers) receivers.Clear();
+            Android.OS.Looper.MainLooper.Clear();
             lock (ContentResolver.Instance.observers) ContentResolver.Instance.observers.Clear();
         }
 

@@ -1,6 +1,6 @@
-// Own code missing from the first commit: one entry of an imported word library, as ConfigManager.Convert reads it (GAPS §2).
 namespace Cymeza.IMEWLConverter.Entities
 {
+    /// <summary>One entry of an imported word library.</summary>
     public class WordLibrary
     {
         public string Word { get; set; }

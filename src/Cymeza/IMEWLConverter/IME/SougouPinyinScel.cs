@@ -1,5 +1,3 @@
-// Own code missing from the first commit: the Sogou .scel word library reader (GAPS §2), written from the public
-// .scel layout. Only the member its callers use.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -8,6 +6,7 @@ using Cymeza.IMEWLConverter.Helpers;
 
 namespace Cymeza.IMEWLConverter.IME
 {
+    /// <summary>The Sogou .scel word library reader.</summary>
     public class SougouPinyinScel
     {
         /// <summary>

@@ -1,4 +1,3 @@
-// Own code missing from the first commit: the committed-character counter of the input history (GAPS §2).
 namespace VelmeRix.Maui.Services;
 
 /// <summary>
