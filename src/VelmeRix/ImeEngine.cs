@@ -137,7 +137,9 @@ public class ImeEngine
         if (cutting && config.MainDb.TryGetValue(ConfigManager.MAIN_MB_NAME, out var mainDb))
         {
             var cut = mainDb.Cut(query);
-            if (cut != null && cut.SplitResult.Count > 0 && cut.SplitResult.All(list => list.Count > 0))
+            // A cut whose segments do not cover the whole code is no cut.
+            if (cut != null && cut.SplitResult.Count > 0 && cut.SplitResult.All(list => list.Count > 0)
+                && string.Concat(cut.SplitCodes.Select(split => split.Replace("$$", "").RawCode())) == query)
             {
                 // Each candidate is the whole text: the first word of every segment but the last,
                 // then one of the last segment's words.

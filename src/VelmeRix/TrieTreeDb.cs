@@ -525,7 +525,9 @@ namespace VelmeRix
                                     // With no direct pair, tails of the earlier segments (segments
                                     // n to the end, n starting at 1) are tried against the current
                                     // candidates. Once every tail has been tried, the prefix grows
-                                    // by one key and the tails are tried again.
+                                    // by one key and the tails are tried again, starting from
+                                    // the cut keys the current candidates belong to.
+                                    searchLen = cut;
                                     var list5 = GetCombineList(list, n, list.Count);
                                     while (n < list.Count)
                                     {
@@ -1130,8 +1132,8 @@ namespace VelmeRix
             return PositiveCut(node, text);
         }
         /// <summary>
-        /// Joins the first candidate of each segment from startIndex onward as the prefix, so every
-        /// one of those segments needs at least one candidate. The whole remaining text is tried as
+        /// Joins the first candidate of each segment from startIndex onward as the prefix; a segment
+        /// without candidates adds nothing. The whole remaining text is tried as
         /// a code first and consumed entirely on a match. After that, lengths from min(text.Length,
         /// MAX_COUNT) down to 1 are tried, and the first hit is consumed.
         /// </summary>
@@ -1147,7 +1149,7 @@ namespace VelmeRix
             for (int i = startIndex; i < list.Count; i++)
             {
                 var item = list[i];
-                sb.Append(item[0].Chinese);
+                sb.Append(item.FirstOrDefault()?.Chinese);
             }
             var dualItem = GetDualSearchFirst(sb.ToString(), text);
             var dualText = text;

@@ -14,7 +14,7 @@ public class CommandTests
     /// The shipped package in a fresh data folder with more [ime] keys and sections in its scheme, the service
     /// started on a text field as Android does.
     /// </summary>
-    static (InputService Service, TextFieldConnection Field) StartKeyboard(string imeSettings = "", string moreSections = "")
+    static (InputService Service, TextFieldConnection Field) StartKeyboard(string imeSettings = "", string moreSections = "", string moreEntries = "")
     {
         var screen = Android.Content.Res.Resources.System.DisplayMetrics;
         (screen.WidthPixels, screen.HeightPixels, screen.Density, screen.ScaledDensity) = (1080, 2400, 2.75f, 2.75f);
@@ -23,6 +23,7 @@ public class CommandTests
         TarFile.ExtractToDirectory(Path.Combine(Phone.RawFolder, "velmerix.tar"), files, true);
         var ini = Path.Combine(basePath, "pinyin", "ime.android.ini");
         File.WriteAllText(ini, File.ReadAllText(ini).Replace("[ime]\n", "[ime]\n" + imeSettings) + moreSections);
+        File.AppendAllText(Path.Combine(basePath, "pinyin", "pinyin.txt"), moreEntries);
         HistoryInput.Clear();
         var service = new InputService();
         service.OnCreate();
@@ -82,7 +83,7 @@ public class CommandTests
     [Fact]
     public void CmdEntriesRepeatRunScriptsAndEdit()
     {
-        var (service, field) = StartKeyboard();
+        var (service, field) = StartKeyboard(moreEntries: "$cmd(js:nosuchfn())\tzzcw\n$cmd(executescript:missing.js)\tzzjb\n$cmd(js:getClipText())\tzzjt\n");
         TypeAndCommit(service, "wo");
         TypeAndCommit(service, "zzcf");
         Assert.Equal("我我", field.Text);
@@ -90,6 +91,14 @@ public class CommandTests
         Assert.Equal("我我" + DateTime.Now.ToString("yyyy年M月d日"), field.Text);
         TypeAndCommit(service, "zzqs");
         Assert.Equal("", field.Text);
+
+        // A failing script commits nothing and typing goes on; a script reads the clipboard as it is when it runs.
+        TypeAndCommit(service, "zzcw");
+        TypeAndCommit(service, "zzjb");
+        ((Android.Content.ClipboardManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.ClipboardService)).Text = "外Y";
+        TypeAndCommit(service, "zzjt");
+        TypeAndCommit(service, "wo");
+        Assert.Equal("外Y我", field.Text);
     }
 
     [Fact]

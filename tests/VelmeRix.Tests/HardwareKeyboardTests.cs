@@ -23,7 +23,7 @@ public class HardwareKeyboardTests
         var scheme = Path.Combine(files, "velmerix", "pinyin");
         var ini = File.ReadAllText(Path.Combine(scheme, "ime.android.ini"));
         File.WriteAllText(Path.Combine(scheme, "ime.android.ini"),
-            ini.Replace("[kb]\n", "[kb]\nfloatcandifollow=1\n").Replace("[key]\n", "[key]\neng=lshift\n"));
+            ini.Replace("[kb]\n", "[kb]\nfloatcandifollow=1\n").Replace("[key]\n", "[key]\neng=lshift\n").Replace("[ime]\n", "[ime]\ncnuseensymbol=1\n"));
         File.AppendAllText(Path.Combine(scheme, "pinyin.txt"), "$cmd(gourl:https://example.com/keys.html)\tzzwy\n");
         var keyboard = new HardwareKeyboard();
         try
@@ -32,23 +32,27 @@ public class HardwareKeyboardTests
             TestPhone.Idle();
             var field = keyboard.Screen.Field;
 
+            Assert.True(keyboard.Command("keys ,")); // 中文使用英文标点
             Assert.True(keyboard.Command("keys nihao"));
             Assert.True(keyboard.Command("press space"));
             Assert.True(keyboard.Command("keys wo"));
             var window = PopupWindow.Showing.OfType<FloatCandiView>().Single();
             Assert.Contains("我 握 卧", Print(keyboard));
-            Assert.Equal(40 + 2 * 44, window.X); // at the cursor after 你好, on the line above it
+            Assert.Equal(40 + 22 + 2 * 44, window.X); // at the cursor after ,你好, on the line above it
             Assert.InRange(window.Y, 300 - 60, 300);
             Assert.True(keyboard.Command("press 2"));
-            Assert.Equal("你好握", field.Text);
+            Assert.Equal(",你好握", field.Text);
             Assert.False(window.IsShowing);
+            Assert.True(keyboard.Command("keys 0jt")); // 0 is the shipped lead key
+            Assert.Contains("→ ← ↑ ↓ ↔", Print(keyboard));
+            Assert.True(keyboard.Command("press space"));
 
             Assert.True(keyboard.Command("press shift"));
             Assert.True(keyboard.Command("keys hi abcdefghijklmnopq"));
             Assert.True(keyboard.Command("press shift"));
-            Assert.Equal("你好握hi abcdefghijklmnopq", field.Text);
+            Assert.Equal(",你好握→hi abcdefghijklmnopq", field.Text);
             Assert.True(keyboard.Command("hold backspace 1000"));
-            Assert.Equal("你好握hi abc", field.Text); // 1 + 13 deletions in a second
+            Assert.Equal(",你好握→hi abc", field.Text); // 1 + 13 deletions in a second
 
             Assert.True(keyboard.Command("keys zzwy"));
             Assert.True(keyboard.Command("press space"));

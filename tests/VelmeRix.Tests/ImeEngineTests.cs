@@ -87,11 +87,33 @@ public class ImeEngineTests
         Assert.Equal("工我", ImeEngine.Current.CandiList[0].Chinese);
     }
 
+    /// <summary>
+    /// Job 5: a cut covers the whole code, or there is none: a cut that stops early (qx), a cut past its prefixes
+    /// (aaab) and a segment without candidates (he+n… in heng) leave the code shown with no candidates.
+    /// </summary>
+    [Fact]
+    public void AnEmptyCodeCutCoversTheWholeCodeOrShowsNothing()
+    {
+        Boot("empty=2", ("main.txt", Table + "和\the\n那\tna\n"));
+        var keyboard = StartKeyboard();
+        foreach (var code in new[] { "qx", "aaab", "heng" })
+        {
+            keyboard.Command("type " + code);
+            Assert.Equal(code, keyboard.Service.CurrentInputBuffer);
+            Assert.Empty(ImeEngine.Current.CandiList);
+            keyboard.Command("open");
+        }
+    }
+
     [Fact]
     public void ALeadKeySearchesItsLeadTable()
     {
         Boot("", ("lead.txt", "----leadkey=75\n北京\tbj\n背景\tbj\n"));
         var keyboard = StartKeyboard();
+        keyboard.Command("touch '");
+        keyboard.Command("touch '");
+        Assert.Equal("''", keyboard.Service.CurrentInputBuffer); // a second lead key types its own character, as a hardware one does
+        keyboard.Command("open");
         keyboard.Command("touch '");
         keyboard.Command("type bj");
         Assert.Equal(new[] { "北京", "背景" }, Texts(ImeEngine.Current.CandiList));

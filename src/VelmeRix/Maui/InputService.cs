@@ -407,7 +407,7 @@ namespace VelmeRix.Maui
                     dt = dt.AddDays(days);
                     return dt.ToString(format);
                 }))
-                .SetValue("getClipText", ((ClipboardManager)_manager)?.Text)
+                .SetValue("getClipText", new Func<string>(() => ((ClipboardManager)_manager)?.Text))
                 .SetValue("getHistoryInput", new Func<int, string>((index) =>
                 {
                     return HistoryInput.Get(index).Chinese;
@@ -4136,7 +4136,7 @@ namespace VelmeRix.Maui
 
         public string ExecuteScript(string path)
         {
-            var code = System.IO.File.ReadAllText(path);
+            var code = System.IO.File.Exists(path) ? System.IO.File.ReadAllText(path) : string.Empty;
             return ExecuteCode(code);
         }
         public string ExecuteCode(string code)
@@ -4145,7 +4145,7 @@ namespace VelmeRix.Maui
             {
                 return _jsEngine.Evaluate(code).ToString();
             }
-            catch (Java.Lang.Exception)
+            catch (Exception)
             {
 
             }

@@ -783,9 +783,10 @@ class KeyBoardCustomView : BaseCandiView
                 Service.AppendInputBuffer('\'');
             }
         }
-        else if (ConfigManager.KeyMap.TryGetValue((uint)key.LeadKeyCode, out var keyChar) && keyChar.Length == 1)
+        else
         {
-            Service.AppendInputBuffer(keyChar[0]);
+            // A second lead key in lead mode types its own character.
+            Service.AppendInputBuffer(KeyText(key, 0)[0]);
         }
     }
 
