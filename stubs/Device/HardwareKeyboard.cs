@@ -116,7 +116,11 @@ public sealed class HardwareKeyboard
         if (action == KeyEventActions.Up)
             _held.Remove(key);
         var service = Screen.Service;
+        // Android's main thread: awaits in the handler come back to it through the main looper.
+        var previous = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(Phone.MainContext);
         var handled = action == KeyEventActions.Down ? service.OnKeyDown(key, e) : service.OnKeyUp(key, e);
+        SynchronizationContext.SetSynchronizationContext(previous);
         if (!handled)
             Screen.Field.SendKeyEvent(e);
         Settle();

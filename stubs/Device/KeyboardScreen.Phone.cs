@@ -51,7 +51,7 @@ public sealed partial class KeyboardScreen
                 return true;
             case "say":
                 // The person speaks: the microphone hears a voice as long as the words, the speech service is told the words.
-                Speech.DictationClient.Spoken(rest);
+                Speech.DictationServer.Spoken(rest);
                 Android.Media.AudioRecord.Hear(Voice(rest.Length));
                 return true;
             case "open":

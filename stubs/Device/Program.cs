@@ -8,6 +8,16 @@ if (args.Length < 2 || args[0] is not ("app" or "keyboard" or "hardware"))
 }
 Console.OutputEncoding = System.Text.Encoding.UTF8;
 Phone.Start(args[1]);
+// The dictation web service that [xfyy] names, on this machine (README); its port may be taken by another device running.
+try
+{
+    if (args[0] != "app")
+        _ = new Speech.DictationServer(17017, "velmerix-key", "velmerix-secret");
+}
+catch (System.Net.Sockets.SocketException e)
+{
+    Console.Error.WriteLine("dictation service not started: " + e.Message);
+}
 Func<string, bool> command;
 Action print;
 string help;

@@ -11,13 +11,13 @@ namespace VelmeRix.Tests;
 /// <summary>What reaches the keyboard from outside the field: barcode and OCR results, SMS codes, the unlock broadcast, voice.</summary>
 public class ReceiverTests
 {
-    /// <summary>The shipped configuration with more [ime] and [key] settings, then the device's keyboard on a text field.</summary>
-    static KeyboardScreen StartKeyboard(string imeSettings = "", string keySettings = "", KeyboardScreen screen = null)
+    /// <summary>The shipped configuration with more [ime] and [key] settings and more sections, then the device's keyboard on a text field.</summary>
+    static KeyboardScreen StartKeyboard(string imeSettings = "", string keySettings = "", KeyboardScreen screen = null, string sections = "")
     {
         var basePath = TestPhone.Boot();
         TarFile.ExtractToDirectory(Path.Combine(Phone.RawFolder, "velmerix.tar"), Android.App.Application.Context.GetExternalFilesDir("").AbsolutePath, true);
         var ini = Path.Combine(basePath, "pinyin", "ime.android.ini");
-        File.WriteAllText(ini, File.ReadAllText(ini).Replace("[ime]\n", "[ime]\n" + imeSettings).Replace("[key]\n", "[key]\n" + keySettings));
+        File.WriteAllText(ini, File.ReadAllText(ini).Replace("[ime]\n", "[ime]\n" + imeSettings).Replace("[key]\n", "[key]\n" + keySettings) + sections);
         screen ??= new KeyboardScreen();
         screen.Start();
         TestPhone.Idle();
@@ -82,16 +82,52 @@ public class ReceiverTests
         screen.Service.OnDestroy();
     }
 
-    /// <summary>Job 10: the voice key records from the microphone; pressed again, the recognized text is committed.</summary>
+    /// <summary>
+    /// Job 10: the voice key records from the microphone; pressed again, the audio goes over a WebSocket to the dictation
+    /// service at [xfyy] url and the words it answers are committed. A silent recording commits nothing.
+    /// </summary>
     [Fact]
     public void VoiceKeyRecordsAndCommitsTheRecognizedText()
     {
-        var keyboard = new HardwareKeyboard();
-        StartKeyboard(keySettings: "yysb=f5\n", screen: keyboard.Screen);
+        var server = new Speech.DictationServer(0, "key1", "secret1");
+        var keyboard = StartVoiceKeyboard(server.Url);
 
         Assert.True(keyboard.Command("press f5"));
-        Assert.True(keyboard.Screen.Command("say 今天天气很好"));
+        Assert.True(keyboard.Command("say 你好"));
         Assert.True(keyboard.Command("press f5"));
-        Assert.Equal("今天天气很好", keyboard.Screen.Field.Text);
+        Assert.Equal("你好", keyboard.Screen.Field.Text);
+        Assert.Equal("app1", server.AppId);
+        Assert.Equal(2 * 4800 * 2, server.Audio.Length);
+
+        Assert.True(keyboard.Command("press f5"));
+        Assert.True(keyboard.Command("press f5"));
+        Assert.Empty(server.Audio);
+        Assert.Equal("你好", keyboard.Screen.Field.Text);
+    }
+
+    /// <summary>Job 10: with no dictation service at [xfyy] url, the voice key commits nothing and typing goes on.</summary>
+    [Fact]
+    public void VoiceKeyWithNoServiceCommitsNothing()
+    {
+        var closed = new TcpListener(IPAddress.Loopback, 0);
+        closed.Start();
+        var port = ((IPEndPoint)closed.LocalEndpoint).Port;
+        closed.Stop();
+        var keyboard = StartVoiceKeyboard($"ws://127.0.0.1:{port}/v2/iat");
+
+        Assert.True(keyboard.Command("press f5"));
+        Assert.True(keyboard.Command("say 你好"));
+        Assert.True(keyboard.Command("press f5"));
+        Assert.True(keyboard.Command("keys nihao"));
+        Assert.True(keyboard.Command("press space"));
+        Assert.Equal("你好", keyboard.Screen.Field.Text);
+    }
+
+    /// <summary>The hardware keyboard with F5 as the voice key and the dictation service at the url.</summary>
+    static HardwareKeyboard StartVoiceKeyboard(string url)
+    {
+        var keyboard = new HardwareKeyboard();
+        StartKeyboard(keySettings: "yysb=f5\n", screen: keyboard.Screen, sections: $"[xfyy]\nurl={url}\nappid=app1\nappkey=key1\nappsecret=secret1\n");
+        return keyboard;
     }
 }
