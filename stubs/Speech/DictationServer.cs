@@ -36,10 +36,14 @@ namespace Speech
         public string AppId { get; private set; }
         public byte[] Audio { get; private set; }
 
-        /// <summary>Stub-only: the device tells the service the words a person speaks into the microphone.</summary>
+        /// <summary>Stub-only: the device tells the service the words a person speaks into the microphone now.</summary>
         public static void Spoken(string words)
         {
-            lock (spoken) spoken.Add(words);
+            lock (spoken)
+            {
+                spoken.Clear();
+                spoken.Add(words);
+            }
         }
 
         private async Task Serve()
