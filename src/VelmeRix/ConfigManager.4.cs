@@ -1591,8 +1591,9 @@ public partial class ConfigManager
             // both affect what is deleted and rebuilt.
             if (forceLoad || (loadMb && MabiaoFileConfig == null))
             {
-                // Forcing deletes the two binary word files and the cached config. ClearMb then
-                // empties the in-memory tables so LoadMb rebuilds everything from source.
+                // Forcing deletes the two binary word files and the cached config. In trie mode
+                // ClearMb then empties the in-memory tables so LoadMb rebuilds everything from
+                // source; work mode 1 closes and removes its database files below.
                 if (forceLoad)
                 {
                     string binPath = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER, MAIN_WORD_BIN_NAME);
@@ -1610,7 +1611,10 @@ public partial class ConfigManager
                     {
                         File.Delete(binPath);
                     }
-                    ClearMb();
+                    if (WorkMode == 0)
+                    {
+                        ClearMb();
+                    }
                 }
                 // Work mode 1 removes the SQLite database files before loading.
                 if (WorkMode == 1)

@@ -877,7 +877,8 @@ public partial class ConfigManager
     public string WebDavServer {
         get
         {
-            if(_webDavServer.EndsWith("/") == false)
+            // An address gets its trailing "/"; no address stays empty.
+            if(_webDavServer.Length > 0 && _webDavServer.EndsWith("/") == false)
             {
                 _webDavServer += "/";
             }

@@ -36,13 +36,13 @@ public class SogouConvertTarget
 
     /// <summary>
     /// The scheme's double-pinyin settings: [sp_sm] key=initial and [sp_ym] key=final,final become
-    /// lookups from an initial (the last key naming it) and a final (the first key naming it).
+    /// lookups from an initial and a final, each to the first key naming it.
     /// </summary>
     public void ApplyMetadata()
     {
         foreach (var (key, sm) in ConfigManager.Current.SpSmMap)
         {
-            _smKeys[sm] = key;
+            _smKeys.TryAdd(sm, key);
         }
         foreach (var (key, yms) in ConfigManager.Current.SpYmMap)
         {

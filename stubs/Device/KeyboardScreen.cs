@@ -79,9 +79,8 @@ public sealed partial class KeyboardScreen
             ?? keyboard?.Keys.FirstOrDefault(k => string.Equals(k.Label, label, StringComparison.OrdinalIgnoreCase));
         if (key == null)
             return false;
-        // The keys sit below the candidate bar unless the keyboard has a status window.
         var x = key.X + key.Width / 2;
-        var y = key.Y + key.Height / 2 + (keyboard.HasStatusWin ? 0 : keyboard.CandiHeight);
+        var y = key.Y + key.Height / 2 + KeysTop(keyboard);
         var down = Android.OS.Looper.Now;
         view.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(down, down, Android.Views.MotionEventActions.Down, x, y, 0));
         Phone.Settle();
@@ -108,6 +107,13 @@ public sealed partial class KeyboardScreen
         return true;
     }
 
+    /// <summary>
+    /// Where the view draws the keys: below the candidate bar, unless the keyboard has a status window or
+    /// [ime] candiwin=0 hides the bar.
+    /// </summary>
+    static float KeysTop(VelmeRix.Maui.Common.CustomKeyboard keyboard) =>
+        keyboard.HasStatusWin || !ConfigManager.Current.ShowCandiWin ? 0 : keyboard.CandiHeight;
+
     /// <summary>The texts the view draws in its candidate bar (above its keys), left to right.</summary>
     List<(string Text, float X, float Y)> DrawnBar()
     {
@@ -117,7 +123,7 @@ public sealed partial class KeyboardScreen
         lock (Android.Graphics.Canvas.TextDrawn)
             Android.Graphics.Canvas.TextDrawn.Clear();
         view.Draw(new Android.Graphics.Canvas());
-        var bar = view.Keyboard.HasStatusWin ? view.Keyboard.StatusHeight : view.Keyboard.CandiHeight;
+        var bar = view.Keyboard.HasStatusWin ? view.Keyboard.StatusHeight : KeysTop(view.Keyboard);
         lock (Android.Graphics.Canvas.TextDrawn)
             return Android.Graphics.Canvas.TextDrawn.Where(text => text.Y < bar).ToList();
     }

@@ -62,20 +62,20 @@ public class PagesTests
 
     /// <summary>
     /// Job 15: a base switch, a skin picked, a padding prompt and an about link write and do what they say; the keyboard
-    /// started afterwards (a new service process) reads them back: 简繁转换 turns 这 into 這, and the picked skin is shown.
+    /// started afterwards (a new service process) reads them back: 简繁转换 turns 这 into 這, the picked skin is shown,
+    /// and with 显示候选 off there is no candidate bar until the switch is on again.
     /// </summary>
     [Fact]
     public void SettingPagesWriteTheirKeysAndTheKeyboardFollows()
     {
         var (app, basePath) = Open();
-        using (app)
-        {
-            File.Copy(Path.Combine(basePath, "skins", "default.xpa"), Path.Combine(basePath, "skins", "blue.xpa"));
-            Assert.Contains("简繁转换 [on]", Run(app, "tap 基本设置", "toggle 简繁转换"));
-            Assert.Contains("‹blue.xpa›", Run(app, "back", "default-ime on", "tap 皮肤设置", "pick blue.xpa"));
-            Assert.Contains("键盘左边距 · 10" + Environment.NewLine, Run(app, "tap 键盘左边距", "answer 10"));
-            Assert.Contains("~ opened: android.intent.action.VIEW https://velmerix.example/", Run(app, "back", "tap 关于", "tap 官网:https://velmerix.example"));
-        }
+        using var _app = app;
+        File.Copy(Path.Combine(basePath, "skins", "default.xpa"), Path.Combine(basePath, "skins", "blue.xpa"));
+        Assert.Contains("简繁转换 [on]", Run(app, "tap 基本设置", "toggle 简繁转换"));
+        Assert.Contains("显示候选 [off]", Run(app, "toggle 显示候选"));
+        Assert.Contains("‹blue.xpa›", Run(app, "back", "default-ime on", "tap 皮肤设置", "pick blue.xpa"));
+        Assert.Contains("键盘左边距 · 10" + Environment.NewLine, Run(app, "tap 键盘左边距", "answer 10"));
+        Assert.Contains("~ opened: android.intent.action.VIEW https://velmerix.example/", Run(app, "back", "tap 关于", "tap 官网:https://velmerix.example"));
         var ini = File.ReadAllText(Path.Combine(basePath, "pinyin", "ime.android.ini"));
         Assert.Contains("hans2hant=1", ini);
         Assert.Contains("padleft=10", ini);
@@ -91,6 +91,20 @@ public class PagesTests
         Assert.True(ConfigManager.Current.EnableHansToHant);
         keyboard.Command("type zhe");
         Assert.Equal("這", ImeEngine.Current.CandiList[0].Chinese);
+        Assert.Contains("drawn: " + Environment.NewLine, Print(keyboard));
+        Assert.True(keyboard.Command("touch 空格"));
+        Assert.Equal("這", keyboard.Field.Text);
+
+        Assert.Contains("显示候选 [on]", Run(app, "back", "tap 基本设置", "toggle 显示候选"));
+        keyboard.Command("type zhe");
+        Assert.Contains("drawn: 這", Print(keyboard));
+    }
+
+    static string Print(KeyboardScreen keyboard)
+    {
+        var output = new StringWriter();
+        keyboard.Print(output);
+        return output.ToString();
     }
 
     /// <summary>Job 17: a folder whose name has a space and '+' opens, a .txt is edited (tab, save), a file is deleted after its alert.</summary>

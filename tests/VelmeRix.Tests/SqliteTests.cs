@@ -65,6 +65,22 @@ public class SqliteTests
         Assert.Equal(trie, Answers(ConfigManager.Current));
     }
 
+    /// <summary>Job 12: in work mode 1, MainPage's 重载码表 rebuilds the SQLite tables from the text tables.</summary>
+    [Fact]
+    public void ReloadRebuildsTheSqliteTables()
+    {
+        var basePath = TestPhone.Boot();
+        TestPhone.WriteScheme(basePath, string.Format(Ini, 1), Files);
+        using var app = new Device.AppScreen();
+        app.Launch();
+        TestPhone.Idle();
+        File.AppendAllText(Path.Combine(basePath, "wubi", "main.txt"), "新\tzz\n");
+        Assert.True(app.Command("tap 重载码表"));
+        Assert.True(app.Command("yes"));
+        TestPhone.Idle();
+        Assert.Equal("新", ConfigManager.Current.MainDb[ConfigManager.MAIN_MB_NAME].Search("zz", 10, false, true).Single().Chinese);
+    }
+
     /// <summary>A tiny .scel: the word-group count at 0x120, the pinyin table at 0x1540, the groups at 0x2628.</summary>
     static byte[] Scel(params (string Word, string[] PinYin)[] words)
     {
@@ -105,19 +121,20 @@ public class SqliteTests
         var basePath = TestPhone.Boot();
         TestPhone.WriteScheme(basePath,
             "[ime]\ncompress=0\nworkmode=1\n[main_mb]\n1=main.txt\n[assoc_mb]\n1=assoc.txt\n[fix]\nenable=1\nfixlength=8\n[fix_mb]\n1=words.scel\n" +
-            "[sp_sm]\nv=zh\ni=ch\nu=sh\n[sp_ym]\nd=uang,iang\nh=ang\n[zero_sm]\nan=aj\n",
-            ("main.txt", "按\taj\n安\taj\n装\tvd\n方\tfh\n法\tfa\n输\tuu\n入\tru\n"),
+            "[sp_sm]\nv=zh\ni=ch\nu=sh\nk=sh\n[sp_ym]\nd=uang,iang\nh=ang\n[zero_sm]\nan=aj\n",
+            ("main.txt", "按\taj\n安\taj\n装\tvd\n方\tfh\n法\tfa\n输\tuu\n书\tku\n入\tru\n"),
             ("assoc.txt", "你#们#m#1#0\n"));
-        // 安装方法 types as 按装方法 (an=aj by [zero_sm], zh+uang=vd, f+ang=fh); 输入方法 types right; 方法 is too short.
+        // 安装方法 types as 按装方法 (an=aj by [zero_sm], zh+uang=vd, f+ang=fh); 输入方法 as 书入方法 (sh is k, the first
+        // key naming it); 方法 is too short.
         File.WriteAllBytes(Path.Combine(basePath, "wubi", "words.scel"), Scel(
             ("安装方法", ["an", "zhuang", "fang", "fa"]), ("输入方法", ["shu", "ru", "fang", "fa"]), ("方法", ["fang", "fa"])));
 
         ConfigManager.Current.LoadConfig();
         var config = ConfigManager.Current;
-        for (var i = 0; i < 100 && config.FixMb.Count == 0; i++)
+        for (var i = 0; i < 100 && config.FixMb.Count < 2; i++)
             Thread.Sleep(50);
 
-        Assert.Equal(["按装方法>安装方法"], config.FixMb.Select(f => f.Syntax + ">" + f.Chinese));
+        Assert.Equal(["按装方法>安装方法", "书入方法>输入方法"], config.FixMb.Select(f => f.Syntax + ">" + f.Chinese));
         Assert.Equal("安装方法", FixTools.AutoFix("", "按装方法", out var haveFixed, out _));
         Assert.True(haveFixed);
     }

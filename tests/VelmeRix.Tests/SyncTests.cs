@@ -70,6 +70,28 @@ public class SyncTests
         Assert.Equal(merged, peer.GetStringAsync(url).Result);
         Assert.True(DateTime.TryParse(File.ReadAllText(Path.Combine(basePath, "lastsync")), out _));
     }
+
+    /// <summary>
+    /// Job 16: on a fresh install, with only the server, user and password typed on 高级设置, 上传配置 puts the shipped
+    /// configuration's text and ini files on the server.
+    /// </summary>
+    [Fact]
+    public void UploadFromTheSyncPageOfAFreshInstall()
+    {
+        var basePath = TestPhone.Boot();
+        System.Formats.Tar.TarFile.ExtractToDirectory(Path.Combine(Device.Phone.RawFolder, "velmerix.tar"), Path.GetDirectoryName(basePath)!, true);
+        using var app = new Device.AppScreen();
+        app.Launch();
+        foreach (var command in new[] { "tap 高级设置", "tap 地  址：", "type " + Server(), "tap 用户名：", "type velmerix", "tap 密  码：", "type velmerix", "tap 上传配置", "no" })
+            Assert.True(app.Command(command), command);
+        TestPhone.Idle();
+        var output = new StringWriter();
+        app.Command("show");
+        app.Print(output);
+        Assert.Contains("上传完成", output.ToString());
+        using var peer = Peer();
+        Assert.Equal(File.ReadAllText(Path.Combine(basePath, "pinyin", "pinyin.txt")), peer.GetStringAsync(Server() + "velmerix/pinyin/pinyin.txt").Result);
+    }
 }
 
 /// <summary>The FTP server on the config folder (`[ime] ftpport`), seen by curl as an FTP client on loopback.</summary>
@@ -165,8 +187,10 @@ public class LanSyncTests
             ((Android.Content.ClipboardManager)phone.Service.GetSystemService(Android.Content.Context.ClipboardService)).Text = "剪贴板同步";
             Assert.True(PeerPrints("剪贴板同步,接收到10.53.0.1"), string.Join("\n", printed));
 
-            // Nothing in the program turns cross-input mode on (no key, command or page sets it).
-            phone.Service.CrossInputMode = true;
+            // The table's $cmd(crossinput) entry turns cross-input mode on.
+            phone.Command("type zzkr");
+            phone.Command("touch 空格");
+            Assert.True(phone.Service.CrossInputMode);
             phone.Command("type ai");
             phone.Service.PushScreen(ImeEngine.Current.CandiList, 0);
             Assert.Equal("爱", phone.Field.Text);

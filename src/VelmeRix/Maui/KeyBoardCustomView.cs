@@ -73,10 +73,13 @@ class KeyBoardCustomView : BaseCandiView
     /// <summary>The candidate bar is the status window, or the top candiheight of a keyboard without one.</summary>
     private float BarHeight => Keyboard.HasStatusWin ? Keyboard.StatusHeight : Keyboard.CandiHeight;
 
-    /// <summary>Without a status window the keys sit below the candidate bar.</summary>
-    private float KeysTop => Keyboard.HasStatusWin ? 0 : Keyboard.CandiHeight;
+    /// <summary>Without a status window the keys sit below the candidate bar, unless [ime] candiwin=0 hides it.</summary>
+    private float KeysTop => Keyboard.HasStatusWin || !ConfigManager.Current.ShowCandiWin ? 0 : Keyboard.CandiHeight;
 
-    private bool CandiShown => _showCandi && ImeEngine.Current.CandiList?.Count > 0;
+    /// <summary>[ime] statuswin=0 hides the status window: its keys and the candidates shown over them.</summary>
+    private bool StatusHidden => Keyboard.HasStatusWin && !ConfigManager.Current.ShowStatusWin;
+
+    private bool CandiShown => _showCandi && ConfigManager.Current.ShowCandiWin && !StatusHidden && ImeEngine.Current.CandiList?.Count > 0;
 
     public void InitKeyboard(int index)
     {
@@ -204,7 +207,7 @@ class KeyBoardCustomView : BaseCandiView
         foreach (var key in Keyboard.Keys)
         {
             // 候选出现时状态栏按键让位于候选
-            if (candiShown && IsStatusKey(key))
+            if ((candiShown || StatusHidden) && IsStatusKey(key))
             {
                 continue;
             }
@@ -583,7 +586,7 @@ class KeyBoardCustomView : BaseCandiView
         var candiShown = CandiShown;
         foreach (var key in Keyboard.Keys)
         {
-            if (candiShown && IsStatusKey(key))
+            if ((candiShown || StatusHidden) && IsStatusKey(key))
             {
                 continue;
             }

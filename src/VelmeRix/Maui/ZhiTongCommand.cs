@@ -9,7 +9,8 @@ namespace VelmeRix.Maui;
 /// - "name" or "name:argument", name an InputService entry point (case-insensitive): copy, cut,
 ///   paste, selectall, selectline, deleteall, deletelastpush, deleteonechar, recoveronechar,
 ///   recoverlastdelete, recover (undoes the last auto-fix), cleanscreen, repeatpush, showclipboard,
-///   gourl:url, executescript:path (relative to the scheme folder; its result is committed);
+///   gourl:url, executescript:path (relative to the scheme folder; its result is committed), crossinput
+///   (turns cross-device input mode on or off);
 /// - "js:code", JavaScript run on the service's engine (getTime, getClipText, getHistoryInput,
 ///   setClipText), whose result is committed;
 /// - any other text, committed with each {last_N} replaced by history entry N (0 = the newest).
@@ -66,6 +67,7 @@ public static class ZhiTongCommand
             "showallcandi" => () => service.ShowAllCandiView(),
             "showsymbol" => () => service.ShowSymbolView(),
             "gourl" => () => service.GoUrl(argument),
+            "crossinput" => () => service.CrossInputMode = !service.CrossInputMode,
             _ => null
         };
         if (action != null)
