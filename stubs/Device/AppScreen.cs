@@ -40,6 +40,7 @@ public sealed class AppScreen : IDisposable
         CommunityToolkit.Maui.Alerts.Toast.Shown += OnToast;
         Android.Widget.Toast.Shown += OnToast;
         Android.Views.InputMethods.InputMethodManager.PickerShown += OnPickerShown;
+        AndroidX.Activity.Result.ActivityResultLauncher.Launched += OnLaunched;
     }
 
     public void Dispose()
@@ -49,6 +50,7 @@ public sealed class AppScreen : IDisposable
         CommunityToolkit.Maui.Alerts.Toast.Shown -= OnToast;
         Android.Widget.Toast.Shown -= OnToast;
         Android.Views.InputMethods.InputMethodManager.PickerShown -= OnPickerShown;
+        AndroidX.Activity.Result.ActivityResultLauncher.Launched -= OnLaunched;
         if (Microsoft.Maui.Controls.Application.Current is { } app)
             app.RequestedThemeChanged -= OnThemeChanged;
     }
@@ -73,6 +75,7 @@ public sealed class AppScreen : IDisposable
     /// <summary>The person taps the app's icon: the launcher activity starts; a second time if the first closed before showing.</summary>
     public void Launch()
     {
+        BindInputMethod();
         for (var i = 0; i < 2 && Shown == null; i++)
         {
             if (i > 0)
@@ -107,6 +110,7 @@ public sealed class AppScreen : IDisposable
             case "default-ime" when rest is "on" or "off":
                 Phone.SetDefaultInputMethod(rest == "on");
                 Note($"~ settings: default input method → {Android.Provider.Settings.Secure.GetString(null, "default_input_method")}");
+                BindInputMethod();
                 break;
             case "back":
                 // A modal page is shown in its own dialog on Android: back goes to it, and closes it unless the page keeps it.
@@ -128,6 +132,34 @@ public sealed class AppScreen : IDisposable
         Settle();
         return true;
     }
+
+    /// <summary>VelmeRix's input method service, bound while it is the default input method.</summary>
+    VelmeRix.Maui.InputService _inputMethod;
+
+    /// <summary>
+    /// Android binds the default input method's service at once, in the app's process: it is created and its interface
+    /// initialized, without a field; when another keyboard becomes the default, it is unbound and destroyed.
+    /// </summary>
+    void BindInputMethod()
+    {
+        var velmerix = Android.Provider.Settings.Secure.GetString(null, "default_input_method") == Phone.ImeId;
+        if (velmerix && _inputMethod == null)
+        {
+            _inputMethod = new VelmeRix.Maui.InputService();
+            _inputMethod.OnCreate();
+            _inputMethod.OnInitializeInterface();
+        }
+        else if (!velmerix && _inputMethod != null)
+        {
+            _inputMethod.OnDestroy();
+            _inputMethod = null;
+        }
+    }
+
+    /// <summary>The system's folder picker, opened by a document-tree launcher: it answers with the picked folder's tree, or nothing.</summary>
+    void OnLaunched(AndroidX.Activity.Result.ActivityResultLauncher launcher, Java.Lang.Object input) =>
+        _dialog = ("! folder picker  (answer <folder> / no)",
+            answer => launcher.Callback.OnActivityResult(answer == "no" ? null : Android.Net.Uri.FromFile(new Java.IO.File(Path.GetFullPath(answer)))));
 
     void Answer(string answer)
     {

@@ -69,6 +69,15 @@ public sealed class HardwareKeyboard
                     return false;
                 Hold(held, millis);
                 return true;
+            case "candi":
+            case "candilong":
+                // A finger on the n-th candidate of the floating window: its item view's own touch, click and long click.
+                var list = Android.Widget.PopupWindow.Showing.OfType<VelmeRix.Maui.FloatCandiView>()
+                    .SelectMany(popup => Descendants(popup.ContentView)).OfType<AndroidX.RecyclerView.Widget.RecyclerView>().FirstOrDefault();
+                if (!int.TryParse(rest, out var n) || !KeyboardScreen.TouchItem(list, n, verb == "candilong"))
+                    return false;
+                Settle();
+                return true;
             case "show":
                 return true;
             default:

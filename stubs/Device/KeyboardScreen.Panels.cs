@@ -80,7 +80,7 @@ public sealed partial class KeyboardScreen
     }
 
     /// <summary>A finger down on the n-th item and up, at once or after a long press, through the list's touch handling.</summary>
-    bool TouchItem(View view, int n, bool longPress)
+    internal static bool TouchItem(View view, int n, bool longPress)
     {
         if (view is not RecyclerView list || ItemCentre(list, n) is not { } at)
             return false;

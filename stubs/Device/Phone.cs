@@ -71,7 +71,7 @@ public static class Phone
     }
 
     /// <summary>The phone's own keyboard, default on a fresh phone, and VelmeRix's input method as the system names them.</summary>
-    const string StockImeId = "com.android.inputmethod.latin/.LatinIME", ImeId = PackageName + "/VelmeRix.Android.InputService";
+    internal const string StockImeId = "com.android.inputmethod.latin/.LatinIME", ImeId = PackageName + "/VelmeRix.Android.InputService";
     static string _imeSettingFile;
 
     /// <summary>

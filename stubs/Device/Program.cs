@@ -23,7 +23,7 @@ else if (args[0] == "hardware")
     var keyboard = new HardwareKeyboard();
     keyboard.Start();
     (command, print) = (keyboard.Command, () => keyboard.Print(Console.Out));
-    help = "keys <text> | press <key>... | down <key>... | up <key>... | hold <key> <ms> | show | quit   (key: a character, space, enter, backspace, shift, ctrl, alt, caps, esc or an Android Keycode name)";
+    help = "keys <text> | press <key>... | down <key>... | up <key>... | hold <key> <ms> | candi <n> | candilong <n> | show | quit   (key: a character, space, enter, backspace, shift, ctrl, alt, caps, esc or an Android Keycode name)";
 }
 else
 {

@@ -199,23 +199,33 @@ public class ImeEngineTests
         Assert.Empty(engine.CandiList);
     }
 
+    /// <summary>With move=1, a long press on a candidate of the floating window moves it first, and it stays first.</summary>
     [Fact]
     public void MovingACandidateFirstKeepsItAfterRestart()
     {
-        var basePath = Boot();
-        WaitFor(() => !ConfigManager.Current.IsMabiaoLading);
+        Boot("move=1\n[key]\nmy=a");
+        var keyboard = new HardwareKeyboard();
+        try
+        {
+            keyboard.Start();
+            WaitFor(() => !ConfigManager.Current.IsMabiaoLading);
+            Assert.True(keyboard.Command("keys aa"));
+            Assert.True(keyboard.Command("candilong 2"));
+        }
+        finally
+        {
+            Android.Content.Res.Resources.System.Configuration.Keyboard = Android.Content.Res.KeyboardType.NoKeys;
+        }
         var engine = ImeEngine.Current;
-        engine.ProcessInput("aa", "");
-        MbEditor.Current.MoveOrder(engine.FullCandiList[2], engine.FullCandiList[0]);
-        engine.ProcessInput("aa", "");
-        Assert.Equal(new[] { "七", "式", "藏" }, Texts(engine.FullCandiList));
+        Assert.Equal("", keyboard.Screen.Field.Text);
+        Assert.Equal(new[] { "藏", "式" }, Texts(engine.CandiList));
 
         ConfigManager.SetInstace(null);
         WaitFor(() => ConfigManager.Current.MainDb?.ContainsKey(ConfigManager.MAIN_MB_NAME) == true
-            && ConfigManager.Current.MainDb[ConfigManager.MAIN_MB_NAME].Search("aa", 10, false, true).Any(item => item.Chinese == "七" && item.Index == 0));
+            && ConfigManager.Current.MainDb[ConfigManager.MAIN_MB_NAME].Search("aa", 10, false, true).Any(item => item.Chinese == "藏" && item.Index == 0));
         ConfigManager.Current.LoadConfig();
         engine.ProcessInput("aa", "");
-        Assert.Equal(new[] { "七", "式", "藏" }, Texts(engine.FullCandiList));
+        Assert.Equal(new[] { "藏", "式", "七" }, Texts(engine.FullCandiList));
     }
 
     [Fact]

@@ -77,7 +77,7 @@ public class FtpServerTests
 {
     static string Curl(string url)
     {
-        var psi = new System.Diagnostics.ProcessStartInfo("curl", $"-sS --max-time 10 {url}") { RedirectStandardOutput = true, RedirectStandardError = true };
+        var psi = new System.Diagnostics.ProcessStartInfo("curl", $"-sS --max-time 10 --retry 10 --retry-connrefused {url}") { RedirectStandardOutput = true, RedirectStandardError = true };
         using var curl = System.Diagnostics.Process.Start(psi)!;
         var output = curl.StandardOutput.ReadToEnd();
         var error = curl.StandardError.ReadToEnd();
@@ -86,21 +86,33 @@ public class FtpServerTests
         return output;
     }
 
+    /// <summary>The input method bound once it is the default starts the server; 重启Ftp服务器 on 高级设置 restarts it.</summary>
     [Fact]
     public void FtpClientListsAndFetchesConfigFolderAfterStartAndRestart()
     {
+        // The pages' async handlers must not run under xunit's context, which waits for every one of them.
+        SynchronizationContext.SetSynchronizationContext(null);
+        var free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        var port = ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
         var basePath = TestPhone.Boot();
-        TestPhone.WriteScheme(basePath, "[ime]\nftpport=18021\n", ("user.txt", "aa\t工\n"));
-        ConfigManager.Current.LoadConfig();
-        var service = new VelmeRix.Maui.InputService();
-        service.StartFtpServer();
-        Thread.Sleep(500);
-        Assert.Contains("wubi", Curl("--list-only ftp://127.0.0.1:18021/").Split('\n'));
+        // The shipped configuration (as 初始化 leaves it) gives the keyboard its skins.
+        System.Formats.Tar.TarFile.ExtractToDirectory(Path.Combine(Device.Phone.RawFolder, "velmerix.tar"), Path.GetDirectoryName(basePath)!, true);
+        TestPhone.WriteScheme(basePath, $"[ime]\nftpport={port}\n", ("user.txt", "aa\t工\n"));
+        using var app = new Device.AppScreen();
+        app.Launch();
+        Assert.True(app.Command("default-ime on"));
+        Assert.Contains("wubi", Curl($"--list-only ftp://127.0.0.1:{port}/").Split('\n'));
 
-        service.ReStartFtpServer();
-        Thread.Sleep(500);
-        Assert.True(service.FtpServerRunning);
-        Assert.Equal("aa\t工\n", Curl("ftp://127.0.0.1:18021/wubi/user.txt"));
+        Assert.True(app.Command("tap 高级设置"));
+        Assert.True(app.Command("tap 重启Ftp服务器"));
+        Assert.Equal("aa\t工\n", Curl($"ftp://127.0.0.1:{port}/wubi/user.txt"));
+        Assert.True(app.Command("back"));
+        Assert.True(app.Command("tap 高级设置"));
+        var output = new StringWriter();
+        app.Print(output);
+        Assert.Contains($"重启Ftp服务器 · {port}端口：正在运行", output.ToString());
     }
 }
 
@@ -199,11 +211,8 @@ public class SyncPageTests
         var context = Android.App.Application.Context;
         var icon = new Android.Content.ComponentName(context, Java.Lang.Class.FromType(typeof(VelmeRix.Maui.Platforms.Android.MainActivity)));
         Android.Content.Intent opened = null;
-        // The person picks the folder in the system folder picker; the system opens what an intent asks for.
-        Action<AndroidX.Activity.Result.ActivityResultLauncher, Java.Lang.Object> pick = (launcher, _) =>
-            launcher.Callback.OnActivityResult(Android.Net.Uri.FromFile(new Java.IO.File(folder)));
+        // The system opens what an intent asks for.
         Action<string, Android.Content.Context, Android.Content.Intent, int> open = (_, _, intent, _) => opened = intent;
-        AndroidX.Activity.Result.ActivityResultLauncher.Launched += pick;
         Android.App.Application.IntentSent += open;
         try
         {
@@ -217,8 +226,17 @@ public class SyncPageTests
             Assert.True(app.Command("tap 显示图标"));
             Assert.Equal(Android.Content.PM.ComponentEnabledState.Enabled, context.PackageManager.GetComponentEnabledSetting(icon));
 
+            // The person picks the folder in the system's folder picker, then opens the picker again and cancels it.
             Assert.True(app.Command("tap 设置用户目录"));
+            Assert.True(app.Command("answer " + folder));
             Assert.Equal(["aa\t工"], "$userpath$/words.txt".ReadAllLines());
+            Assert.True(app.Command("tap 设置用户目录"));
+            Assert.True(app.Command("no"));
+            Assert.True(app.Command("back"));
+            Assert.True(app.Command("tap 高级设置"));
+            var output = new StringWriter();
+            app.Print(output);
+            Assert.Contains("设置用户目录 · " + folder, output.ToString());
 
             Assert.True(app.Command("tap 打开系统目录"));
             Assert.Equal(Android.Content.Intent.ActionView, opened.Action);
@@ -226,7 +244,6 @@ public class SyncPageTests
         }
         finally
         {
-            AndroidX.Activity.Result.ActivityResultLauncher.Launched -= pick;
             Android.App.Application.IntentSent -= open;
         }
     }
