@@ -37,14 +37,14 @@ namespace Zhaobang.FtpServer
             services.AddSingleton<IMembershipProvider, AnyoneMembershipProvider>();
             using var provider = services.BuildServiceProvider();
             var host = provider.GetRequiredService<IFtpServerHost>();
-            await host.StartAsync(CancellationToken.None);
+            await host.StartAsync(CancellationToken.None).ConfigureAwait(false);
             try
             {
-                await Task.Delay(Timeout.Infinite, cancellationToken);
+                await Task.Delay(Timeout.Infinite, cancellationToken).ConfigureAwait(false);
             }
             finally
             {
-                await host.StopAsync(CancellationToken.None);
+                await host.StopAsync(CancellationToken.None).ConfigureAwait(false);
             }
         }
     }
