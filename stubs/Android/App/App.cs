@@ -24,10 +24,13 @@ namespace Android.App
             PackageNameValue = packageName;
             System.IO.Directory.CreateDirectory(dataDir);
             Context = application ?? new Application();
-            // A phone booted again runs none of the receivers, observers or main-thread work an earlier run left.
+            // A phone booted again runs none of the receivers, observers or main-thread work an earlier run left,
+            // and shows none of its windows.
             lock (receivers) receivers.Clear();
             Android.OS.Looper.MainLooper.Clear();
             lock (ContentResolver.Instance.observers) ContentResolver.Instance.observers.Clear();
+            foreach (var popup in new System.Collections.Generic.List<Android.Widget.PopupWindow>(Android.Widget.PopupWindow.Showing))
+                popup.Dismiss();
         }
 
         public virtual void OnCreate() { }
