@@ -1,4 +1,3 @@
-using System.Formats.Tar;
 using Android.OS;
 using Android.Views;
 using Android.Views.InputMethods;
@@ -18,9 +17,7 @@ public class CommandTests
     {
         var screen = Android.Content.Res.Resources.System.DisplayMetrics;
         (screen.WidthPixels, screen.HeightPixels, screen.Density, screen.ScaledDensity) = (1080, 2400, 2.75f, 2.75f);
-        var basePath = TestPhone.Boot();
-        var files = Android.App.Application.Context.GetExternalFilesDir("").AbsolutePath;
-        TarFile.ExtractToDirectory(Path.Combine(Phone.RawFolder, "velmerix.tar"), files, true);
+        var basePath = TestPhone.BootShipped();
         var ini = Path.Combine(basePath, "pinyin", "ime.android.ini");
         File.WriteAllText(ini, File.ReadAllText(ini).Replace("[ime]\n", "[ime]\n" + imeSettings) + moreSections);
         File.AppendAllText(Path.Combine(basePath, "pinyin", "pinyin.txt"), moreEntries);

@@ -1,4 +1,3 @@
-using System.Formats.Tar;
 using Android.Widget;
 using Device;
 using VelmeRix.Maui;
@@ -16,11 +15,7 @@ public class HardwareKeyboardTests
     [Fact]
     public void HardwareKeysTypeInTheFloatingWindowAndTheWebPanelGetsKeys()
     {
-        TestPhone.Boot();
-        ConfigManager.ActiveSchemeName = null; // a fresh process has chosen no scheme yet
-        var files = Android.App.Application.Context.GetExternalFilesDir("").AbsolutePath;
-        TarFile.ExtractToDirectory(Path.Combine(Phone.RawFolder, "velmerix.tar"), files, true);
-        var scheme = Path.Combine(files, "velmerix", "pinyin");
+        var scheme = Path.Combine(TestPhone.BootShipped(), "pinyin");
         var ini = File.ReadAllText(Path.Combine(scheme, "ime.android.ini"));
         File.WriteAllText(Path.Combine(scheme, "ime.android.ini"),
             ini.Replace("[kb]\n", "[kb]\nfloatcandifollow=1\n").Replace("[key]\n", "[key]\neng=lshift\n").Replace("[ime]\n", "[ime]\ncnuseensymbol=1\n"));
@@ -37,14 +32,14 @@ public class HardwareKeyboardTests
             Assert.True(keyboard.Command("press space"));
             Assert.True(keyboard.Command("keys wo"));
             var window = PopupWindow.Showing.OfType<FloatCandiView>().Single();
-            Assert.Contains("我 握 卧", Print(keyboard));
+            Assert.Contains("我 握 卧", TestPhone.Printed(keyboard.Print));
             Assert.Equal(40 + 22 + 2 * 44, window.X); // at the cursor after ,你好, on the line above it
             Assert.InRange(window.Y, 300 - 60, 300);
             Assert.True(keyboard.Command("press 2"));
             Assert.Equal(",你好握", field.Text);
             Assert.False(window.IsShowing);
             Assert.True(keyboard.Command("keys 0jt")); // 0 is the shipped lead key
-            Assert.Contains("→ ← ↑ ↓ ↔", Print(keyboard));
+            Assert.Contains("→ ← ↑ ↓ ↔", TestPhone.Printed(keyboard.Print));
             Assert.True(keyboard.Command("press space"));
 
             Assert.True(keyboard.Command("press shift"));
@@ -73,17 +68,8 @@ public class HardwareKeyboardTests
         Assert.True(screen.Command("type zzwy"));
         Assert.True(screen.Command("touch 空格"));
         Assert.True(screen.Command("touch q"));
-        var output = new StringWriter();
-        screen.Print(output);
-        Assert.Contains("FloatWebView at (0, 0): «https://example.com/keys.html»  scripts: onKeyUp(\"\\u7A7A\\u683C\") onKeyDown(\"q\") onKeyUp(\"q\")", output.ToString());
+        Assert.Contains("FloatWebView at (0, 0): «https://example.com/keys.html»  scripts: onKeyUp(\"\\u7A7A\\u683C\") onKeyDown(\"q\") onKeyUp(\"q\")", TestPhone.Printed(screen.Print));
         foreach (var popup in PopupWindow.Showing.ToList())
             popup.Dismiss();
-    }
-
-    static string Print(HardwareKeyboard keyboard)
-    {
-        var output = new StringWriter();
-        keyboard.Print(output);
-        return output.ToString();
     }
 }

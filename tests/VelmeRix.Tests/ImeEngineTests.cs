@@ -11,9 +11,8 @@ public class ImeEngineTests
 
     static string Boot(string ime = "", params (string Name, string Text)[] files)
     {
-        var basePath = TestPhone.Boot();
         // The shipped package gives the skin the keyboard starts with.
-        System.Formats.Tar.TarFile.ExtractToDirectory(Path.Combine(Phone.RawFolder, "velmerix.tar"), Path.GetDirectoryName(basePath)!, true);
+        var basePath = TestPhone.BootShipped();
         Directory.CreateDirectory(Path.Combine(basePath, "wubi", "scripts"));
         TestPhone.WriteScheme(basePath, "[ime]\ncompress=0\n" + ime + "\n[kb]\ncandicount=2\n[assoc]\nenable=1\n[main_mb]\n1=main.txt\n2=lead.txt\n[assoc_mb]\n1=assoc.txt\n[lead_map]\n39=75\n",
             [("main.txt", Table), ("assoc.txt", Assoc), .. files]);

@@ -1,4 +1,3 @@
-using System.Formats.Tar;
 using Device;
 using VelmeRix.Maui.Common;
 
@@ -10,9 +9,7 @@ public class KeyboardViewTests
     /// <summary>The shipped configuration extracted as 初始化 does, then the device's keyboard on a text field.</summary>
     static KeyboardScreen StartKeyboard()
     {
-        TestPhone.Boot();
-        ConfigManager.ActiveSchemeName = null; // a fresh process has chosen no scheme yet
-        TarFile.ExtractToDirectory(Path.Combine(Phone.RawFolder, "velmerix.tar"), Android.App.Application.Context.GetExternalFilesDir("").AbsolutePath, true);
+        TestPhone.BootShipped();
         var screen = new KeyboardScreen();
         screen.Start();
         // The first start writes its table caches in the background; a person types after that.
@@ -36,7 +33,7 @@ public class KeyboardViewTests
 
         Touch(screen, "n", "i");
         Assert.Equal("ni", screen.Field.Text);
-        Assert.Contains("drawn: 你 呢", Print(screen));
+        Assert.Contains("drawn: 你 呢", TestPhone.Printed(screen.Print));
         Touch(screen, "空格");
         Assert.Equal("你", screen.Field.Text);
 
@@ -73,12 +70,5 @@ public class KeyboardViewTests
         Assert.Equal("enu", Shown(screen));
         Touch(screen, "⇧", "x", "英/中", "n", "i", "空格");
         Assert.Equal("，@18.5hiKoOKx你", screen.Field.Text);
-    }
-
-    static string Print(KeyboardScreen screen)
-    {
-        var output = new StringWriter();
-        screen.Print(output);
-        return output.ToString();
     }
 }

@@ -1,4 +1,3 @@
-using System.Formats.Tar;
 using Device;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
@@ -13,8 +12,7 @@ public class PagesTests
     /// <summary>The shipped configuration in the config folder (as 初始化 leaves it), then the app opened on MainPage.</summary>
     static (AppScreen App, string BasePath) Open()
     {
-        var basePath = TestPhone.Boot();
-        TarFile.ExtractToDirectory(Path.Combine(Phone.RawFolder, "velmerix.tar"), Android.App.Application.Context.GetExternalFilesDir("").AbsolutePath, true);
+        var basePath = TestPhone.BootShipped();
         var app = new AppScreen();
         app.Launch();
         Assert.IsType<MainPage>(app.Page);
@@ -91,20 +89,13 @@ public class PagesTests
         Assert.True(ConfigManager.Current.EnableHansToHant);
         keyboard.Command("type zhe");
         Assert.Equal("這", ImeEngine.Current.CandiList[0].Chinese);
-        Assert.Contains("drawn: " + Environment.NewLine, Print(keyboard));
+        Assert.Contains("drawn: " + Environment.NewLine, TestPhone.Printed(keyboard.Print));
         Assert.True(keyboard.Command("touch 空格"));
         Assert.Equal("這", keyboard.Field.Text);
 
         Assert.Contains("显示候选 [on]", Run(app, "back", "tap 基本设置", "toggle 显示候选"));
         keyboard.Command("type zhe");
-        Assert.Contains("drawn: 這", Print(keyboard));
-    }
-
-    static string Print(KeyboardScreen keyboard)
-    {
-        var output = new StringWriter();
-        keyboard.Print(output);
-        return output.ToString();
+        Assert.Contains("drawn: 這", TestPhone.Printed(keyboard.Print));
     }
 
     /// <summary>Job 17: a folder whose name has a space and '+' opens, a .txt is edited (tab, save), a file is deleted after its alert.</summary>

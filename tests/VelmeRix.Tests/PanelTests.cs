@@ -1,4 +1,3 @@
-using System.Formats.Tar;
 using Device;
 
 namespace VelmeRix.Tests;
@@ -10,9 +9,7 @@ public class PanelTests
     {
         if (extract)
         {
-            TestPhone.Boot();
-            ConfigManager.ActiveSchemeName = null;
-            TarFile.ExtractToDirectory(Path.Combine(Phone.RawFolder, "velmerix.tar"), Android.App.Application.Context.GetExternalFilesDir("").AbsolutePath, true);
+            TestPhone.BootShipped();
         }
         var screen = new KeyboardScreen();
         screen.Start();
@@ -26,25 +23,18 @@ public class PanelTests
             Assert.True(screen.Command(command), command);
     }
 
-    static string Print(KeyboardScreen screen)
-    {
-        var output = new StringWriter();
-        screen.Print(output);
-        return output.ToString();
-    }
-
     /// <summary>Job 8: all candidates, the symbol tabs, and the split clipboard's drag selection.</summary>
     [Fact]
     public void PanelsListCandidatesSymbolsAndSplitClips()
     {
         var screen = StartKeyboard();
         Run(screen, "touch n", "touch i", "touch 全部候选");
-        Assert.Contains("panel: 1.你 2.呢", Print(screen));
+        Assert.Contains("panel: 1.你 2.呢", TestPhone.Printed(screen.Print));
         Run(screen, "item 2");
         Assert.Equal("呢", screen.Field.Text);
 
         Run(screen, "touch 符号表", "tab 2");
-        Assert.Contains("panel: 1.， 2.。 3.、", Print(screen));
+        Assert.Contains("panel: 1.， 2.。 3.、", TestPhone.Printed(screen.Print));
         Run(screen, "item 3");
         Assert.Equal("呢、", screen.Field.Text);
 
@@ -60,15 +50,15 @@ public class PanelTests
         Run(screen, "copy 甲");
         Thread.Sleep(250); // copies closer than 200 ms count as one
         Run(screen, "copy 乙", "touch 剪贴板");
-        Assert.Contains("panel: 1.乙 2.甲", Print(screen));
+        Assert.Contains("panel: 1.乙 2.甲", TestPhone.Printed(screen.Print));
         Run(screen, "item 1");
         Assert.Equal("乙", screen.Field.Text);
         Run(screen, "touch 剪贴板", "itemlong 2");
-        Assert.Contains("panel: 1.乙 2.📌甲", Print(screen));
+        Assert.Contains("panel: 1.乙 2.📌甲", TestPhone.Printed(screen.Print));
 
         screen.Service.OnDestroy();
         screen = StartKeyboard(extract: false);
         Run(screen, "touch 剪贴板", "swipe 2 left", "swipe 1 left");
-        Assert.Contains("panel: 1.📌甲", Print(screen));
+        Assert.Contains("panel: 1.📌甲", TestPhone.Printed(screen.Print));
     }
 }

@@ -1,4 +1,3 @@
-using System.Formats.Tar;
 using System.Net;
 using System.Net.Sockets;
 using Device;
@@ -14,8 +13,7 @@ public class ReceiverTests
     /// <summary>The shipped configuration with more [ime] and [key] settings and more sections, then the device's keyboard on a text field.</summary>
     static KeyboardScreen StartKeyboard(string imeSettings = "", string keySettings = "", KeyboardScreen screen = null, string sections = "")
     {
-        var basePath = TestPhone.Boot();
-        TarFile.ExtractToDirectory(Path.Combine(Phone.RawFolder, "velmerix.tar"), Android.App.Application.Context.GetExternalFilesDir("").AbsolutePath, true);
+        var basePath = TestPhone.BootShipped();
         var ini = Path.Combine(basePath, "pinyin", "ime.android.ini");
         File.WriteAllText(ini, File.ReadAllText(ini).Replace("[ime]\n", "[ime]\n" + imeSettings).Replace("[key]\n", "[key]\n" + keySettings) + sections);
         screen ??= new KeyboardScreen();

@@ -78,17 +78,14 @@ public class SyncTests
     [Fact]
     public void UploadFromTheSyncPageOfAFreshInstall()
     {
-        var basePath = TestPhone.Boot();
-        System.Formats.Tar.TarFile.ExtractToDirectory(Path.Combine(Device.Phone.RawFolder, "velmerix.tar"), Path.GetDirectoryName(basePath)!, true);
+        var basePath = TestPhone.BootShipped();
         using var app = new Device.AppScreen();
         app.Launch();
         foreach (var command in new[] { "tap 高级设置", "tap 地  址：", "type " + Server(), "tap 用户名：", "type velmerix", "tap 密  码：", "type velmerix", "tap 上传配置", "no" })
             Assert.True(app.Command(command), command);
         TestPhone.Idle();
-        var output = new StringWriter();
         app.Command("show");
-        app.Print(output);
-        Assert.Contains("上传完成", output.ToString());
+        Assert.Contains("上传完成", TestPhone.Printed(app.Print));
         using var peer = Peer();
         Assert.Equal(File.ReadAllText(Path.Combine(basePath, "pinyin", "pinyin.txt")), peer.GetStringAsync(Server() + "velmerix/pinyin/pinyin.txt").Result);
     }
@@ -118,9 +115,8 @@ public class FtpServerTests
         free.Start();
         var port = ((IPEndPoint)free.LocalEndpoint).Port;
         free.Stop();
-        var basePath = TestPhone.Boot();
         // The shipped configuration (as 初始化 leaves it) gives the keyboard its skins.
-        System.Formats.Tar.TarFile.ExtractToDirectory(Path.Combine(Device.Phone.RawFolder, "velmerix.tar"), Path.GetDirectoryName(basePath)!, true);
+        var basePath = TestPhone.BootShipped();
         TestPhone.WriteScheme(basePath, $"[ime]\nftpport={port}\n", ("user.txt", "aa\t工\n"));
         using var app = new Device.AppScreen();
         app.Launch();
@@ -132,9 +128,7 @@ public class FtpServerTests
         Assert.Equal("aa\t工\n", Curl($"ftp://127.0.0.1:{port}/wubi/user.txt"));
         Assert.True(app.Command("back"));
         Assert.True(app.Command("tap 高级设置"));
-        var output = new StringWriter();
-        app.Print(output);
-        Assert.Contains($"重启Ftp服务器 · {port}端口：正在运行", output.ToString());
+        Assert.Contains($"重启Ftp服务器 · {port}端口：正在运行", TestPhone.Printed(app.Print));
     }
 }
 
@@ -258,9 +252,7 @@ public class SyncPageTests
             Assert.True(app.Command("no"));
             Assert.True(app.Command("back"));
             Assert.True(app.Command("tap 高级设置"));
-            var output = new StringWriter();
-            app.Print(output);
-            Assert.Contains("设置用户目录 · " + folder, output.ToString());
+            Assert.Contains("设置用户目录 · " + folder, TestPhone.Printed(app.Print));
 
             Assert.True(app.Command("tap 打开系统目录"));
             Assert.Equal(Android.Content.Intent.ActionView, opened.Action);

@@ -23,6 +23,14 @@ public static class TestPhone
         return basePath;
     }
 
+    /// <summary>Boots the phone with the shipped configuration in its config folder, as 初始化 leaves it; returns that folder.</summary>
+    public static string BootShipped()
+    {
+        var basePath = Boot();
+        System.Formats.Tar.TarFile.ExtractToDirectory(Path.Combine(Phone.RawFolder, "velmerix.tar"), Path.GetDirectoryName(basePath)!, true);
+        return basePath;
+    }
+
     /// <summary>The phone booted last: the work it starts, on any thread, carries it in its execution context.</summary>
     static readonly AsyncLocal<object> Work = new(Switched);
     static object _last;
@@ -81,6 +89,14 @@ public static class TestPhone
             Thread.Sleep(10);
             return quiet >= 5;
         }, TimeSpan.FromSeconds(60));
+    }
+
+    /// <summary>What the device prints of a screen now.</summary>
+    public static string Printed(Action<TextWriter> print)
+    {
+        var output = new StringWriter();
+        print(output);
+        return output.ToString();
     }
 
     /// <summary>Writes a scheme "wubi" with the given ime.android.ini text and files, and makes it active.</summary>
