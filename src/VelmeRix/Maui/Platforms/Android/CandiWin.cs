@@ -25,12 +25,13 @@ namespace VelmeRix.Maui.Platforms.Android
         }
         public void ShowBuffer()
         {
-            // Empty text hides the strip entirely, so it takes no layout space.
+            // Empty text hides the strip entirely, so it takes no layout space; text shows it again.
             if (string.IsNullOrEmpty(ImeEngine.Current.CurrentText))
             {
                 Visibility = ViewStates.Gone;
                 return;
             }
+            Visibility = ViewStates.Visible;
             Invalidate();
         }
 

@@ -98,13 +98,14 @@ public class InputService : InputMethodService
         // index stays at its last value.
         if (KeyboardLoader.KeyboardTypes == null)
             return;
-        // Each input type is compared for exact equality, so a value with any extra flag set falls
-        // through to KeyboardTypes[0].
-        if (info.InputType == InputTypes.TextVariationWebPassword || info.InputType == InputTypes.TextVariationVisiblePassword || info.InputType == InputTypes.TextVariationPassword)
+        // Password, URI and e-mail text fields are told by the variation of a text-class type, whatever
+        // flags are set; the other input types are compared for exact equality.
+        var variation = (info.InputType & InputTypes.MaskClass) == InputTypes.ClassText ? info.InputType & InputTypes.MaskVariation : InputTypes.Null;
+        if (variation == InputTypes.TextVariationWebPassword || variation == InputTypes.TextVariationVisiblePassword || variation == InputTypes.TextVariationPassword)
             _keyboardIndex = KeyboardLoader.KeyboardTypes[2];
-        else if (info.InputType == InputTypes.TextVariationUri)
+        else if (variation == InputTypes.TextVariationUri)
             _keyboardIndex = KeyboardLoader.KeyboardTypes[6];
-        else if (info.InputType == InputTypes.TextVariationEmailAddress || info.InputType == InputTypes.TextVariationWebEmailAddress)
+        else if (variation == InputTypes.TextVariationEmailAddress || variation == InputTypes.TextVariationWebEmailAddress)
             _keyboardIndex = KeyboardLoader.KeyboardTypes[5];
         else if (info.InputType == InputTypes.TextFlagCapWords || info.InputType == InputTypes.TextFlagCapCharacters || info.InputType == 0 || info.InputType == InputTypes.ClassNumber || info.InputType == InputTypes.TextVariationUri || info.InputType == InputTypes.ClassPhone)
             _keyboardIndex = KeyboardLoader.KeyboardTypes[3];
@@ -653,12 +654,11 @@ public class InputService : InputMethodService
                 }
                 else
                 {
-                    // Tapping a different symbol restarts the sequence. It is added here and again
-                    // below, so the list then holds two entries.
+                    // Tapping a different symbol restarts the sequence; it is added below as its first
+                    // entry.
                     if (_prevSymbol.Count > 0 && item != _prevSymbol[0].Symbol)
                     {
                         _prevSymbol.Clear();
-                        _prevSymbol.Add(new SymbolInputModel(item, curTime));
                     }
                 }
                 _prevSymbol.Add(new SymbolInputModel(item, curTime));
@@ -897,15 +897,15 @@ public class InputService : InputMethodService
                     }
                 }
 
-                // An association candidate may delete its prefix before the commit, based on
+                // The chosen association candidate may delete its prefix before the commit, based on
                 // DeletePrefixIndex.
-                if (list[0] is AssocMbItem)
+                if (list[index] is AssocMbItem)
                 {
-                    if (ImeEngine.Current.AssocIndex[0] == 1 || ImeEngine.Current.AssocIndex[0] == 2)
+                    if (ImeEngine.Current.AssocIndex[index] == 1 || ImeEngine.Current.AssocIndex[index] == 2)
                     {
-                        if (ImeEngine.Current.DeletePrefixIndex[0] == 1)
+                        if (ImeEngine.Current.DeletePrefixIndex[index] == 1)
                         {
-                            AssocMbItem sItem = list[0] as AssocMbItem;
+                            AssocMbItem sItem = list[index] as AssocMbItem;
                             FixPushScreen(sItem.Prefix, sItem.Chinese);
                             prefixFixed = true;
                         }
@@ -987,7 +987,7 @@ public class InputService : InputMethodService
         ImeEngine.Current.FirstKeyCode = 0;
         ImeEngine.Current.FullCandiList = null;
         ImeEngine.Current.CandiList?.Clear();
-        this._keyboardView.ShowCandiList(false);
+        this._keyboardView?.ShowCandiList(false);
     }
 
     public void Copy()

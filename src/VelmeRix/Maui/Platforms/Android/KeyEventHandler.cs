@@ -51,6 +51,7 @@ internal class KeyEventHandler
         {Keycode.RightBracket, "】"},
         {Keycode.Apostrophe, "‘"},
         {Keycode.Equals, "="},
+        {Keycode.Plus, "+"},
         {Keycode.Minus, "-"},
         {Keycode.Comma, "，"},
         {Keycode.Period, "。"},
@@ -155,13 +156,13 @@ internal class KeyEventHandler
       this._service = service;
       if (_handler == null)
       {
-         // Each MSG_REPEAT_DELETE message reposts itself every 50 ms until the key-up removes it.
+         // Each MSG_REPEAT_DELETE message deletes once and reposts itself every 50 ms until the
+         // key-up removes it.
          _handler = new Handler((e) =>
          {
             if (e.What == MSG_REPEAT_DELETE)
             {
-               // The reposted message does not call DealBack, so the repeat never deletes anything
-               // beyond the first press.
+               _service.DealBack(false);
                Message message = Message.Obtain(_handler, MSG_REPEAT_DELETE);
                _handler?.SendMessageDelayed(message, 50);
             }
@@ -213,8 +214,9 @@ internal class KeyEventHandler
             handled = false;
             return;
          }
-         // Delete acts on key-down so there is no lag, and the first repeat comes after 400 ms.
-         if (key == "back" || key == "delete")
+         // Delete acts on key-down so there is no lag, and the first repeat comes after 400 ms. The
+         // key's own auto-repeat downs are swallowed, so only one repeat runs.
+         if ((key == "back" || key == "delete") && e.RepeatCount == 0)
          {
             _service.DealBack(false);
 
@@ -226,8 +228,6 @@ internal class KeyEventHandler
       }
       else if (e.Action == KeyEventActions.Up)
       {
-         Log.Error(InputService.TAG, "press key:" + keyCode.ToString() + "," + key);
-
          // The English toggle fires before the function-key check, so a toggle key that is also in
          // that list still switches modes.
          if (ConfigManager.Current.KEY_ENG.Contains(key))
@@ -246,13 +246,14 @@ internal class KeyEventHandler
             return;
          }
 
-         if (key == "-")
+         // Paging keys page only while candidates are shown; otherwise they are typed.
+         if (key == "-" && ImeEngine.Current.CandiList?.Count > 0)
          {
             _service.PrevPage();
             return;
          }
 
-         if (key == "+")
+         if (key == "+" && ImeEngine.Current.CandiList?.Count > 0)
          {
             _service.NextPagce();
             return;

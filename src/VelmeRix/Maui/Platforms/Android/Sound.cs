@@ -15,6 +15,7 @@ namespace VelmeRix.Maui.Platforms.Android
         /// </summary>
         static SoundPool _pool;
         static int _prevId = -1;
+        static Dictionary<string, int> _soundIds = new Dictionary<string, int>();
         public static void Play(string path, float volume)
         {
             if (_pool == null)
@@ -28,12 +29,17 @@ namespace VelmeRix.Maui.Platforms.Android
 
             if (_pool != null)
             {
-                // Skipped on the first call, when no earlier id has been stored.
+                // Skipped on the first call, when no earlier stream has been played.
                 if (_prevId != -1)
                     _pool.Stop(_prevId);
 
-                _prevId = _pool.Load(path, 1);
-                _pool.Play(1, volume, volume, 0, 0, 1);
+                // Each path is loaded once; later calls play its sound id again.
+                if (!_soundIds.TryGetValue(path, out int soundId))
+                {
+                    soundId = _pool.Load(path, 1);
+                    _soundIds.Add(path, soundId);
+                }
+                _prevId = _pool.Play(soundId, volume, volume, 0, 0, 1);
             }
         }
     }
