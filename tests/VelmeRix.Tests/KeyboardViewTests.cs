@@ -71,4 +71,28 @@ public class KeyboardViewTests
         Touch(screen, "⇧", "x", "英/中", "n", "i", "空格");
         Assert.Equal("，@18.5hiKoOKx你", screen.Field.Text);
     }
+
+    /// <summary>
+    /// Job 1: a skin whose first row ends in three keys placed from the right edge (each left of the one before), and
+    /// whose keys without a height of their own take the plain (dp) height of their keyboard's section.
+    /// </summary>
+    [Fact]
+    public void SkinKeysTakeTheirPlacesFromTheRightAndTheirKeyboardsHeight()
+    {
+        var basePath = TestPhone.BootShipped();
+        string skin;
+        using (var xpa = System.IO.Compression.ZipFile.OpenRead(Path.Combine(basePath, "skins", "default.xpa")))
+        using (var reader = new StreamReader(xpa.GetEntry("skin.ini")!.Open()))
+            skin = reader.ReadToEnd();
+        File.WriteAllText(Path.Combine(basePath, "skins", "right.ini"), skin.Replace("[cn]\n", "[cn]\nheight=40\n")
+            .Replace("[cn_1_8]\n", "[cn_1_8]\npos=1\n").Replace("[cn_1_9]\n", "[cn_1_9]\npos=1\n").Replace("[cn_1_10]\n", "[cn_1_10]\npos=1\nheight=40\n"));
+        File.WriteAllText(Path.Combine(basePath, "ime.ini"), File.ReadAllText(Path.Combine(basePath, "ime.ini")).Replace("default.xpa", "right.ini"));
+        var screen = new KeyboardScreen();
+        screen.Start();
+        TestPhone.Idle();
+
+        Assert.Contains("  q w e r t y u p o i" + Environment.NewLine, TestPhone.Printed(screen.Print));
+        var keys = KeyboardLoader.Keyboards[0].Keys;
+        Assert.Equal(keys.Single(key => key.Label == "p").Height, keys.Single(key => key.Label == "o").Height);
+    }
 }

@@ -2,6 +2,7 @@ using Device;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
 using VelmeRix.Maui;
+using VelmeRix.Maui.Common;
 using VelmeRix.Maui.Pages;
 
 namespace VelmeRix.Tests;
@@ -96,6 +97,25 @@ public class PagesTests
         Assert.Contains("显示候选 [on]", Run(app, "back", "tap 基本设置", "toggle 显示候选"));
         keyboard.Command("type zhe");
         Assert.Contains("drawn: 這", TestPhone.Printed(keyboard.Print));
+    }
+
+    /// <summary>
+    /// Job 15: a value written under section and key names in mixed case is read by those names, and saved in place of
+    /// the file's line for that key.
+    /// </summary>
+    [Fact]
+    public void IniValuesWrittenUnderMixedCaseNamesAreReadAndSaved()
+    {
+        var file = Path.GetTempFileName();
+        File.WriteAllText(file, "[kb]\npadleft=1\n");
+        IniTools.Init(file);
+        IniTools.WriteValue("KB", "PadLeft", "2");
+        Assert.Equal("2", IniTools.ReadValue("KB", "PadLeft"));
+        IniTools.Save();
+        IniTools.Init(file);
+        Assert.Equal("2", IniTools.ReadValue("kb", "padleft"));
+        Assert.Equal("[kb]\npadleft=2\n", File.ReadAllText(file).ReplaceLineEndings("\n"));
+        File.Delete(file);
     }
 
     /// <summary>Job 17: a folder whose name has a space and '+' opens, a .txt is edited (tab, save), a file is deleted after its alert.</summary>

@@ -23,7 +23,7 @@ public class PanelTests
             Assert.True(screen.Command(command), command);
     }
 
-    /// <summary>Job 8: all candidates, the symbol tabs, and the split clipboard's drag selection.</summary>
+    /// <summary>Job 8: all candidates, the symbol tabs, and the split clipboard's drag selection; a tap after a long press without a drag selects.</summary>
     [Fact]
     public void PanelsListCandidatesSymbolsAndSplitClips()
     {
@@ -38,8 +38,8 @@ public class PanelTests
         Run(screen, "item 3");
         Assert.Equal("呢、", screen.Field.Text);
 
-        Run(screen, "copy 拆分剪贴", "touch 剪贴板", "swipe 1 right", "drag 2 3", "menu 返回");
-        Assert.Equal("呢、分剪", screen.Field.Text);
+        Run(screen, "copy 拆分剪贴", "touch 剪贴板", "swipe 1 right", "drag 2 3", "itemlong 1", "item 4", "menu 返回");
+        Assert.Equal("呢、拆分剪贴", screen.Field.Text);
     }
 
     /// <summary>Job 10 and 8: a copy is captured first, pasted, pinned, kept over a restart, swiped away.</summary>

@@ -16,8 +16,8 @@ public class AndroidLogger : ILogger
 
     /// <summary>
     /// The message always goes to logcat and the callback. crash.log is written only when an
-    /// exception is given and ErrorLogToFile is set. debug.log is written only when an ENABLE_DEBUG
-    /// file exists.
+    /// exception is given, ErrorLogToFile is set and the base path is known. debug.log is written
+    /// only when an ENABLE_DEBUG file exists.
     /// </summary>
     public void Log(string message, Exception ex = null)
     {
@@ -32,7 +32,7 @@ public class AndroidLogger : ILogger
 
             global::Android.Util.Log.Error(TAG, m);
 
-            if (ConfigManager.Current.ErrorLogToFile)
+            if (ConfigManager.Current.ErrorLogToFile && !string.IsNullOrEmpty(ConfigManager.BASE_PATH))
             {
                 File.AppendAllText(Path.Combine(ConfigManager.BASE_PATH, "crash.log"), m + "\r\n");
             }

@@ -32,6 +32,9 @@ public class DebugWinActivity : Activity
         }
         catch (Exception e)
         {
+            // MainActivity could not be started: the error is logged and this empty activity closes.
+            Android.Util.Log.Error("VelmeRix", e.ToString());
+            Finish();
         }
     }
 }

@@ -208,7 +208,8 @@ namespace VelmeRix.Maui
                     // The pressed item and the first item swap places: [A,B,C] with C long-pressed
                     // becomes [C,B,A].
                     var id = candiList.IndexOf(_value);
-                    if (id != 0)
+                    // -1: the value has left the list since this view was bound.
+                    if (id > 0)
                     {
                         var firstCandi = candiList.First();
                         candiList[id] = firstCandi;
@@ -702,7 +703,7 @@ namespace VelmeRix.Maui
                     }
                     else
                     {
-                        y = (y + ConfigManager.Current.FloatYOffset + ConfigManager.Current.FloatYOffset2) - -customKeyboard.FloatShadowMargin - _host.MeasuredHeight;
+                        y = (y + ConfigManager.Current.FloatYOffset + ConfigManager.Current.FloatYOffset2) - customKeyboard.FloatShadowMargin - _host.MeasuredHeight;
                     }
                 }
 

@@ -47,7 +47,7 @@ namespace VelmeRix.Maui
             var navParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             TextView linkTextView = new TextView(_context);
             linkTextView.LayoutParameters = navParams;
-            linkTextView.TextSize = 8.0f.Sp2Px();
+            linkTextView.SetTextSize(Android.Util.ComplexUnitType.Px, 8.0f.Sp2Px());
             linkTextView.Text = " ➚ ";
             linkTextView.Click += (sender, args) => { try 
             {
@@ -62,7 +62,7 @@ namespace VelmeRix.Maui
             navLinearLayout.AddView(linkTextView);
 
             TextView closeTextView = new TextView(_context);
-            closeTextView.TextSize = 8.0f.Sp2Px();
+            closeTextView.SetTextSize(Android.Util.ComplexUnitType.Px, 8.0f.Sp2Px());
             closeTextView.Text = " × ";
             closeTextView.LayoutParameters = navParams;
             closeTextView.Click += (sender, args) => { Dismiss(); };

@@ -308,8 +308,9 @@ public class DragSelectTouchListener : Java.Lang.Object, RecyclerView.IOnItemTou
         if (e.Action == MotionEventActions.Down || e.Action == MotionEventActions.PointerDown)
         {
             // A new down clears the range and scrolling and makes the listener inactive, so a new
-            // gesture needs SetStartSelectPosition again.
+            // gesture needs SetStartSelectPosition again. The gesture is left to the list.
             Reset();
+            return false;
         }
 
         recyclerView = rv;
@@ -559,7 +560,8 @@ public class DragSelectTouchListener : Java.Lang.Object, RecyclerView.IOnItemTou
         // finger is hit-tested after each scroll step.
         if (lastX != float.MinValue && lastY != float.MinValue)
         {
-            UpdateSelectedRange(recyclerView, lastX, lastY);
+            // A finger past the list's top or bottom edge hits the item at that edge.
+            UpdateSelectedRange(recyclerView, lastX, Math.Min(Math.Max(lastY, 0), recyclerView.Height - 1));
         }
     }
 

@@ -59,6 +59,8 @@ public class ParticleEffectView : View
 
     // 粒子管理
     private readonly List<Particle> _activeParticles = [];
+    /// <summary>The image list the live particles were spawned from; their indices point into it.</summary>
+    private List<Bitmap>? _particleFiles;
     private readonly Paint _paint = new(PaintFlags.AntiAlias);
     private readonly Random _random = new();
     private readonly object _particlesLock = new();
@@ -321,6 +323,14 @@ public class ParticleEffectView : View
 
             lock (_particlesLock)
             {
+                // Particles from another image list (the other day/night mode, or an earlier load of
+                // the colour scheme) are dropped, since their indices do not point into this one.
+                if (_particleFiles != animationFiles)
+                {
+                    _activeParticles.Clear();
+                    _particleFiles = animationFiles;
+                }
+
                 // 粒子总数限制
                 if (_activeParticles.Count >= _targetParticleCount)
                 {
@@ -435,7 +445,7 @@ public class ParticleEffectView : View
             lock (_particlesLock)
             {
                 totalparticles = _activeParticles.Count;
-                List<Bitmap>? animationFiles = ConfigManager.Current.IsNightMode ? Common.KeyboardLoader.NightAnmationFiles : Common.KeyboardLoader.AnmationFiles;
+                List<Bitmap>? animationFiles = _particleFiles;
                 foreach (Particle particle in _activeParticles)
                 {
                     ParticleDrawData? data = particle.GetDrawData();
@@ -446,8 +456,7 @@ public class ParticleEffectView : View
                         continue;
                     }
 
-                    // data.Index points into the current mode's list, the same list that rndIndex
-                    // was chosen from at spawn time.
+                    // data.Index points into the list that rndIndex was chosen from at spawn time.
                     Bitmap bmp = animationFiles[data.Index];
 
                     // 性能测量开始

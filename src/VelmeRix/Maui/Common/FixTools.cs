@@ -98,7 +98,8 @@ namespace VelmeRix.Maui.Common
                                     for (int i = 0; i < conditions.Count; i++)
                                     {
                                         string condition = conditions[i];
-                                        char fixPosWord = item.Syntax.Replace("#", "")[i];
+                                        // The i-th condition belongs to the i-th non-empty segment of the syntax.
+                                        char fixPosWord = item.Syntax.Split('#', StringSplitOptions.RemoveEmptyEntries)[i][0];
                                         char matchWord = value[i];
                                         if (string.IsNullOrEmpty(condition) && fixPosWord != matchWord)
                                         {
@@ -134,7 +135,6 @@ namespace VelmeRix.Maui.Common
                                         str = str.Replace(value, item.Chinese);
                                     }
 
-                                    isConfitionMatch = true;
                                     if (isConfitionMatch)
                                     {
                                         haveFixed = isConfitionMatch;

@@ -91,7 +91,7 @@ namespace VelmeRix.Maui.Common
                                     flag--;
                                 }
 
-                                if (backSpaceCount > 0 && v.Length > backSpaceCount + flag)
+                                if (backSpaceCount > 0 && v.Length >= backSpaceCount + flag)
                                 {
                                     v = v.Remove(v.Length - backSpaceCount - flag, backSpaceCount);
                                 }

@@ -253,6 +253,10 @@ public class IniTools
     /// <param name="value"></param>
     public static void WriteValue(string section, string key, string value)
     {
+        // Section and key are stored in lower case, as the parse stores them and the reads look
+        // them up.
+        section = section.ToLower();
+        key = key.ToLower();
         if (_data.ContainsKey(section))
         {
             var tempColl = _data[section];

@@ -107,7 +107,7 @@ internal class KeyboardLoader
             //找到了配色包方案
             var options = new ReaderOptions();
             options.ArchiveEncoding.Default = System.Text.Encoding.Default;
-            ZipArchive __archive = ZipArchive.Open(scheme_xpa_file_name, options);
+            using ZipArchive __archive = ZipArchive.Open(scheme_xpa_file_name, options);
             foreach (var entry in __archive.Entries)
             {
                 var ext = System.IO.Path.GetExtension(entry.Key);
@@ -190,7 +190,7 @@ internal class KeyboardLoader
         {
             var options = new ReaderOptions();
             options.ArchiveEncoding.Default = System.Text.Encoding.Default;
-            ZipArchive __archive = ZipArchive.Open(xpa_file_name, options);
+            using ZipArchive __archive = ZipArchive.Open(xpa_file_name, options);
 
             foreach (var entry in __archive.Entries)
             {
@@ -546,7 +546,7 @@ internal class KeyboardLoader
                             // Right-aligned grid keys are placed inward from the right edge, after
                             // subtracting the offset already used.
                             key.X = keyboard.Width - key.PaddingRight - ConfigManager.Current.PaddingRight - key.Width - spare_width2;
-                            if (row == 0)
+                            if (row == 0 && spare_width2 == 0)
                                 spare_width2 = ConfigManager.Current.PaddingRight;
                             spare_width2 += key.Width + key.HGap + key.PaddingRight;
                         }
@@ -927,7 +927,7 @@ internal class KeyboardLoader
             }
             else
             {
-                key.Height = IniTools.ReadValue<int>(section, "height");
+                key.Height = height.ToInt32();
                 key.Height = Dpi2px(key.Height);
             }
 

@@ -61,6 +61,7 @@ public partial class SkinSettingPage : ContentPage
         }
         catch(Exception exception)
         {
+            CommunityToolkit.Maui.Alerts.Toast.Make("加载皮肤列表出现异常!\r\n原因为:" + exception.Message).Show();
         }
     }
 

@@ -236,9 +236,9 @@ public partial class SyncSettingPage : ContentPage
 		try
 		{
 			global::Android.Net.Uri uri = global::Android.Net.Uri.Empty;
-			// Above API 24 a FileProvider content URI is used. Its authority is the lower-cased
+			// From API 24 a FileProvider content URI is used. Its authority is the lower-cased
 			// package name plus ".fileProvider".
-			if ((int)Build.VERSION.SdkInt > 24)
+			if ((int)Build.VERSION.SdkInt >= 24)
 			{
 				uri = AndroidX.Core.Content.FileProvider.GetUriForFile(Android.App.Application.Context,
 				                                                       AppInfo.Current.PackageName.ToLower() + ".fileProvider",
