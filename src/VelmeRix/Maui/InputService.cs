@@ -478,7 +478,7 @@ namespace VelmeRix.Maui
                 {
                     foreach (var key in embedKeys)
                     {
-                        _embedTypes.Add(key, IniTools.ReadValue<int>("embed", key));
+                        _embedTypes[key] = IniTools.ReadValue<int>("embed", key);
                     }
                 }
                 var keyboardKeys = IniTools.ReadKeys("keyboardtype", true);
@@ -486,7 +486,7 @@ namespace VelmeRix.Maui
                 {
                     foreach (var key in keyboardKeys)
                     {
-                        _keyboardTypes.Add(key, IniTools.ReadValue<int>("keyboardtype", key));
+                        _keyboardTypes[key] = IniTools.ReadValue<int>("keyboardtype", key);
                     }
                 }
                 var quickTextKeys = IniTools.ReadKeys("quicktext", true);
@@ -494,7 +494,7 @@ namespace VelmeRix.Maui
                 {
                     foreach (var key in quickTextKeys)
                     {
-                        _quickTexts.Add(key, IniTools.ReadValue("quicktext", key));
+                        _quickTexts[key] = IniTools.ReadValue("quicktext", key);
                     }
                 }
                 var dKeys = IniTools.ReadKeys("directhandler", true);
@@ -502,7 +502,7 @@ namespace VelmeRix.Maui
                 {
                     foreach (var key in dKeys)
                     {
-                        _directKeyHandler.Add(key, IniTools.ReadValue<int>("directhandler", key));
+                        _directKeyHandler[key] = IniTools.ReadValue<int>("directhandler", key);
                     }
                 }
 
@@ -511,7 +511,7 @@ namespace VelmeRix.Maui
                 {
                     foreach (var key in autyKeys)
                     {
-                        _usedassisttype.Add(key, IniTools.ReadValue("usedassisttype", key));
+                        _usedassisttype[key] = IniTools.ReadValue("usedassisttype", key);
                     }
                 }
 
@@ -520,7 +520,7 @@ namespace VelmeRix.Maui
                 {
                     foreach (var key in autyKeys1)
                     {
-                        _usedassisttype1.Add(key, IniTools.ReadValue("usedassisttype1", key));
+                        _usedassisttype1[key] = IniTools.ReadValue("usedassisttype1", key);
                     }
                 }
 
@@ -529,7 +529,7 @@ namespace VelmeRix.Maui
                 {
                     foreach (var key in autyKeys2)
                     {
-                        _usedassisttype2.Add(key, IniTools.ReadValue("usedassisttype2", key));
+                        _usedassisttype2[key] = IniTools.ReadValue("usedassisttype2", key);
                     }
                 }
 
@@ -538,7 +538,7 @@ namespace VelmeRix.Maui
                 {
                     foreach (var key in autyKeys3)
                     {
-                        _usedassisttype3.Add(key, IniTools.ReadValue("usedassisttype3", key));
+                        _usedassisttype3[key] = IniTools.ReadValue("usedassisttype3", key);
                     }
                 }
             }
@@ -2653,7 +2653,7 @@ namespace VelmeRix.Maui
         {
             try
             {
-                CurrentInputConnection.CommitText(_buffer, _buffer.Length);
+                CurrentInputConnection.CommitText(_buffer, 1);
                 _buffer = string.Empty;
                 ResetImeEngineState();
                 if(_candiView!=null)
@@ -3077,7 +3077,7 @@ namespace VelmeRix.Maui
                 }
             }
 
-            if (ConfigManager.Current.EnableQuan)
+            if (ConfigManager.Current.EnableQuan && item.Length == 1)
             {
                 var index = " +-*/,.#&$'<>%_`^{}()[]:~|abcdefghijklmnopqrstuvwxyz1234567890ABCDEFGHIJKLMNOPQRSTUVWXYZ@\\".IndexOf(item, StringComparison.Ordinal);
                 if (index >= 0)
@@ -3547,7 +3547,7 @@ namespace VelmeRix.Maui
         {
             ClearScreen();
             var conn = CurrentInputConnection;
-            var content = conn.GetExtractedText(new ExtractedTextRequest(), GetTextFlags.None).Text.ToString();
+            var content = conn.GetExtractedText(new ExtractedTextRequest(), GetTextFlags.None)?.Text?.ToString();
             if (!string.IsNullOrEmpty(content))
             {
                 conn.SetSelection(content.Length, content.Length);
@@ -3863,6 +3863,7 @@ namespace VelmeRix.Maui
 
             if (ConfigManager.Current.FixScroll && detailView != null)
             {
+                detailView.Touch -= DetailViewOnTouch;
                 detailView.Touch += DetailViewOnTouch;
             }
         }
@@ -4021,7 +4022,7 @@ namespace VelmeRix.Maui
                 }
             }
             DisposeSubLayout();            
-            _keyboardIndex = _candiView != null && _candiView.IsEngMode ? KeyboardLoader.KeyboardTypes[2] : 0;
+            _keyboardIndex = _candiView != null && _candiView.IsEngMode ? KeyboardLoader.KeyboardTypes[1] : 0;
             if(!IsHardwareKeyboard || ShowSoftKeyboard)
             {
                 ShowView(ShowViewType.MainKeyboard, true, _keyboardIndex);

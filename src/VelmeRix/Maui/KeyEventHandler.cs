@@ -310,7 +310,7 @@ namespace VelmeRix.Maui
             //up
             else if (e.Action == KeyEventActions.Up)
             {
-                Android.Util.Log.Error("VelmeRix", $"press key:{keyCode}," + keyChar);
+                Android.Util.Log.Error("VelmeRix", "press key");
                 //英文 lShift
                 if (ConfigManager.Current.KEY_ENG.Contains(keyChar))
                 {

@@ -260,7 +260,7 @@ public partial class MainPage : ContentPage
             {
                 // Returning true consumes the back press; the pop itself runs without being
                 // awaited.
-                Task.Run(async () => { return await Navigation.PopModalAsync(); });
+                Navigation.PopModalAsync();
                 return true;
             }
 
@@ -483,7 +483,7 @@ public partial class MainPage : ContentPage
             }
             catch (Exception exception)
             {
-                
+                throw;
             }
         }
 
