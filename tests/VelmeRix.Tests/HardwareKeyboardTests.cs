@@ -30,7 +30,19 @@ public class HardwareKeyboardTests
             Assert.True(keyboard.Command("keys ,")); // 中文使用英文标点
             Assert.True(keyboard.Command("keys nihao"));
             Assert.True(keyboard.Command("press space"));
-            Assert.True(keyboard.Command("keys wo"));
+            // The system log, which other apps may read, does not get the typed keys.
+            var log = new StringWriter();
+            var stderr = Console.Error;
+            Console.SetError(log);
+            try
+            {
+                Assert.True(keyboard.Command("keys wo"));
+            }
+            finally
+            {
+                Console.SetError(stderr);
+            }
+            Assert.DoesNotMatch("[WwOo]", log.ToString());
             var window = PopupWindow.Showing.OfType<FloatCandiView>().Single();
             Assert.Contains("我 握 卧", TestPhone.Printed(keyboard.Print));
             Assert.Equal(40 + 22 + 2 * 44, window.X); // at the cursor after ,你好, on the line above it

@@ -61,4 +61,33 @@ public class PanelTests
         Run(screen, "touch 剪贴板", "swipe 2 left", "swipe 1 left");
         Assert.Contains("panel: 1.📌甲", TestPhone.Printed(screen.Print));
     }
+
+    /// <summary>
+    /// Job 8 with full-width mode and a skin whose English keyboard has the clipboard key (password fields get the
+    /// number keyboard): a pasted clip stays as copied, the panel returns to the English keyboard it was opened from.
+    /// </summary>
+    [Fact]
+    public void ClipsPasteAsCopiedInFullWidthModeAndPanelsReturnToEnglish()
+    {
+        var basePath = TestPhone.BootShipped();
+        var ini = Path.Combine(basePath, "pinyin", "ime.android.ini");
+        File.WriteAllText(ini, File.ReadAllText(ini).Replace("[ime]\n", "[ime]\nquanjiao=1\n"));
+        File.Copy(Path.Combine(basePath, "skins", "default.xpa"), Path.Combine(basePath, "skins", "clip.xpa"));
+        File.WriteAllText(Path.Combine(basePath, "ime.ini"), File.ReadAllText(Path.Combine(basePath, "ime.ini")).Replace("android=default.xpa", "android=clip.xpa"));
+        using (var skin = System.IO.Compression.ZipFile.Open(Path.Combine(basePath, "skins", "clip.xpa"), System.IO.Compression.ZipArchiveMode.Update))
+        {
+            var entry = skin.GetEntry("skin.ini");
+            string text;
+            using (var reader = new StreamReader(entry.Open()))
+                text = reader.ReadToEnd();
+            entry.Delete();
+            using var writer = new StreamWriter(skin.CreateEntry("skin.ini").Open());
+            writer.Write(text.Replace("[type]\n0=2\n1=2\n2=2\n", "[type]\n0=2\n1=2\n2=5\n") + "\n[en_4_7]\nlabel=剪贴板\ncode=-4\ncmd=1\ncmdstr=$cmd(showclipboard)\n");
+        }
+        var screen = StartKeyboard(extract: false);
+        Run(screen, "copy 123", "touch 剪贴板", "item 1");
+        Assert.Equal("123", screen.Field.Text);
+        Run(screen, "touch 中/英", "touch 剪贴板", "menu 返回");
+        Assert.Equal("en", VelmeRix.Maui.Common.KeyboardLoader.Keyboards[screen.KeyboardIndex].Name);
+    }
 }
