@@ -240,7 +240,8 @@ public partial class ConfigManager
                     }
                     var fpath = baseUri + file.Replace(BASE_PATH, "").Replace("\\", "/");
                     //upload
-                    var ures = client.PutFile(WebDavServer + fpath, File.OpenRead(file)).Result;
+                    using var fileStream = File.OpenRead(file);
+                    var ures = client.PutFile(WebDavServer + fpath, fileStream).Result;
                     if (ures.IsSuccessful)
                     {
                         log(Path.GetFileName(file) + ",已上传!");
@@ -393,6 +394,7 @@ public partial class ConfigManager
                         }
 
                         var fileResponse = client.GetRawFile(r.Uri).Result;
+                        using var responseStream = fileResponse.Stream;
                         if (fileResponse.IsSuccessful)
                         {
                             // The body is buffered fully in memory in 1 KB reads, because the MD5
@@ -578,10 +580,14 @@ public partial class ConfigManager
         {
             try
             {
-                var cann = element.ElementFromCollection1.Value;
+                string cann = string.Empty;
                 string oann = string.Empty;
-                // A Delete element has no counterpart in the server file, so its second value is
-                // read only for the other operations.
+                // An Insert element has no counterpart in the local file and a Delete element none
+                // in the server file, so each side's value is read only where it exists.
+                if (element.Operation != DiffLib.DiffOperation.Insert)
+                {
+                    cann = element.ElementFromCollection1.Value;
+                }
                 if (element.Operation != DiffLib.DiffOperation.Delete)
                 {
                     oann = element.ElementFromCollection2.Value;

@@ -15,17 +15,19 @@ namespace DiffLib
         Modify
     }
 
-    // Value is default(T) where the side has no element (the code reads it for every operation).
+    // Reading Value where the side has no element throws, as DiffLib's Option does.
     public struct Option<T>
     {
+        private readonly T value;
+
         public Option(T value)
         {
-            Value = value;
+            this.value = value;
             HasValue = true;
         }
 
         public bool HasValue { get; }
-        public T Value { get; }
+        public T Value => HasValue ? value : throw new System.InvalidOperationException("Option has no value");
     }
 
     public struct DiffSection
