@@ -214,7 +214,8 @@ public static class ClassExtensions
                         // yet.
                         doc = docTree.CreateFile("*/*", subPath);
                     }
-                    using (var stream = Android.App.Application.Context.ContentResolver.OpenOutputStream(doc.Uri))
+                    // "wt" truncates an existing file, so shorter content leaves no old bytes behind.
+                    using (var stream = Android.App.Application.Context.ContentResolver.OpenOutputStream(doc.Uri, "wt"))
                     {
                         using (var sWriter = new StreamWriter(stream, System.Text.Encoding.UTF8))
                         {
@@ -334,7 +335,7 @@ public static class ClassExtensions
     public static float Sp2Dp(this float spValue)
     {
         DisplayMetrics dm = Android.App.Application.Context.Resources.DisplayMetrics;
-        return (spValue * dm.Density + 0.5f);
+        return spValue * dm.ScaledDensity / dm.Density;
     }
 
     /// <summary>
@@ -395,8 +396,8 @@ public static class ClassExtensions
         }
         else if (color.StartsWith("0x"))
         {
-            // HexStringToInt32 needs at least 8 hex digits. On a little-endian device the bytes
-            // are reversed: "0x11223344" gives 0x44332211.
+            // The digits are read as an ARGB number: "0xFF112233" is 0xFF112233, and "0x112233"
+            // is 0x00112233.
             return new Android.Graphics.Color(HexStringToInt32(color.Substring(2)));
         }
         else if (color.Contains("."))
@@ -688,14 +689,14 @@ public static class ClassExtensions
     }
 
     /// <summary>
-    /// Spaces are removed and an odd length is left-padded with "0". Pairs become bytes in string
-    /// order, and BitConverter reads the first four in machine order. For example "01000000" gives
-    /// 1. Fewer than four bytes throws, as does any non-hex digit.
+    /// Spaces are removed and the digits are left-padded with "0" to eight. Pairs become bytes in
+    /// string order and are read as a big-endian number, so "01000000" gives 0x01000000 and "1F"
+    /// gives 31. Of more than eight digits the last eight count. Any non-hex digit throws.
     /// </summary>
     public static int HexStringToInt32(this string str)
     {
         if (string.IsNullOrEmpty(str)) return 0;
-        str = str.Replace(" ", "");
+        str = str.Replace(" ", "").PadLeft(8, '0');
         int num = (str.Length % 2 == 0 ? (str.Length / 2) : ((str.Length + 1) / 2));
         var bytearr = new byte[num];
 
@@ -707,11 +708,13 @@ public static class ClassExtensions
         {
             bytearr[i] = (byte)Convert.ToInt16(str.Substring(i * 2, 2), 16);
         }
+        if (BitConverter.IsLittleEndian) Array.Reverse(bytearr);
         return BitConverter.ToInt32(bytearr);
     }
 
     /// <summary>
-    /// Same as HexStringToInt32 but needs at least eight bytes (16 hex digits).
+    /// Pairs become bytes in string order, and BitConverter reads the first eight in machine order.
+    /// Fewer than eight bytes (16 hex digits) throws.
     /// </summary>
     public static long HexStringToLong(this string str)
     {

@@ -248,6 +248,10 @@ public class SyncPageTests
             Assert.True(app.Command("tap 设置用户目录"));
             Assert.True(app.Command("answer " + folder));
             Assert.Equal(["aa\t工"], "$userpath$/words.txt".ReadAllLines());
+            // A file of the user folder written again with fewer lines holds only those.
+            "$userpath$/words.txt".WriteAllLines(["aa\t工", "bb\t了"]);
+            "$userpath$/words.txt".WriteAllLines(["cc\t以"]);
+            Assert.Equal(["cc\t以"], "$userpath$/words.txt".ReadAllLines());
             Assert.True(app.Command("tap 设置用户目录"));
             Assert.True(app.Command("no"));
             Assert.True(app.Command("back"));

@@ -18,7 +18,8 @@ namespace Android.Content
         internal readonly List<(Uri Uri, bool Descendants, ContentObserver Observer)> observers = new List<(Uri, bool, ContentObserver)>();
 
         public Stream OpenInputStream(Uri uri) => File.OpenRead(uri.Path);
-        public Stream OpenOutputStream(Uri uri) => File.Create(uri.Path);
+        /// <summary>As a document provider opens it: "w" writes from the start and keeps what lies past the new end, "wt" truncates.</summary>
+        public Stream OpenOutputStream(Uri uri, string mode) => mode.Contains('t') ? File.Create(uri.Path) : File.OpenWrite(uri.Path);
 
         public void TakePersistableUriPermission(Uri uri, ActivityFlags modeFlags) { }
 
