@@ -92,10 +92,11 @@ public static class ShardedInternPool
         if (shards[idx].TryGetValue(str, out var existing))
             return existing;
 
-        // The first caller gets its own string back; later equal strings get the stored copy.
+        // Every caller, the first included, gets the stored copy, which is also the key, so the
+        // pool holds one instance of each string.
         var copy = new string(str.AsSpan());
-        shards[idx][str] = copy;
-        return str;
+        shards[idx][copy] = copy;
+        return copy;
     }
 
     private static string InternFrozen(string str)

@@ -24,7 +24,8 @@ public class SyncClipTools
 			_client = new UdpClient(new IPEndPoint(IPAddress.Any, _port));
 			_client.BeginReceive(EndReceive, null);
 		}
-		catch (Exception) {
+		catch (Exception ex) {
+			ConfigManager.Logger?.Log($"剪贴板同步监听失败:{_port}", ex);
 		}
 
 		_callback = callback;

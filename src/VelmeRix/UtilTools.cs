@@ -196,10 +196,9 @@ public class UtilTools
         }
         catch (Exception)
         {
+            throw;
         }
 
-        // If the request stream could not be opened, the upload is dropped without any error
-        // reaching the caller.
         if (requestStream == null) return;
 
         // 写入开始边界符  
@@ -227,8 +226,10 @@ public class UtilTools
 
             var stream2 = responese.GetResponseStream();
             var reader = new StreamReader(stream2);
-            // The response body is read to the end and discarded; response errors are swallowed.
+            // The response body is read to the end and discarded, and the response is closed; a
+            // failure closes it too and reaches the caller.
             reader.ReadToEnd();
+            responese.Close();
             return;
         }
         catch (Exception e)
@@ -238,6 +239,7 @@ public class UtilTools
                 responese.Close();
                 responese = null;
             }
+            throw;
         }
         finally
         {

@@ -107,9 +107,8 @@ public class UtilTools
       }
       catch (Exception ex)
       {
+         throw;
       }
-      // If GetRequestStream threw, requestStream is still null and this line throws
-      // NullReferenceException.
       requestStream!.Write(boundarybytes, 0, boundarybytes.Length);
 
       // paramName and fileName are inserted into the quoted header exactly as given, so a quote
@@ -132,12 +131,13 @@ public class UtilTools
       WebResponse wresponse = null!;
       try
       {
-         // The response body is read and then discarded, and any failure here is swallowed, so
-         // callers cannot detect a failed upload.
+         // The response body is read and then discarded, and the response is closed. A failure
+         // closes the response too and reaches the caller.
          wresponse = request.GetResponse();
          Stream stream2 = wresponse.GetResponseStream();
          StreamReader reader2 = new StreamReader(stream2);
          var res = reader2.ReadToEnd();
+         wresponse.Close();
       }
       catch (Exception ex)
       {
@@ -146,6 +146,7 @@ public class UtilTools
             wresponse.Close();
             wresponse = null!;
          }
+         throw;
       }
       finally
       {
