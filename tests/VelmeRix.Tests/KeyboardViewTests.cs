@@ -71,20 +71,4 @@ public class KeyboardViewTests
         Touch(screen, "⇧", "x", "英/中", "n", "i", "空格");
         Assert.Equal("，@18.5hiKoOKx你", screen.Field.Text);
     }
-
-    /// <summary>Job 1: a colour scheme gives its key colour as 0x ARGB numbers, of eight digits and of six.</summary>
-    [Fact]
-    public void ColourSchemeHexColoursColourTheKeys()
-    {
-        var basePath = TestPhone.BootShipped();
-        using (var scheme = System.IO.Compression.ZipFile.Open(Path.Combine(basePath, "skins", "default.xp"), System.IO.Compression.ZipArchiveMode.Update))
-        {
-            scheme.GetEntry("color.ini")!.Delete();
-            using var writer = new StreamWriter(scheme.CreateEntry("color.ini").Open());
-            writer.Write("[color]\nkey=0xFF1A73E8,0x3C3D40\n");
-        }
-        var screen = new KeyboardScreen();
-        screen.Start();
-        Assert.Equal([unchecked((int)0xFF1A73E8), 0x3C3D40], KeyboardLoader.Keyboards[screen.KeyboardIndex].BtnBackColor.Select(c => c.ToArgb()));
-    }
 }

@@ -59,9 +59,10 @@ public class PagesTests
     }
 
     /// <summary>
-    /// Job 15: a base switch, a skin picked, a padding prompt and an about link write and do what they say; the keyboard
-    /// started afterwards (a new service process) reads them back: 简繁转换 turns 这 into 這, the picked skin is shown,
-    /// and with 显示候选 off there is no candidate bar until the switch is on again.
+    /// Job 15: a base switch, a skin and a colour scheme picked, a padding prompt and an about link write and do what they
+    /// say; the keyboard started afterwards (a new service process) reads them back: 简繁转换 turns 这 into 這, the picked
+    /// skin is shown in the scheme's 0x ARGB colours, and with 显示候选 off there is no candidate bar until the switch is
+    /// on again.
     /// </summary>
     [Fact]
     public void SettingPagesWriteTheirKeysAndTheKeyboardFollows()
@@ -69,9 +70,13 @@ public class PagesTests
         var (app, basePath) = Open();
         using var _app = app;
         File.Copy(Path.Combine(basePath, "skins", "default.xpa"), Path.Combine(basePath, "skins", "blue.xpa"));
+        using (var scheme = System.IO.Compression.ZipFile.Open(Path.Combine(basePath, "skins", "hex.xp"), System.IO.Compression.ZipArchiveMode.Create))
+        using (var writer = new StreamWriter(scheme.CreateEntry("color.ini").Open()))
+            writer.Write("[color]\nkey=0xFF1A73E8,0x3C3D40\n");
         Assert.Contains("简繁转换 [on]", Run(app, "tap 基本设置", "toggle 简繁转换"));
         Assert.Contains("显示候选 [off]", Run(app, "toggle 显示候选"));
         Assert.Contains("‹blue.xpa›", Run(app, "back", "default-ime on", "tap 皮肤设置", "pick blue.xpa"));
+        Assert.Contains("‹hex.xp›", Run(app, "pick hex.xp"));
         Assert.Contains("键盘左边距 · 10" + Environment.NewLine, Run(app, "tap 键盘左边距", "answer 10"));
         Assert.Contains("~ opened: android.intent.action.VIEW https://velmerix.example/", Run(app, "back", "tap 关于", "tap 官网:https://velmerix.example"));
         var ini = File.ReadAllText(Path.Combine(basePath, "pinyin", "ime.android.ini"));
@@ -86,6 +91,7 @@ public class PagesTests
         keyboard.Start();
         TestPhone.Idle();
         Assert.Equal("blue.xpa", ConfigManager.ActiveSkinName);
+        Assert.Equal([unchecked((int)0xFF1A73E8), 0x3C3D40], VelmeRix.Maui.Common.KeyboardLoader.Keyboards[0].BtnBackColor.Select(c => c.ToArgb()));
         Assert.True(ConfigManager.Current.EnableHansToHant);
         keyboard.Command("type zhe");
         Assert.Equal("這", ImeEngine.Current.CandiList[0].Chinese);
