@@ -668,7 +668,7 @@ public partial class ConfigManager
                     {
                         pos = posStr.Split('-')[1].ToInt32() - 1;
                     }
-                    var list = mabiao.Search(rawCode, int.MaxValue, false, true).ToList();
+                    var list = mabiao.Search(rawCode, int.MaxValue, false, true)?.ToList() ?? [];
                     if(list.Any())
                     {
                         // Replacing and deleting apply only to TrieTreeDb tables. For other table
@@ -677,16 +677,16 @@ public partial class ConfigManager
                         {
                             if(isDelete)
                             {
-                                mabiao.Remove(item.Code, item.Chinese);
+                                mabiao.Remove(rawCode, item.Chinese);
                             }
-                            else
+                            else if(pos < list.Count)
                             {
-                                trieDb.MbItems[list[pos].Index].Chinese = item.Chinese;
+                                list[pos].Chinese = item.Chinese;
                             }
 
                         }
                     }
-                    else
+                    else if(!isDelete)
                     {
                         // The new item's Index is offset by the table's MaxCount, for example 5 +
                         // 1000 = 1005, so it sorts after the entries already loaded.
@@ -712,9 +712,9 @@ public partial class ConfigManager
         {
             if(fileName.EndsWith("type=sogou"))
             {
-                // Sogou downloads and local .scel files are converted on a background task and
-                // this method returns at once. _fixmb keeps growing and is written to the binary
-                // file after LoadDict has finished, and conversion errors are swallowed.
+                // Sogou downloads and local .scel files are converted on a background task that
+                // this method waits for, so _fixmb is whole before the next fix file is read and
+                // before it is written to the binary file. Conversion errors are swallowed.
                 Task.Run(async () =>
                 {
                     try
@@ -725,7 +725,7 @@ public partial class ConfigManager
                     catch(System.Exception)
                     {
                     }
-                });
+                }).Wait();
                 return;
             }
             // Other web addresses are fetched synchronously, blocking the caller. Lines are split
@@ -746,8 +746,8 @@ public partial class ConfigManager
         }
         else
         {
-            var path = Path.Combine(BASE_PATH, ActiveSchemeName, fileName);
-            if(!File.Exists(path))
+            var path = Path.Combine(BASE_PATH, ActiveSchemeName, fileName).RawFilePath(fileName);
+            if(!fileName.StartsWith("$userpath$") && !File.Exists(path))
             {
                 return;
             }
@@ -763,7 +763,7 @@ public partial class ConfigManager
                     catch(System.Exception)
                     {
                     }
-                });
+                }).Wait();
                 return;
             }
             var lines = path.ReadAllLines();

@@ -205,7 +205,7 @@ public partial class ConfigManager
                 }
                 // This is the next field without its leading shared token, used when the expanded
                 // code already ends with the shared character.
-                string addChinese = array[i + 1].Substring(3).Replace("[", "").Replace("]", "");
+                string addChinese = string.IsNullOrEmpty(trdChar) ? string.Empty : array[i + 1].Substring(3).Replace("[", "").Replace("]", "");
                 //解析可能的变化
                 OptionPrefix opitonPrefix = new OptionPrefix();
                 bool hasStart = false;
@@ -974,7 +974,7 @@ public partial class ConfigManager
                                 MaBiaoItem itemCn = new MaBiaoItem();
                                 itemCn.Chinese = mbTmp[j];
                                 itemCn.Code = mbTmp[codeColumn];
-                                item.Index = db.MaxCount + startPos;
+                                itemCn.Index = db.MaxCount + startPos;
                                 itemCn.Type = type;
                                 db.Add(itemCn);
                             }
@@ -1016,7 +1016,7 @@ public partial class ConfigManager
                                 MaBiaoItem itemCn = new MaBiaoItem();
                                 itemCn.Chinese = mbTmp[j];
                                 itemCn.Code = mbTmp[codeColumn];
-                                item.Index = db.MaxCount + startPos;
+                                itemCn.Index = db.MaxCount + startPos;
                                 itemCn.Type = type;
                                 db.Add(itemCn);
                             }
@@ -1098,7 +1098,7 @@ public partial class ConfigManager
                                 itemCn.Chinese = mbTmp[j];
                                 itemCn.Code = mbTmp[codeColumn];
                                 itemCn.Type = type;
-                                item.Index = db.MaxCount + startPos;
+                                itemCn.Index = db.MaxCount + startPos;
                                 db.Add(itemCn);
                             }
                         }

@@ -1650,9 +1650,10 @@ public partial class ConfigManager
             #region 首字母特殊映射
             // Lead remapping must run after the tables are loaded, because it edits LeadKeys and
             // LeadDb, which that step fills. Keys and values are key codes. Code 0, whether
-            // missing or unparsable, skips the entry.
+            // missing or unparsable, skips the entry. Before any table is loaded there is nothing
+            // to remap.
             var leadkeys = IniTools.ReadKeys("lead_map", true);
-            if (leadkeys != null && leadkeys.Length > 0)
+            if (leadkeys != null && leadkeys.Length > 0 && MabiaoFileConfig != null)
             {
                 foreach (var item in leadkeys)
                 {

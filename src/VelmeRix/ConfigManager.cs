@@ -169,9 +169,6 @@ public partial class ConfigManager
             {
                 var temps = assists.Where(item => _instance.AssistToMainTypes.Contains(item.Type));
                 mains = [.. mains.Concat(temps)];
-            }
-            else
-            {
                 assists = assists.Where(item => !_instance.AssistToMainTypes.Contains(item.Type)).ToList();
             }
             _instance.SerializeObjToBinFile(ASSIST_WORD_BIN_NAME, assists);

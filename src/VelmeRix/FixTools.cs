@@ -108,13 +108,20 @@ public class FixTools
                     // Loaded from MainSingleWords once and kept in the static field.
                     _singleWordMb ??= ConfigManager.Current.MainSingleWords;
                     haveFixSucess = true;
+                    var segments = item.Syntax.Split('#', StringSplitOptions.RemoveEmptyEntries);
+                    var position = 0;
                     for (var i = 0; i < singleWordCodeList.Count; i++)
                     {
                         var code = singleWordCodeList[i];
-                        // Pairs the i-th segment with the i-th char of Syntax without '#' and the
-                        // i-th char of the match.
-                        var k = item.Syntax.Replace("#", "")[i];
-                        var matchWord = matchWordString[i];
+                        // Pairs the i-th segment with the chars of the match it covers: a '_'
+                        // group passes whatever it holds, other segments cover one char.
+                        if (segments[i].Contains('_'))
+                        {
+                            position += segments[i].Count(c => c == '_');
+                            continue;
+                        }
+                        var k = segments[i][0];
+                        var matchWord = matchWordString[position++];
 
                         if (string.IsNullOrEmpty(code) && (k != matchWord))
                         {
@@ -125,7 +132,7 @@ public class FixTools
                         {
                             // A matched char passes when any of its table entries has a code
                             // containing the segment.
-                            var m = _singleWordMb.Where(t => t.Chinese == matchWord.ToString());
+                            var m = _singleWordMb?.Where(t => t.Chinese == matchWord.ToString());
                             if(m == null)
                             {
                                 haveFixSucess = false;
@@ -139,6 +146,10 @@ public class FixTools
                                     haveFixSucess = true;
                                     break;
                                 }
+                            }
+                            if (!haveFixSucess)
+                            {
+                                break;
                             }
                         }
                     }
@@ -158,7 +169,6 @@ public class FixTools
                         // The whole result becomes the replacement, not only the matched span.
                         resultString = item.Chinese;
                     }
-                    haveFixSucess = true;
                     if (haveFixSucess)
                     {
                         haveFixed = haveFixSucess;

@@ -291,9 +291,9 @@ public class HistoryInput
 			}
 			if (TempDictionary.TryGetValue(code, out var value2))
 			{
-				if (!value2.Contains(itemStr))
+				if (value2.Contains(itemStr))
 				{
-					return;
+					continue;
 				}
 				value2.Add(itemStr);
 			}

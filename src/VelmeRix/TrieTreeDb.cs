@@ -16,7 +16,7 @@ namespace VelmeRix
         /// <summary>
         /// Removes every item at the code's node whose Chinese matches. Only node references are
         /// dropped. MbItems keeps the entries, so other indexes keep their positions and MaxCount
-        /// still counts them.
+        /// still counts them. A code with no node removes nothing.
         /// </summary>
         public void Remove(string code, string chinese)
         {
@@ -28,9 +28,13 @@ namespace VelmeRix
                 {
                     return;
                 }
-                if (node.ChildNode.TryGetValue(index, out var item))
+                if (node.ChildNode != null && node.ChildNode.TryGetValue(index, out var item))
                 {
                     node = item;
+                }
+                else
+                {
+                    return;
                 }
             }
             if (node.MbItemIndexs.Length > 0)
@@ -362,7 +366,7 @@ namespace VelmeRix
                         {
                             // Records the consumed keys. For example, "abcd" reduced to "cd"
                             // records "ab", and a fully consumed run records the whole of it.
-                            codes.Add(!string.IsNullOrEmpty(text) ? tempText.Replace(text, "") : tempText);
+                            codes.Add(!string.IsNullOrEmpty(text) ? tempText.Remove(tempText.Length - text.Length) : tempText);
                         }
                     }
                     if (string.IsNullOrEmpty(text))

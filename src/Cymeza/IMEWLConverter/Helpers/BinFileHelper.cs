@@ -11,42 +11,42 @@ namespace Cymeza.IMEWLConverter.Helpers
         public static Int16 ReadInt16(System.IO.Stream fs)
         {
             var buffer = new byte[2];
-            fs.Read(buffer, 0, 2);
+            fs.ReadExactly(buffer, 0, 2);
             return BitConverter.ToInt16(buffer, 0);
         }
 
         public static Int32 ReadInt32(System.IO.Stream fs)
         {
             var buffer = new byte[4];
-            fs.Read(buffer, 0, 4);
+            fs.ReadExactly(buffer, 0, 4);
             return BitConverter.ToInt32(buffer, 0);
         }
 
         public static UInt16 ReadUInt16(System.IO.Stream fs)
         {
             var buffer = new byte[2];
-            fs.Read(buffer, 0, 2);
+            fs.ReadExactly(buffer, 0, 2);
             return BitConverter.ToUInt16(buffer, 0);
         }
 
         public static UInt32 ReadUInt32(System.IO.Stream fs)
         {
             var buffer = new byte[4];
-            fs.Read(buffer, 0, 4);
+            fs.ReadExactly(buffer, 0, 4);
             return BitConverter.ToUInt32(buffer, 0);
         }
 
         public static Int64 ReadInt64(System.IO.Stream fs)
         {
             var buffer = new byte[8];
-            fs.Read(buffer, 0, 8);
+            fs.ReadExactly(buffer, 0, 8);
             return BitConverter.ToInt64(buffer, 0);
         }
 
         public static byte[] ReadArray(System.IO.Stream fs, int count)
         {
             var buffer = new byte[count];
-            fs.Read(buffer, 0, count);
+            fs.ReadExactly(buffer, 0, count);
             return buffer;
         }
 
