@@ -104,6 +104,17 @@ public class ImeEngineTests
         }
     }
 
+    /// <summary>A dual entry inside a cut takes the keys it matched, also when the same keys follow.</summary>
+    [Fact]
+    public void ADualEntryInACutTakesTheKeysItMatched()
+    {
+        Boot("empty=2", ("main.txt", "我\tq\n们\tw\n"), ("assoc.txt", "我#门#w#0#0\n"));
+        ImeEngine.Current.ProcessInput("qww", "");
+        Assert.True(ImeEngine.Current.EmptyCuted);
+        Assert.Equal("q w w", ImeEngine.Current.EmptyCutDisplayCode);
+        Assert.Equal("我门们", ImeEngine.Current.CandiList[0].Chinese);
+    }
+
     [Fact]
     public void ALeadKeySearchesItsLeadTable()
     {
@@ -131,6 +142,18 @@ public class ImeEngineTests
         Assert.Equal(new[] { "们" }, Texts(ImeEngine.Current.CandiList));
     }
 
+    /// <summary>A combine line ("&amp;") whose prefix holds options gives the next field to each form of the prefix.</summary>
+    [Fact]
+    public void ACombineLineWithPrefixOptionsAssociatesTheNextField()
+    {
+        Boot("", ("assoc.txt", "我[们|的]&工&&1&0\n"));
+        var keyboard = StartKeyboard();
+        keyboard.Command("type q");
+        keyboard.Command("touch 空格");
+
+        Assert.Equal(new[] { "工" }, Texts(ImeEngine.Current.CandiList));
+    }
+
     [Fact]
     public void AnAutomaticWordIsOfferedSavedWhenChosenAndFoundAfterRestart()
     {
@@ -152,6 +175,45 @@ public class ImeEngineTests
         ConfigManager.Current.LoadConfig();
         ImeEngine.Current.ProcessInput("ra", "");
         Assert.Equal(new[] { "的工" }, Texts(ImeEngine.Current.CandiList));
+    }
+
+    /// <summary>Phrases whose codes collide with an earlier automatic word do not stop the longer ones being coded.</summary>
+    [Fact]
+    public void AutomaticWordsGoOnPastAPhraseWithAnEarlierCode()
+    {
+        Boot();
+        WaitFor(() => !ConfigManager.Current.IsMabiaoLading);
+        var keyboard = StartKeyboard();
+        // 的式 and 的藏 both code raa; 式的藏 codes ara.
+        foreach (var command in new[] { "type r", "touch 空格", "type aa", "touch 空格", "type r", "touch 空格", "type aa", "candi 2", "type ara" })
+        {
+            keyboard.Command(command);
+        }
+        Assert.Equal(new[] { "式的藏" }, Texts(ImeEngine.Current.CandiList));
+    }
+
+    /// <summary>
+    /// Lines of the main table coded x#K-n replace candidate n of x in lead table K, x#K#删 deletes it, and a code K
+    /// lacks gets the word; a slot past the candidates or a delete of a code K lacks changes nothing.
+    /// </summary>
+    [Fact]
+    public void LeadReplacementLinesChangeDeleteOrAddOnlyWhatTheyName()
+    {
+        Boot("", ("lead.txt", "----leadkey=75\n北京\tbj\n背景\tbj\n北极星\tbjx\n"),
+            ("main.txt", Table + "北平\tbj#75-1\n背景\tbj#75#删\n句号\tbj#75-5\n冰箱\tbx#75\n测试\tbjx#75#删\n办\tb#75#删\n"));
+        var lead = ConfigManager.Current.LeadDb[39];
+        Assert.Equal(new[] { "北平" }, Texts(lead.Search("bj", 10, false, true)));
+        Assert.Equal(new[] { "冰箱" }, Texts(lead.Search("bx", 10, false, true)));
+        Assert.Equal(new[] { "北极星" }, Texts(lead.Search("bjx", 10, false, true)));
+        Assert.Empty(lead.Search("b", 10, false, true));
+    }
+
+    [Fact]
+    public void TheExtraWordsOfAMultiWordLineFollowItsFirstWord()
+    {
+        Boot("", ("main.txt", Table + "----muiltcn=1\n甲乙\tjy\t丙丁\t戊己\n"));
+        ImeEngine.Current.ProcessInput("jy", "");
+        Assert.Equal(new[] { "甲乙", "丙丁", "戊己" }, Texts(ImeEngine.Current.FullCandiList));
     }
 
     [Fact]
@@ -247,6 +309,28 @@ public class ImeEngineTests
         ConfigManager.Current.LoadConfig();
         engine.ProcessInput("aa", "");
         Assert.Equal(new[] { "藏", "式", "七" }, Texts(engine.FullCandiList));
+    }
+
+    /// <summary>
+    /// Job 7: a '#' fix rule replaces the text when each segment holds at its own character (a literal after a
+    /// code of several letters too); a failing segment, first or last, leaves the text as committed.
+    /// </summary>
+    [Fact]
+    public void FixRulesReplaceOnlyWhenEverySegmentHolds()
+    {
+        Boot("\n[fix]\nenable=1\nfixlength=8\n[fix_mb]\n1=fix.txt",
+            ("main.txt", Table + "在\tzai\n接\tjie\n见\tjian\n"), ("fix.txt", "zai#见\t再见\nzai#jie\t再接\n"));
+        WaitFor(() => !ConfigManager.Current.IsMabiaoLading);
+        typeof(FixTools).GetField("_singleWordMb", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.SetValue(null, null);
+        var keyboard = StartKeyboard();
+        foreach (var (first, second, field) in new[] { ("zai", "jian", "再见"), ("jian", "jie", "再见见接"), ("jie", "zai", "再见见接接在") })
+        {
+            keyboard.Command("type " + first);
+            keyboard.Command("touch 空格");
+            keyboard.Command("type " + second);
+            keyboard.Command("touch 空格");
+            Assert.Equal(field, keyboard.Field.Text);
+        }
     }
 
     [Fact]
