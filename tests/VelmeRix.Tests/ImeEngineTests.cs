@@ -333,6 +333,23 @@ public class ImeEngineTests
         }
     }
 
+    /// <summary>A fix file named from the user folder ($userpath$, the folder picked on the sync page) is read there.</summary>
+    [Fact]
+    public void AFixFileInTheUserFolderIsRead()
+    {
+        var basePath = Boot("\n[fix]\nenable=1\nfixlength=8\n[fix_mb]\n1=$userpath$/user-fix.txt");
+        var folder = Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(basePath)!, "user")).FullName;
+        File.WriteAllText(Path.Combine(folder, "user-fix.txt"), "我我\t我\n");
+        var editor = Android.App.Application.Context.GetSharedPreferences("DirPermission", Android.Content.FileCreationMode.Private).Edit();
+        editor.PutString("uriTree", folder);
+        editor.Apply();
+        WaitFor(() => !ConfigManager.Current.IsMabiaoLading);
+        ConfigManager.Current.LoadConfig(forceLoad: true);
+
+        Assert.Equal("我", FixTools.AutoFix("我", "我", out var haveFixed, out _));
+        Assert.True(haveFixed);
+    }
+
     [Fact]
     public void Hans2HantTurnsTheCandidatesTraditional()
     {
