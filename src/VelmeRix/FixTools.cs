@@ -15,7 +15,7 @@ public class FixTools
         stopWatch.Start();
         var resultString = originStr + appendStr;
         haveFixed = false;
-        ConfigManager.Logger?.Log("AutoFix Start:" + resultString);
+        ConfigManager.Logger?.Log("AutoFix Start");
         var mbList = ConfigManager.Current.FixMb;
         var fixLength = ConfigManager.Current.FixLength;
         deleteString = string.Empty;
@@ -102,7 +102,7 @@ public class FixTools
                     continue;
                 }
                 var matchWordString = searchMatch.Value;
-                ConfigManager.Logger?.Log("AutoFix Prcoess:" + matchWordString);
+                ConfigManager.Logger?.Log("AutoFix Prcoess");
                 if (isSingleWordMatch)
                 {
                     // Loaded from MainSingleWords once and kept in the static field.
@@ -155,7 +155,7 @@ public class FixTools
                     }
                     if (haveFixSucess)
                     {
-                        ConfigManager.Logger?.Log("AutoFix " + matchWordString + "->" + item.Chinese);
+                        ConfigManager.Logger?.Log("AutoFix " + item.Syntax);
                         // appendStr is cut off the end of deleteString. For example, match "abc"
                         // with appendStr "c" gives "ab".
                         if (!string.IsNullOrEmpty(appendStr) && matchWordString.EndsWith(appendStr))
@@ -183,7 +183,7 @@ public class FixTools
                         // Replace runs on the match alone, so $1 is the '_' group captured in it.
                         fixString = new Regex(regexString).Replace(matchWordString, fixString);
                     }
-                    ConfigManager.Logger?.Log("AutoFix " + matchWordString + "->" + fixString);
+                    ConfigManager.Logger?.Log("AutoFix " + item.Syntax);
                     if (!string.IsNullOrEmpty(appendStr) && matchWordString.EndsWith(appendStr))
                     {
                         deleteString = matchWordString.Substring(0, matchWordString.Length - appendStr.Length);

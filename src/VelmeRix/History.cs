@@ -223,7 +223,7 @@ public class HistoryInput
 		{
 			_inputHistory.RemoveAt(_inputHistory.Count - 1);
 		}
-		ConfigManager.Logger?.Log("-----------histoty add-----------" + item);
+		ConfigManager.Logger?.Log("-----------histoty add-----------");
 		_inputHistory.Insert(0, item);
 		// Counted in text elements, so a surrogate pair counts once. Raw commands are not counted
 		// even though Chinese now holds their output.

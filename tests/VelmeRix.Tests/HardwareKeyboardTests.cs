@@ -30,26 +30,26 @@ public class HardwareKeyboardTests
             Assert.True(keyboard.Command("keys ,")); // 中文使用英文标点
             Assert.True(keyboard.Command("keys nihao"));
             Assert.True(keyboard.Command("press space"));
-            // The system log, which other apps may read, does not get the typed keys.
+            // The system log, which other apps may read, gets neither the typed keys nor the text committed.
             var log = new StringWriter();
             var stderr = Console.Error;
             Console.SetError(log);
             try
             {
                 Assert.True(keyboard.Command("keys wo"));
+                var window = PopupWindow.Showing.OfType<FloatCandiView>().Single();
+                Assert.Contains("我 握 卧", TestPhone.Printed(keyboard.Print));
+                Assert.Equal(40 + 22 + 2 * 44, window.X); // at the cursor after ,你好, on the line above it
+                Assert.InRange(window.Y, 300 - 60, 300);
+                Assert.True(keyboard.Command("press 2"));
+                Assert.Equal(",你好握", field.Text);
+                Assert.False(window.IsShowing);
             }
             finally
             {
                 Console.SetError(stderr);
             }
-            Assert.DoesNotMatch("[WwOo]", log.ToString());
-            var window = PopupWindow.Showing.OfType<FloatCandiView>().Single();
-            Assert.Contains("我 握 卧", TestPhone.Printed(keyboard.Print));
-            Assert.Equal(40 + 22 + 2 * 44, window.X); // at the cursor after ,你好, on the line above it
-            Assert.InRange(window.Y, 300 - 60, 300);
-            Assert.True(keyboard.Command("press 2"));
-            Assert.Equal(",你好握", field.Text);
-            Assert.False(window.IsShowing);
+            Assert.DoesNotMatch("(?m)[wo]\\r?$|握", log.ToString());
             Assert.True(keyboard.Command("keys 0jt")); // 0 is the shipped lead key
             Assert.Contains("→ ← ↑ ↓ ↔", TestPhone.Printed(keyboard.Print));
             Assert.True(keyboard.Command("press space"));

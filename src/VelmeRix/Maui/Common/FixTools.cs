@@ -91,7 +91,7 @@ namespace VelmeRix.Maui.Common
                             if (match.Success)
                             {
                                 string value = match.Value;
-                                Log.Debug("VelmeRix", "AutoFix Prcoess:" + value);
+                                Log.Debug("VelmeRix", "AutoFix Prcoess");
                                 if (hasLas)
                                 {
                                     isConfitionMatch = true;
@@ -131,7 +131,7 @@ namespace VelmeRix.Maui.Common
 
                                     if (isConfitionMatch)
                                     {
-                                        Log.Debug("VelmeRix", "AutoFix " + value + "->" + item.Chinese);
+                                        Log.Debug("VelmeRix", "AutoFix " + item.Syntax);
                                         str = str.Replace(value, item.Chinese);
                                     }
 
@@ -148,7 +148,7 @@ namespace VelmeRix.Maui.Common
                                         Regex regex2 = new Regex(pettern);
                                         f = regex2.Replace(value, f);
                                     }
-                                    Log.Debug("VelmeRix", "AutoFix " + value + "->" + f);
+                                    Log.Debug("VelmeRix", "AutoFix " + item.Syntax);
                                     str = str.Replace(value, f);
                                     isConfitionMatch = true;
                                     if (isConfitionMatch)

@@ -228,6 +228,8 @@ internal class KeyEventHandler
       }
       else if (e.Action == KeyEventActions.Up)
       {
+         Log.Error(InputService.TAG, "press key");
+
          // The English toggle fires before the function-key check, so a toggle key that is also in
          // that list still switches modes.
          if (ConfigManager.Current.KEY_ENG.Contains(key))
