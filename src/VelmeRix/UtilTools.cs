@@ -199,8 +199,6 @@ public class UtilTools
             throw;
         }
 
-        if (requestStream == null) return;
-
         // 写入开始边界符  
         requestStream.Write(beginBoundary, 0, beginBoundary.Length);
 
