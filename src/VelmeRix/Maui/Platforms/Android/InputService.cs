@@ -584,11 +584,10 @@ public class InputService : InputMethodService
 
     public void DealCommit()
     {
-        // These values match EditorInfo's IME_FLAG_NO_ENTER_ACTION (1 << 30), IME_MASK_ACTION
-        // (0xFF) and IME_ACTION_NONE.
-        int flagNoEnterAction = 1073741824;
-        int actionMask = 255;
-        int actionNone = 1;
+        // EditorInfo's IME_FLAG_NO_ENTER_ACTION, IME_MASK_ACTION and IME_ACTION_NONE, as ints.
+        int flagNoEnterAction = (int)ImeFlags.NoEnterAction;
+        int actionMask = (int)ImeAction.ImeMaskAction;
+        int actionNone = (int)ImeAction.None;
         IInputConnection ic = CurrentInputConnection;
         _prevSymbol.Clear();
         // A pending code is committed as plain text, so Enter outputs the raw typed code.
@@ -995,14 +994,14 @@ public class InputService : InputMethodService
         IInputConnection connection = CurrentInputConnection;
         // The ints here are the framework context-menu ids (copy, paste, select all) passed to
         // PerformContextMenuAction.
-        int COPY = 0x00000000 + 16908321;
+        int COPY = global::Android.Resource.Id.Copy;
         connection.PerformContextMenuAction(COPY);
     }
 
     public void Paste()
     {
         IInputConnection connection = CurrentInputConnection;
-        int PASTE = 0x00000000 + 16908322;
+        int PASTE = global::Android.Resource.Id.Paste;
         connection.PerformContextMenuAction(PASTE);
     }
 
@@ -1026,7 +1025,7 @@ public class InputService : InputMethodService
 
     {
         IInputConnection connection = CurrentInputConnection;
-        int SELECT_ALL = 0x00000000 + 16908319;
+        int SELECT_ALL = global::Android.Resource.Id.SelectAll;
         connection.PerformContextMenuAction(SELECT_ALL);
     }
 
@@ -1034,7 +1033,7 @@ public class InputService : InputMethodService
 
     {
         IInputConnection connection = CurrentInputConnection;
-        // Direction 2 and 3 map to DPAD_LEFT and DPAD_RIGHT (19 + direction). No key is sent at
+        // Direction 2 and 3 map to DPAD_LEFT and DPAD_RIGHT (DPAD_UP + direction). No key is sent at
         // the start or end of the text, so the app cannot move focus away.
         if (direction == 2)
         {
@@ -1046,8 +1045,8 @@ public class InputService : InputMethodService
             var ica = connection.GetTextAfterCursorFormatted(1, 0);
             if (ica == null || ica.Length() == 0) return;
         }
-        connection.SendKeyEvent(new KeyEvent(KeyEventActions.Down, (Keycode)(19 + direction)));
-        connection.SendKeyEvent(new KeyEvent(KeyEventActions.Up, (Keycode)(19 + direction)));
+        connection.SendKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.DpadUp + direction));
+        connection.SendKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.DpadUp + direction));
     }
 
     public void SendKeyDown(int keyCode)
