@@ -750,10 +750,8 @@ public class InputService : InputMethodService
         if (Resources.Configuration.Orientation == global::Android.Content.Res.Orientation.Landscape)
         {
             WindowManagerLayoutParams lp = this.Window.Window.Attributes;
-            int x2 = (int)x;
-            int y2 = (int)y;
-            lp.X = x2;
-            lp.Y = y2;
+            lp.X = (int)x;
+            lp.Y = (int)y;
             // The new position is saved into the config, so the next AddOrUpdateInputView reopens
             // the keyboard at the same spot.
             ConfigManager.Current.LandscapeX = lp.X;
@@ -841,9 +839,7 @@ public class InputService : InputMethodService
             // anything is committed and whether its result becomes the new code.
             if (buffer.Contains("$cmd"))
             {
-                var (_processPushScreen, _, _replaceAssoc) = ZhiTongCommand.ProcessCommand(this, buffer, ref buffer);
-                processPushScreen = _processPushScreen;
-                replaceAssoc = _replaceAssoc;
+                (processPushScreen, _, replaceAssoc) = ZhiTongCommand.ProcessCommand(this, buffer, ref buffer);
             }
 
             // Paired symbols coming from candidates follow the same pairing rule as typed symbols.
@@ -1112,8 +1108,7 @@ public class InputService : InputMethodService
             buffer = rawCode.ToString();
             if (push)
             {
-                string pushScreen = buffer;
-                this.AdjustPairSymbol(pushScreen, ic);
+                this.AdjustPairSymbol(buffer, ic);
             }
             else
             {
