@@ -191,8 +191,7 @@ internal class KeyEventHandler
       // nextKeys stays 0 when key0 is not in KeyMap, so the lead-key checks depend on 0 never
       // being a lead key.
       uint nextKeys = 0;
-      var keyset = ConfigManager.KeyMap.Keys;
-      foreach (var cur_key in keyset)
+      foreach (var cur_key in ConfigManager.KeyMap.Keys)
       {
          if (ConfigManager.KeyMap[cur_key] == key0)
          {
@@ -369,12 +368,12 @@ internal class KeyEventHandler
             {
                _service.PushScreen(ImeEngine.Current.CandiList, 3, true);
             }
-            else if ((int)keyCode >= (int)Keycode.Num1
-                           && (int)keyCode <= (int)Keycode.Num9
+            else if (keyCode >= Keycode.Num1
+                           && keyCode <= Keycode.Num9
                            && ImeEngine.Current.CandiList != null
-                            && ImeEngine.Current.CandiList.Count >= (int)keyCode - (int)Keycode.Num1 + 1)//是上屏键
+                            && ImeEngine.Current.CandiList.Count >= keyCode - Keycode.Num1 + 1)//是上屏键
             {
-               _service.PushScreen(ImeEngine.Current.CandiList, (int)keyCode - (int)Keycode.Num1, true);
+               _service.PushScreen(ImeEngine.Current.CandiList, keyCode - Keycode.Num1, true);
             }
             else if (ConfigManager.Current.KEY_CLEAN.Contains(key0))
             {
@@ -409,7 +408,7 @@ internal class KeyEventHandler
                      ImeEngine.Current.FirstKeyCode = nextKeys;
                      // The apostrophe is the buffer marker for lead mode; ComputeCode later strips
                      // it through FirstCharIsLeadKey.
-                     _service.AppendInputBuffer("'"[0]);
+                     _service.AppendInputBuffer('\'');
                      return;
                   }
                   _service.PushString(key);
@@ -436,11 +435,11 @@ internal class KeyEventHandler
                         ImeEngine.Current.FirstKeyCode = nextKeys;
                         if (ImeEngine.Current.CandiList?.Count > 0)
                         {
-                           _service.DingChar("'"[0], false, true);
+                           _service.DingChar('\'', false, true);
                         }
                         else
                         {
-                           _service.AppendInputBuffer("'"[0]);
+                           _service.AppendInputBuffer('\'');
                         }
 
                      }
