@@ -181,21 +181,21 @@ internal class KeyEventHandler
          key = _keyCharMap[keyCode];
       }
 
-      var key0 = key;
-      // key0 is the English form of a Chinese punctuation key; it is used both for the KeyMap
+      var enKey = key;
+      // enKey is the English form of a Chinese punctuation key; it is used both for the KeyMap
       // lookup and for the config key lists.
       if (ConfigManager.CN_EN_MAP.ContainsKey(key))
       {
-         key0 = ConfigManager.CN_EN_MAP[key];
+         enKey = ConfigManager.CN_EN_MAP[key];
       }
-      // nextKeys stays 0 when key0 is not in KeyMap, so the lead-key checks depend on 0 never
+      // leadKey stays 0 when enKey is not in KeyMap, so the lead-key checks depend on 0 never
       // being a lead key.
-      uint nextKeys = 0;
+      uint leadKey = 0;
       foreach (var cur_key in ConfigManager.KeyMap.Keys)
       {
-         if (ConfigManager.KeyMap[cur_key] == key0)
+         if (ConfigManager.KeyMap[cur_key] == enKey)
          {
-            nextKeys = cur_key;
+            leadKey = cur_key;
             break;
          }
       }
@@ -338,31 +338,31 @@ internal class KeyEventHandler
             {
                _service.AppendOmniQuery();
             }
-            else if (ConfigManager.Current.KEY_MY.Contains(key0))
+            else if (ConfigManager.Current.KEY_MY.Contains(enKey))
             {
                // key[0] takes only the first character, which is enough because code keys are
                // single letters.
                _service.AppendInputBuffer(key[0]);
             }
-            else if (ConfigManager.Current.KEY_PUSH.Contains(key0)
+            else if (ConfigManager.Current.KEY_PUSH.Contains(enKey)
                                           && ImeEngine.Current.CandiList != null
                                           && ImeEngine.Current.CandiList.Count >= 1)//是上屏键
             {
                _service.PushScreen(ImeEngine.Current.CandiList, 0, true);
             }
-            else if (ConfigManager.Current.KEY_PUSH2.Contains(key0)
+            else if (ConfigManager.Current.KEY_PUSH2.Contains(enKey)
                && ImeEngine.Current.CandiList != null
                 && ImeEngine.Current.CandiList.Count >= 2)//是上屏键
             {
                _service.PushScreen(ImeEngine.Current.CandiList, 1, true);
             }
-            else if (ConfigManager.Current.KEY_PUSH3.Contains(key0)
+            else if (ConfigManager.Current.KEY_PUSH3.Contains(enKey)
                && ImeEngine.Current.CandiList != null
                 && ImeEngine.Current.CandiList.Count >= 3)//是上屏键
             {
                _service.PushScreen(ImeEngine.Current.CandiList, 2, true);
             }
-            else if (ConfigManager.Current.KEY_PUSH4.Contains(key0)
+            else if (ConfigManager.Current.KEY_PUSH4.Contains(enKey)
                && ImeEngine.Current.CandiList != null
                 && ImeEngine.Current.CandiList.Count >= 4)//是上屏键
             {
@@ -375,7 +375,7 @@ internal class KeyEventHandler
             {
                _service.PushScreen(ImeEngine.Current.CandiList, keyCode - Keycode.Num1, true);
             }
-            else if (ConfigManager.Current.KEY_CLEAN.Contains(key0))
+            else if (ConfigManager.Current.KEY_CLEAN.Contains(enKey))
             {
                _service.ClearScreen();
             }
@@ -401,11 +401,11 @@ internal class KeyEventHandler
                      return;
                   }
 
-                  if (ConfigManager.Current.MabiaoFileConfig.LeadKeys.Contains(nextKeys))
+                  if (ConfigManager.Current.MabiaoFileConfig.LeadKeys.Contains(leadKey))
                   {
                      ImeEngine.Current.CurrentIemMode = ImeMode.Leader;
                      ImeEngine.Current.FirstCharIsLeadKey = true;
-                     ImeEngine.Current.FirstKeyCode = nextKeys;
+                     ImeEngine.Current.FirstKeyCode = leadKey;
                      // The apostrophe is the buffer marker for lead mode; ComputeCode later strips
                      // it through FirstCharIsLeadKey.
                      _service.AppendInputBuffer('\'');
@@ -417,13 +417,13 @@ internal class KeyEventHandler
                else
                {
                   //确认候选字符
-                  if (ConfigManager.Current.KEY_DING.Contains(key0))
+                  if (ConfigManager.Current.KEY_DING.Contains(enKey))
                   {
                      _service.DingString(key);
                      return;
                   }
 
-                  if (ConfigManager.Current.MabiaoFileConfig.LeadKeys.Contains(nextKeys))
+                  if (ConfigManager.Current.MabiaoFileConfig.LeadKeys.Contains(leadKey))
                   {
                      // The first lead key commits the current top candidate with "'" as the next
                      // input; a repeated lead key while already in lead mode is appended as an
@@ -432,7 +432,7 @@ internal class KeyEventHandler
                      {
                         ImeEngine.Current.CurrentIemMode = ImeMode.Leader;
                         ImeEngine.Current.FirstCharIsLeadKey = true;
-                        ImeEngine.Current.FirstKeyCode = nextKeys;
+                        ImeEngine.Current.FirstKeyCode = leadKey;
                         if (ImeEngine.Current.CandiList?.Count > 0)
                         {
                            _service.DingChar('\'', false, true);
@@ -445,14 +445,14 @@ internal class KeyEventHandler
                      }
                      else
                      {
-                        _service.AppendInputBuffer(key0[0]);
+                        _service.AppendInputBuffer(enKey[0]);
                      }
                      return;
                   }
 
                   // Punctuation with pending code commits the candidate and the symbol together;
                   // keys not covered here are dropped without any output.
-                  if (",;.'\"[]|\\/?{}!@#$%^&*()+=-`~_".Contains(key0))
+                  if (",;.'\"[]|\\/?{}!@#$%^&*()+=-`~_".Contains(enKey))
                   {
                      _service.DingString(key);
                      return;
