@@ -107,11 +107,11 @@ public class InputService : InputMethodService
             _keyboardIndex = KeyboardLoader.KeyboardTypes[6];
         else if (variation == InputTypes.TextVariationEmailAddress || variation == InputTypes.TextVariationWebEmailAddress)
             _keyboardIndex = KeyboardLoader.KeyboardTypes[5];
-        else if (info.InputType == InputTypes.TextFlagCapWords || info.InputType == InputTypes.TextFlagCapCharacters || info.InputType == 0 || info.InputType == InputTypes.ClassNumber || info.InputType == InputTypes.TextVariationUri || info.InputType == InputTypes.ClassPhone)
+        else if (info.InputType == InputTypes.TextFlagCapWords || info.InputType == InputTypes.TextFlagCapCharacters || info.InputType == InputTypes.Null || info.InputType == InputTypes.ClassNumber || info.InputType == InputTypes.TextVariationUri || info.InputType == InputTypes.ClassPhone)
             _keyboardIndex = KeyboardLoader.KeyboardTypes[3];
         else if (info.InputType == InputTypes.TextFlagCapWords || info.InputType == InputTypes.TextFlagCapCharacters || info.InputType == InputTypes.TextFlagCapSentences)
             _keyboardIndex = KeyboardLoader.KeyboardTypes[4];
-        else if (info.InputType == InputTypes.TextVariationUri || info.InputType == InputTypes.ClassDatetime || info.InputType == 0 || info.InputType == InputTypes.TextVariationEmailAddress)
+        else if (info.InputType == InputTypes.TextVariationUri || info.InputType == InputTypes.ClassDatetime || info.InputType == InputTypes.Null || info.InputType == InputTypes.TextVariationEmailAddress)
             _keyboardIndex = KeyboardLoader.KeyboardTypes[1];
         else
             _keyboardIndex = KeyboardLoader.KeyboardTypes[0];
@@ -354,7 +354,7 @@ public class InputService : InputMethodService
                 return;
             }
             //第一优先级 删除选中的内容
-            string selectText = CurrentInputConnection.GetSelectedText(0);
+            string selectText = CurrentInputConnection.GetSelectedText(GetTextFlags.None);
             if (!string.IsNullOrEmpty(selectText))
             {
                 CurrentInputConnection.CommitText("", 1);
@@ -364,7 +364,7 @@ public class InputService : InputMethodService
             {
                 // Two chars are read so a surrogate pair (such as an emoji) is seen as one text
                 // element. One Del key is sent per UTF-16 char of the last element only.
-                selectText = CurrentInputConnection.GetTextBeforeCursor(2, 0);
+                selectText = CurrentInputConnection.GetTextBeforeCursor(2, GetTextFlags.None);
                 if (!string.IsNullOrEmpty(selectText))
                 {
                     TextElementEnumerator tee = StringInfo.GetTextElementEnumerator(selectText);
@@ -1010,7 +1010,7 @@ public class InputService : InputMethodService
         ClipboardManager clipboard = GetSystemService(ClipboardService) as ClipboardManager;
         if (clipboard != null)
         {
-            string selectedText = connection.GetSelectedText(0);
+            string selectedText = connection.GetSelectedText(GetTextFlags.None);
             connection.CommitText("", 1);
             HistoryInput.Clear();//清空操作历史
             clipboard.Text = selectedText;
@@ -1033,12 +1033,12 @@ public class InputService : InputMethodService
         // the start or end of the text, so the app cannot move focus away.
         if (direction == 2)
         {
-            var ica = connection.GetTextBeforeCursorFormatted(1, 0);
+            var ica = connection.GetTextBeforeCursorFormatted(1, GetTextFlags.None);
             if (ica == null || ica.Length() == 0) return;
         }
         else if (direction == 3)
         {
-            var ica = connection.GetTextAfterCursorFormatted(1, 0);
+            var ica = connection.GetTextAfterCursorFormatted(1, GetTextFlags.None);
             if (ica == null || ica.Length() == 0) return;
         }
         connection.SendKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.DpadUp + direction));
