@@ -219,14 +219,14 @@ namespace VelmeRix.Maui
         public void Accept(Java.Lang.Object? newLayoutInfo)
         {
             //LayoutState.FlAT为打开状态 Half_open 为半开，在为合上关闭状态时 
-            var value = (WindowLayoutInfo)newLayoutInfo;
-            if (value.DisplayFeatures.Count == 0)
+            var layoutInfo = (WindowLayoutInfo)newLayoutInfo;
+            if (layoutInfo.DisplayFeatures.Count == 0)
             {
                 isDualMode = false;
                 return;
             }
 
-            foreach (var item in value.DisplayFeatures)
+            foreach (var item in layoutInfo.DisplayFeatures)
             {
                 Log.Info(TAG, "Bounds:" + item.Bounds);
                 var fea = item.JavaCast<IFoldingFeature>();
@@ -268,10 +268,10 @@ namespace VelmeRix.Maui
                 //ocr广播处理
                 messageReceiver = new CommonMessageReceiver();
                 messageReceiver.ServiceContext = this;
-                var filter2 = new IntentFilter();
-                filter2.AddAction("com.velmerix.result.ocr");
-                filter2.AddAction("com.velmerix.result.barcode");
-                this.RegisterReceiver(messageReceiver, filter2);
+                var resultFilter = new IntentFilter();
+                resultFilter.AddAction("com.velmerix.result.ocr");
+                resultFilter.AddAction("com.velmerix.result.barcode");
+                this.RegisterReceiver(messageReceiver, resultFilter);
             }
             catch (Java.Lang.Exception lex)
             {
@@ -307,10 +307,10 @@ namespace VelmeRix.Maui
             try
             {
                 _checkGref = false;
-                var vale = Android.Provider.Settings.Secure.GetString(ContentResolver, Android.Provider.Settings.Secure.DefaultInputMethod);
-                if (string.IsNullOrEmpty(vale) || (vale.Split('/')[0].ToLower() != AppInfo.Current.PackageName.ToLower()))
+                var defaultInputMethod = Android.Provider.Settings.Secure.GetString(ContentResolver, Android.Provider.Settings.Secure.DefaultInputMethod);
+                if (string.IsNullOrEmpty(defaultInputMethod) || (defaultInputMethod.Split('/')[0].ToLower() != AppInfo.Current.PackageName.ToLower()))
                 {
-                    ConfigManager.Logger?.Log("OnDestory -> normal: "+vale+"-"+AppInfo.Current.PackageName.ToLower(), null);
+                    ConfigManager.Logger?.Log("OnDestory -> normal: "+defaultInputMethod+"-"+AppInfo.Current.PackageName.ToLower(), null);
                     //2023-09-25 华为主页面上去掉输入法,会重启输入法
                     RequestHideSelf(HideSoftInputFlags.ImplicitOnly);
                 }
@@ -1065,7 +1065,7 @@ namespace VelmeRix.Maui
 
         private void ShowQuickPaste(string content, int pos = 0)
         {
-            var newCode = new MaBiaoItem
+            var pasteItem = new MaBiaoItem
             {
                 Code = string.Empty,
                 Chinese = content,
@@ -1075,7 +1075,7 @@ namespace VelmeRix.Maui
             ImeEngine.Current.CandiList.Clear();
             if (pos == 0)
             {
-                ImeEngine.Current.CandiList.Add(newCode);
+                ImeEngine.Current.CandiList.Add(pasteItem);
             }
             else
             {
@@ -1083,7 +1083,7 @@ namespace VelmeRix.Maui
                 {
                     ImeEngine.Current.CandiList.Add(new AssocMbItem { Chinese = " " });
                 }
-                ImeEngine.Current.CandiList.Add(newCode);
+                ImeEngine.Current.CandiList.Add(pasteItem);
             }
             ImeEngine.Current.FullCandiList = ImeEngine.Current.CandiList;
             if (_candiView != null)
@@ -1574,20 +1574,20 @@ namespace VelmeRix.Maui
             var preItemIndex = -1;
             var isSynonymCode = false;
             var maxCleanLength = ConfigManager.Current.MaxCleanScreenCount;
-            var item1 = UrlUtils.IsUrl(_buffer);
-            if (!string.IsNullOrEmpty(item1))
+            var url = UrlUtils.IsUrl(_buffer);
+            if (!string.IsNullOrEmpty(url))
             {
                 ImeEngine.Current.ResetImeEngineState();
                 maxCleanLength = 120;
                 ImeEngine.Current.CandiList?.Add(new MaBiaoItem { 
                     Code = string.Empty, 
-                    Chinese = item1,
+                    Chinese = url,
                     Index = 1
                 });
                 ImeEngine.Current.CandiList?.Add(new MaBiaoItem
                 {
                     Code = string.Empty,
-                    Chinese = item1.Replace("www.",""),
+                    Chinese = url.Replace("www.",""),
                     Index = 1
                 });
             }
@@ -2244,9 +2244,9 @@ namespace VelmeRix.Maui
             console.error('js异常: ' + getExceptionMessage(e));
         }}
     ")).ToString().ToDouble(0), 5);
-                    var l = result.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                    ImeEngine.Current.CandiList?.Add(new MaBiaoItem { Chinese = $"{input}={l}", Index = 1 });
-                    ImeEngine.Current.CandiList?.Add(new MaBiaoItem { Chinese = l, Index = 1 });
+                    var resultText = result.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                    ImeEngine.Current.CandiList?.Add(new MaBiaoItem { Chinese = $"{input}={resultText}", Index = 1 });
+                    ImeEngine.Current.CandiList?.Add(new MaBiaoItem { Chinese = resultText, Index = 1 });
                 }
                 catch (Jint.Runtime.JavaScriptException)
                 {
@@ -2344,8 +2344,8 @@ namespace VelmeRix.Maui
             }
             if (list != null && list.Count > index)
             {
-                var df = list[index] as MaBiaoItem;
-                if (df == _autoWordItem)
+                var mbItem = list[index] as MaBiaoItem;
+                if (mbItem == _autoWordItem)
                 {
                     MbEditor.Current.AddItem(_autoWordItem, ConfigManager.Current.SysAutoWordFilePath, false);
                     HistoryInput.ClearAutoWordList();
@@ -2421,7 +2421,7 @@ namespace VelmeRix.Maui
                     _buffer = string.Empty;
                     return;
                 }
-                var w = string.Empty;
+                var prefix = string.Empty;
                 var remove = false;
                 if (pushDefault)
                 {
@@ -2468,18 +2468,18 @@ namespace VelmeRix.Maui
                     if (selectItem is DualMbItem)
                     {
                         clean = ((DualMbItem)selectItem).RemovePrefix;
-                        w = ((DualMbItem)selectItem).Prefix;
+                        prefix = ((DualMbItem)selectItem).Prefix;
                     }
                     else if (selectItem is AssocMbItem)
                     {
                         clean = ((AssocMbItem)selectItem).RemovePrefix;
-                        w = ((AssocMbItem)selectItem).Prefix;
+                        prefix = ((AssocMbItem)selectItem).Prefix;
                     }
-                    if (!string.IsNullOrEmpty(w) && clean && assocType == 1 && deleteType == 1)
+                    if (!string.IsNullOrEmpty(prefix) && clean && assocType == 1 && deleteType == 1)
                     {
-                        ConfigManager.Current.OriginItem = w;
+                        ConfigManager.Current.OriginItem = prefix;
                         ConfigManager.Current.ReplaceItem = _buffer;
-                        FixPushScreen(w, _buffer);
+                        FixPushScreen(prefix, _buffer);
                     }
                     else
                     {
@@ -2503,7 +2503,7 @@ namespace VelmeRix.Maui
                             }
                         }
                     }
-                    if (ConfigManager.Current.EmptyAction == 2 && ImeEngine.Current.EmptyCuted && !ding && string.IsNullOrEmpty(w) && !string.IsNullOrEmpty(_buffer))
+                    if (ConfigManager.Current.EmptyAction == 2 && ImeEngine.Current.EmptyCuted && !ding && string.IsNullOrEmpty(prefix) && !string.IsNullOrEmpty(_buffer))
                     {
                         //兼容码表格式|筛选器要求的形式
                         var item = ImeEngine.Current.ReplaceItem(index, list[index]);
@@ -2555,16 +2555,16 @@ namespace VelmeRix.Maui
                     if (selectItem is DualMbItem)
                     {
                         clean = ((DualMbItem)selectItem).RemovePrefix;
-                        w = ((DualMbItem)selectItem).Prefix;
+                        prefix = ((DualMbItem)selectItem).Prefix;
                     }
                     else if (selectItem is AssocMbItem)
                     {
                         clean = ((AssocMbItem)selectItem).RemovePrefix;
-                        w = ((AssocMbItem)selectItem).Prefix;
+                        prefix = ((AssocMbItem)selectItem).Prefix;
                     }
-                    if (!string.IsNullOrEmpty(w) && clean && assocType == 1 && deleteType == 1)
+                    if (!string.IsNullOrEmpty(prefix) && clean && assocType == 1 && deleteType == 1)
                     {
-                        DeleteContent(w);
+                        DeleteContent(prefix);
                     }
                     ImeEngine.Current.CurrentText = string.Empty;
                     conn.CommitText("", "".Length);
@@ -2783,10 +2783,10 @@ namespace VelmeRix.Maui
 
         public void Paste()
         {
-            var cmd = CurrentInputConnection;
+            var conn = CurrentInputConnection;
             if (_manager != null && !string.IsNullOrEmpty(_manager.Text))
             {
-                cmd.CommitText(_manager.Text, 1);
+                conn.CommitText(_manager.Text, 1);
                 HistoryInput.Add(new HistoryInputModel { Operation = UserOperation.PUSH_WORD, Chinese = _manager.Text, Code = _manager.Text }, false, false);
             }
         }
@@ -2822,18 +2822,18 @@ namespace VelmeRix.Maui
             {
                 if (direction == 2 || direction == 0)
                 {
-                    var t1 = conn.GetTextBeforeCursorFormatted(1, GetTextFlags.None);
-                    var t2 = conn.GetSelectedTextFormatted(GetTextFlags.None);
-                    if ((t1 == null || t1.Length() == 0) && (t2 == null || t2.Length() == 0))
+                    var textBefore = conn.GetTextBeforeCursorFormatted(1, GetTextFlags.None);
+                    var selected = conn.GetSelectedTextFormatted(GetTextFlags.None);
+                    if ((textBefore == null || textBefore.Length() == 0) && (selected == null || selected.Length() == 0))
                     {
                         return;
                     }
                 }
                 else if (direction == 3 || direction == 1)
                 {
-                    var t1 = conn.GetTextAfterCursorFormatted(1, GetTextFlags.None);
-                    var t2 = conn.GetSelectedTextFormatted(GetTextFlags.None);
-                    if ((t1 == null || t1.Length() == 0) && (t2 == null || t2.Length() == 0))
+                    var textAfter = conn.GetTextAfterCursorFormatted(1, GetTextFlags.None);
+                    var selected = conn.GetSelectedTextFormatted(GetTextFlags.None);
+                    if ((textAfter == null || textAfter.Length() == 0) && (selected == null || selected.Length() == 0))
                     {
                         return;
                     }
@@ -3527,8 +3527,8 @@ namespace VelmeRix.Maui
             if (_deleteChars.Count > 0)
             {
                 var conn = CurrentInputConnection;
-                var dc = _deleteChars.Pop();
-                conn.CommitText(dc, 1);
+                var deletedChar = _deleteChars.Pop();
+                conn.CommitText(deletedChar, 1);
             }
         }
 
@@ -3568,21 +3568,21 @@ namespace VelmeRix.Maui
             ClearScreen();
             var conn = CurrentInputConnection;
 
-            var ca = conn.GetTextAfterCursor(MAX_LENGTH, GetTextFlags.None);
-            var cb = conn.GetTextBeforeCursor(MAX_LENGTH, GetTextFlags.None);
+            var textAfter = conn.GetTextAfterCursor(MAX_LENGTH, GetTextFlags.None);
+            var textBefore = conn.GetTextBeforeCursor(MAX_LENGTH, GetTextFlags.None);
 
-            if (ca.Contains("\n") || ca.Contains("\r\n"))
+            if (textAfter.Contains("\n") || textAfter.Contains("\r\n"))
             {
-                ca = ca.Replace("\r\n", "\n").Split('\n')[0];
+                textAfter = textAfter.Replace("\r\n", "\n").Split('\n')[0];
             }
 
-            if (cb.Contains("\n") || cb.Contains("\r\n"))
+            if (textBefore.Contains("\n") || textBefore.Contains("\r\n"))
             {
-                var ns = cb.Replace("\r\n", "\n").Split('\n');
-                cb = ns[^1];
+                var lines = textBefore.Replace("\r\n", "\n").Split('\n');
+                textBefore = lines[^1];
             }
-            conn.DeleteSurroundingText(cb.Length, ca.Length);
-            _preDeleteContent = cb + ca;
+            conn.DeleteSurroundingText(textBefore.Length, textAfter.Length);
+            _preDeleteContent = textBefore + textAfter;
             if (string.IsNullOrEmpty(_preDeleteContent))
             {
                 _floatWebView?.Dismiss();
@@ -4078,15 +4078,15 @@ namespace VelmeRix.Maui
             var surrText = ic.GetSurroundingText(MAX_LENGTH, MAX_LENGTH, 0);
             var allText = surrText.Text;
             var selStart = surrText.SelectionStart;
-            var end = 0;
+            var lineStart = 0;
             if (selStart > 0)
             {
                 var lastLine = allText.LastIndexOf('\n', Math.Min(selStart - 1, allText.Length - 1));
-                end = (lastLine >= 0) ? (lastLine + 1) : 0;
+                lineStart = (lastLine >= 0) ? (lastLine + 1) : 0;
             }
             var nextLine = allText.IndexOf('\n', selStart);
             if (nextLine == -1) nextLine = allText.Length;
-            ic.SetSelection(end, nextLine);
+            ic.SetSelection(lineStart, nextLine);
         }
 
         public void GoUrl(string url)
