@@ -63,7 +63,7 @@ namespace VelmeRix.Maui
 
             if (item is MaBiaoItem mz)
             {
-                if (mz.Type == 255)
+                if (mz.Type == CandidateItemType.FirstLoad)
                 {
                     hintcode = string.Empty;
                 }
