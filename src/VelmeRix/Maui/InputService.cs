@@ -407,7 +407,7 @@ namespace VelmeRix.Maui
                     dt = dt.AddDays(days);
                     return dt.ToString(format);
                 }))
-                .SetValue("getClipText", new Func<string>(() => ((ClipboardManager)_manager)?.Text))
+                .SetValue("getClipText", new Func<string>(() => _manager?.Text))
                 .SetValue("getHistoryInput", new Func<int, string>((index) =>
                 {
                     return HistoryInput.Get(index).Chinese;
@@ -416,7 +416,7 @@ namespace VelmeRix.Maui
                 {
                     if (_manager != null)
                     {
-                        ((ClipboardManager)_manager).Text = text;
+                        _manager.Text = text;
                     }
                     return true;
                 }))
@@ -452,7 +452,7 @@ namespace VelmeRix.Maui
                 if (CheckSelfPermission(Android.Manifest.Permission.ReadSms) == Permission.Granted)
                 {
                     _smsContentObserver = new SmsContentObserver(this, _msgHandler);
-                    var uri = Android.Net.Uri.Parse("content://sms");
+                    var uri = Android.Net.Uri.Parse(SmsContentObserver.SMS_URI_BOX);
                     ContentResolver.RegisterContentObserver(uri, true, _smsContentObserver);
                 }
             }
@@ -584,10 +584,9 @@ namespace VelmeRix.Maui
                     if (string.IsNullOrEmpty(msg)) return;
                     if (_manager != null)
                     {
-                        var manage = _manager;
-                        if (manage.Text != msg)
+                        if (_manager.Text != msg)
                         {
-                            manage.Text = msg;
+                            _manager.Text = msg;
                         }
                     }
                 });
@@ -1239,12 +1238,12 @@ namespace VelmeRix.Maui
             var inputLayoutFrameParams = frameLayout?.LayoutParameters;
             if (inputLayoutFrameParams != null)
             {
-                inputLayoutFrameParams.Height = -1; //WindowManagerLayoutParams.MatchParent;
+                inputLayoutFrameParams.Height = WindowManagerLayoutParams.MatchParent;
             }
             var paramsInputView = view?.LayoutParameters;
             if (paramsInputView != null)
             {
-                paramsInputView.Height = -1; //WindowManagerLayoutParams.MatchParent;
+                paramsInputView.Height = WindowManagerLayoutParams.MatchParent;
             }
         }
         private View CreateInputView()
@@ -1620,7 +1619,7 @@ namespace VelmeRix.Maui
                     }
                     if (pox.Length > 2)
                     {
-                        forceShowAllCandi = pox[2] == "1" ? true : false;
+                        forceShowAllCandi = pox[2] == "1";
                     }
                     isSynonymCode = preItemIndex >= 0;
                 }
@@ -2070,9 +2069,9 @@ namespace VelmeRix.Maui
         /// </summary>
         public void DealCommit()
         {
-            int flag_multiLine = 0x40000000;
-            int flag_noEnterAction = 255;
-            int type_text = 1;
+            int noEnterAction = (int)ImeFlags.NoEnterAction;
+            int actionMask = (int)ImeAction.ImeMaskAction;
+            int actionNone = (int)ImeAction.None;
             var conn = CurrentInputConnection;
             if (!string.IsNullOrEmpty(_buffer))
             {
@@ -2095,7 +2094,7 @@ namespace VelmeRix.Maui
 
                 if (ImeEngine.Current.CurrentIemMode == ImeMode.Leader)
                     _buffer = _buffer.Substring(1);
-                conn.CommitText(_buffer, type_text);
+                conn.CommitText(_buffer, 1);
                 ClearScreen(false);
                 if (_embedType == 0)
                 {
@@ -2111,7 +2110,7 @@ namespace VelmeRix.Maui
             }
 
             //2023-07-29 主要用于编辑多行文本
-            if (CurrentInputEditorInfo != null && (((int)CurrentInputEditorInfo.ImeOptions & flag_noEnterAction) == type_text || ((int)CurrentInputEditorInfo.ImeOptions & flag_multiLine) == flag_multiLine))
+            if (CurrentInputEditorInfo != null && (((int)CurrentInputEditorInfo.ImeOptions & actionMask) == actionNone || ((int)CurrentInputEditorInfo.ImeOptions & noEnterAction) == noEnterAction))
             {
                 var when = DateTime.Now.ToFileTimeUtc();
                 var down = new KeyEvent(when, when, KeyEventActions.Down, Keycode.Enter, 0);
@@ -2125,7 +2124,7 @@ namespace VelmeRix.Maui
             }
             else
             {
-                conn.PerformEditorAction((ImeAction)((int)CurrentInputEditorInfo.ImeOptions & flag_noEnterAction));
+                conn.PerformEditorAction((ImeAction)((int)CurrentInputEditorInfo.ImeOptions & actionMask));
             }
         }
 
@@ -2238,12 +2237,12 @@ namespace VelmeRix.Maui
                 // 计算符号计算表达式
                 try
                 {
-                    var result = Math.Round(((object)_jsEngine.Evaluate($@"try {{
+                    var result = Math.Round(_jsEngine.Evaluate($@"try {{
             {input}
         }} catch (e) {{
             console.error('js异常: ' + getExceptionMessage(e));
         }}
-    ")).ToString().ToDouble(0), 5);
+    ").ToString().ToDouble(0), 5);
                     var resultText = result.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     ImeEngine.Current.CandiList?.Add(new MaBiaoItem { Chinese = $"{input}={resultText}", Index = 1 });
                     ImeEngine.Current.CandiList?.Add(new MaBiaoItem { Chinese = resultText, Index = 1 });
@@ -2465,15 +2464,15 @@ namespace VelmeRix.Maui
                         }
                     }
 
-                    if (selectItem is DualMbItem)
+                    if (selectItem is DualMbItem dualItem)
                     {
-                        clean = ((DualMbItem)selectItem).RemovePrefix;
-                        prefix = ((DualMbItem)selectItem).Prefix;
+                        clean = dualItem.RemovePrefix;
+                        prefix = dualItem.Prefix;
                     }
-                    else if (selectItem is AssocMbItem)
+                    else if (selectItem is AssocMbItem assocItem)
                     {
-                        clean = ((AssocMbItem)selectItem).RemovePrefix;
-                        prefix = ((AssocMbItem)selectItem).Prefix;
+                        clean = assocItem.RemovePrefix;
+                        prefix = assocItem.Prefix;
                     }
                     if (!string.IsNullOrEmpty(prefix) && clean && assocType == 1 && deleteType == 1)
                     {
@@ -2552,15 +2551,15 @@ namespace VelmeRix.Maui
                 }
                 else
                 {
-                    if (selectItem is DualMbItem)
+                    if (selectItem is DualMbItem dualItem)
                     {
-                        clean = ((DualMbItem)selectItem).RemovePrefix;
-                        prefix = ((DualMbItem)selectItem).Prefix;
+                        clean = dualItem.RemovePrefix;
+                        prefix = dualItem.Prefix;
                     }
-                    else if (selectItem is AssocMbItem)
+                    else if (selectItem is AssocMbItem assocItem)
                     {
-                        clean = ((AssocMbItem)selectItem).RemovePrefix;
-                        prefix = ((AssocMbItem)selectItem).Prefix;
+                        clean = assocItem.RemovePrefix;
+                        prefix = assocItem.Prefix;
                     }
                     if (!string.IsNullOrEmpty(prefix) && clean && assocType == 1 && deleteType == 1)
                     {
@@ -2971,8 +2970,7 @@ namespace VelmeRix.Maui
                     _buffer = rawCode + "";
                     if (push)
                     {
-                        var pushString = _buffer;
-                        AdjustPairSymbol(pushString, conn);
+                        AdjustPairSymbol(_buffer, conn);
 
                         if (assoc)
                         {
@@ -3364,10 +3362,8 @@ namespace VelmeRix.Maui
                 try
                 {
                     var lp = Window.Window.Attributes;
-                    var cw = (int)x;
-                    var ch = (int)y;
-                    lp.X = cw;
-                    lp.Y = ch;
+                    lp.X = (int)x;
+                    lp.Y = (int)y;
                     ConfigManager.Current.LandscapeX = lp.X;
                     ConfigManager.Current.LandscapeY = lp.Y;
                     Window?.Window?.WindowManager?.UpdateViewLayout(_inputView, lp);
