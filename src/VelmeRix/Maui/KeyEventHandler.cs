@@ -610,7 +610,7 @@ namespace VelmeRix.Maui
                             }
                             //符号
 
-                            else if (PairSymbols.TryGetValue(keyChar, out var shiftVakue))
+                            else if (PairSymbols.TryGetValue(keyChar, out var closingQuote))
                             {
                                 // Unshifted pairing works the same way: the first press gives ‘
                                 // and a second one in a row gives ’.
@@ -618,7 +618,7 @@ namespace VelmeRix.Maui
                                 {
                                     if (_prevInput[_prevInput.Count - 1] == keyChar)
                                     {
-                                        _service.PushString(shiftVakue, true, true);
+                                        _service.PushString(closingQuote, true, true);
                                         _prevInput.Clear();
                                         return;
                                     }
@@ -677,10 +677,10 @@ namespace VelmeRix.Maui
                         //数字键1~9选择候选
                         else if (keyCode >= Keycode.Num1 && keyCode <= Keycode.Num9 
                         && ImeEngine.Current.CandiList != null
-                            && ImeEngine.Current.CandiList.Count >= (int)(keyCode - Keycode.Num1 + 1))
+                            && ImeEngine.Current.CandiList.Count >= keyCode - Keycode.Num1 + 1)
                         {
                             _numberAfterLead = false;
-                            _service.PushScreen(ImeEngine.Current.CandiList, (int)(keyCode - Keycode.Num1),
+                            _service.PushScreen(ImeEngine.Current.CandiList, keyCode - Keycode.Num1,
                                 true, "", false, false, true);
                         }
                         //空格码字上屏
