@@ -438,7 +438,7 @@ namespace VelmeRix.Maui
             CheckIsNightMode();
 
             _host = new LinearLayout(context);
-            _host.SetBackgroundColor(new Android.Graphics.Color(Android.Graphics.Color.Transparent));
+            _host.SetBackgroundColor(Android.Graphics.Color.Transparent);
 
             var customKeyboard = KeyboardLoader.Keyboards[0];
 
@@ -459,14 +459,14 @@ namespace VelmeRix.Maui
             _candiView.SetLayoutManager(_layoutManager);
             _candiView.AddItemDecoration(new FloatCandiDecoration());
 
-            var ocp = new Android.Views.ViewGroup.MarginLayoutParams(Android.Views.ViewGroup.LayoutParams.WrapContent, Android.Views.ViewGroup.LayoutParams.WrapContent);
+            var candiLayoutParams = new Android.Views.ViewGroup.MarginLayoutParams(Android.Views.ViewGroup.LayoutParams.WrapContent, Android.Views.ViewGroup.LayoutParams.WrapContent);
 
             // With elevation, a shadow margin is left on every side so the shadow is not clipped.
             // The X/Y offsets add to the left and top margins only.
             if (customKeyboard.FloatCandiElevation > 0)
             {
                 _candiView.SetLayerType(LayerType.Hardware, null);
-                ocp.SetMargins(
+                candiLayoutParams.SetMargins(
                     customKeyboard.FloatShadowMargin + customKeyboard.FloatCandiXOffset,
                     customKeyboard.FloatShadowMargin + customKeyboard.FloatCandiYOffset,
                     customKeyboard.FloatShadowMargin,
@@ -475,12 +475,12 @@ namespace VelmeRix.Maui
             }
             else
             {
-                ocp.SetMargins(
+                candiLayoutParams.SetMargins(
                     customKeyboard.FloatCandiXOffset,
                     customKeyboard.FloatCandiYOffset, 0, 0);
             }
 
-            _candiView.LayoutParameters = ocp;
+            _candiView.LayoutParameters = candiLayoutParams;
 
 
             _host.AddView(_candiView);
@@ -758,13 +758,10 @@ namespace VelmeRix.Maui
         {
             // Element 0 becomes x and element 3 becomes y. Unlike the LocationView path, no
             // default offsets are added.
-            float newRealLeft = _anchor[0];
-            float newRealTop = _anchor[3];
-
             // 注意：cursorAnchorInfo上报的是光标起点的位置，和我们所期望的不太一致。
-            // 这里使用光标区域的左上角坐标(newX， newY)。
-            float floatX = newRealLeft;
-            float floatY = newRealTop;
+            // 这里使用光标区域的左上角坐标(floatX， floatY)。
+            float floatX = _anchor[0];
+            float floatY = _anchor[3];
 
             // 将悬浮窗置于该位置
             _preX = (int)floatX;
