@@ -180,13 +180,13 @@ class CandiView : BaseCandiView
       // OnMeasure reads Keyboard sizes.
       this.Keyboard = Common.KeyboardLoader.Keyboards[0];
       _textPaint = new Paint();
-      _textPaint.AntiAlias = (true);
+      _textPaint.AntiAlias = true;
       _textPaint.TextAlign = Paint.Align.Center;
       // The size of 46 is immediately overwritten by the configured CandiTextSize below.
       _textPaint.TextSize = 46;
       _textPaint.Color = Color.Black;
       _textPaint.SetTypeface(Typeface.DefaultBold);
-      _textPaint.TextSize = (float)ConfigManager.Current.CandiTextSize;
+      _textPaint.TextSize = ConfigManager.Current.CandiTextSize;
 
       this._btnBackPaint = new Paint();
       this._btnBackPaint.SetStyle(Paint.Style.Fill);
@@ -296,21 +296,21 @@ class CandiView : BaseCandiView
    /// </summary>
    private string ComputeCode(string code)
    {
-      var _tmpCode = ImeEngine.Current.CurrentText;
+      var typedCode = ImeEngine.Current.CurrentText;
       // A leading lead-key character is not part of the code, so it is removed before positions
       // are compared.
-      if (ImeEngine.Current.FirstCharIsLeadKey && !string.IsNullOrEmpty(_tmpCode))
+      if (ImeEngine.Current.FirstCharIsLeadKey && !string.IsNullOrEmpty(typedCode))
       {
-         _tmpCode = _tmpCode.Substring(1);
+         typedCode = typedCode.Substring(1);
       }
-      string str = string.Empty;
-      if (ConfigManager.Current.HintCodeLength != -1 && ConfigManager.Current.ImeMode == 2 && _tmpCode != null)
+      string hintCode = string.Empty;
+      if (ConfigManager.Current.HintCodeLength != -1 && ConfigManager.Current.ImeMode == 2 && typedCode != null)
       {
          // When HintCodeLength is 1, the hint is always shown; otherwise it appears only once the
          // typed length reaches the configured length.
-         if (ConfigManager.Current.HintCodeLength == 1 || _tmpCode.Length >= ConfigManager.Current.HintCodeLength)
+         if (ConfigManager.Current.HintCodeLength == 1 || typedCode.Length >= ConfigManager.Current.HintCodeLength)
          {
-            var keystr = _tmpCode;
+            var keystr = typedCode;
             code = code.Replace("#固", "").Replace("$_", "");
             // Removal runs from right to left so earlier indices stay valid. With typed "ab" and
             // code "abcd", index 1 then index 0 are removed, which gives "cd".
@@ -323,9 +323,9 @@ class CandiView : BaseCandiView
                      code = code.Remove(i, 1);
                }
             }
-            str = code;
+            hintCode = code;
          }
       }
-      return str;
+      return hintCode;
    }
 }
