@@ -96,9 +96,9 @@ public partial class CandiItemView<T> : TextView
                 {
                     // Empty entries are kept by the split. Each combines to the scheme folder
                     // itself, which File.Exists rejects, so they are skipped.
-                    var xx = ConfigManager.Current.FallbackFont.Split(',', StringSplitOptions.None);
+                    var fallbackFonts = ConfigManager.Current.FallbackFont.Split(',', StringSplitOptions.None);
 
-                    fonts.AddRange(xx);
+                    fonts.AddRange(fallbackFonts);
                 }
 
                 if (fonts.Count == 0)
@@ -112,10 +112,10 @@ public partial class CandiItemView<T> : TextView
                     string filePath = IOPath.Combine(ConfigManager.BASE_PATH, ConfigManager.ActiveSchemeName, item);
                     if (System.IO.File.Exists(filePath))
                     {
-                        var familyX = new Android.Graphics.Fonts.FontFamily.Builder(
+                        var fontFamily = new Android.Graphics.Fonts.FontFamily.Builder(
 new Android.Graphics.Fonts.Font.Builder(new Java.IO.File(filePath)).Build()).Build();
 
-                        fontsvalues.Add(familyX);
+                        fontsvalues.Add(fontFamily);
                     }
                 }
 
@@ -155,9 +155,9 @@ new Android.Graphics.Fonts.Font.Builder(new Java.IO.File(filePath)).Build()).Bui
     /// </summary>
     public void HandleClick()
     {
-        if (Value is ClipItem ic)
+        if (Value is ClipItem clip)
         {
-            _inputService.PushString(ic.Content, true, true);
+            _inputService.PushString(clip.Content, true, true);
             _inputService.ReturnToMainKeyboard();
             return;
         }
@@ -177,16 +177,16 @@ new Android.Graphics.Fonts.Font.Builder(new Java.IO.File(filePath)).Build()).Bui
             return;
         }
         // 符号
-        if (Value is SymbolItem st)
+        if (Value is SymbolItem symbol)
         {
-            _inputService.PushString(st.Value, true, true);
+            _inputService.PushString(symbol.Value, true, true);
             _inputService.ReturnToMainKeyboard();
             return;
         }
-        if (Value is ClipSpiltItem item3)
+        if (Value is ClipSpiltItem spiltItem)
         {
-            item3.IsSelected = !item3.IsSelected;
-            ChangeColor(item3.IsSelected);
+            spiltItem.IsSelected = !spiltItem.IsSelected;
+            ChangeColor(spiltItem.IsSelected);
         }
     }
 
@@ -220,19 +220,19 @@ new Android.Graphics.Fonts.Font.Builder(new Java.IO.File(filePath)).Build()).Bui
             adapater.NotifyItemChanged(pos);
             return;
         }
-        if (Value is BaseItem item1)
+        if (Value is BaseItem candidate)
         {
             var fullList = ImeEngine.Current.FullCandiList?.ToList();
-            var index = fullList?.IndexOf(item1);
+            var index = fullList?.IndexOf(candidate);
             if (fullList != null && index >= 0)
             {
                 _inputService.PushScreen(fullList, index.Value, false, "", false, false, false);
             }
             return;
         }
-        if (Value is SymbolItem item2)
+        if (Value is SymbolItem symbolItem)
         {
-            _inputService.PushString(item2.Value, true, true);
+            _inputService.PushString(symbolItem.Value, true, true);
             return;
         }
     }
