@@ -31,7 +31,7 @@ namespace VelmeRix.Maui
 
             var root = new LinearLayout(_context);
             root.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
-            root.SetBackgroundColor(new Color(Color.Transparent));
+            root.SetBackgroundColor(Color.Transparent);
             root.SetClipChildren(false);
             root.Orientation = Orientation.Vertical;
 
@@ -76,7 +76,7 @@ namespace VelmeRix.Maui
                 _webView.Settings.MixedContentMode = MixedContentHandling.AlwaysAllow;
             }
             _webView.Settings.CacheMode = CacheModes.NoCache;
-            if ((int)Android.OS.Build.VERSION.SdkInt < 26)
+            if ((int)Android.OS.Build.VERSION.SdkInt < (int)BuildVersionCodes.O)
             {
                 _webView.Settings.SetAppCacheEnabled(false);
             }
