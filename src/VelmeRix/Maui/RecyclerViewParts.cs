@@ -147,9 +147,9 @@ public class CustomViewHolder<T> : RecyclerView.ViewHolder
 
     public CustomViewHolder(View itemView) : base(itemView)
     {
-        if (itemView is CandiItemView<T> itemView2)
+        if (itemView is CandiItemView<T> candiItemView)
         {
-            View = itemView2;
+            View = candiItemView;
         }
     }
 }
