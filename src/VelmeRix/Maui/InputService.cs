@@ -497,46 +497,46 @@ namespace VelmeRix.Maui
                         _quickTexts[key] = IniTools.ReadValue("quicktext", key);
                     }
                 }
-                var dKeys = IniTools.ReadKeys("directhandler", true);
-                if (dKeys != null)
+                var directHandlerKeys = IniTools.ReadKeys("directhandler", true);
+                if (directHandlerKeys != null)
                 {
-                    foreach (var key in dKeys)
+                    foreach (var key in directHandlerKeys)
                     {
                         _directKeyHandler[key] = IniTools.ReadValue<int>("directhandler", key);
                     }
                 }
 
-                var autyKeys = IniTools.ReadKeys("usedassisttype", true);
-                if (autyKeys != null)
+                var assistTypeKeys = IniTools.ReadKeys("usedassisttype", true);
+                if (assistTypeKeys != null)
                 {
-                    foreach (var key in autyKeys)
+                    foreach (var key in assistTypeKeys)
                     {
                         _usedassisttype[key] = IniTools.ReadValue("usedassisttype", key);
                     }
                 }
 
-                var autyKeys1 = IniTools.ReadKeys("usedassisttype1", true);
-                if (autyKeys1 != null)
+                var assistTypeKeys1 = IniTools.ReadKeys("usedassisttype1", true);
+                if (assistTypeKeys1 != null)
                 {
-                    foreach (var key in autyKeys1)
+                    foreach (var key in assistTypeKeys1)
                     {
                         _usedassisttype1[key] = IniTools.ReadValue("usedassisttype1", key);
                     }
                 }
 
-                var autyKeys2 = IniTools.ReadKeys("usedassisttype2", true);
-                if (autyKeys2 != null)
+                var assistTypeKeys2 = IniTools.ReadKeys("usedassisttype2", true);
+                if (assistTypeKeys2 != null)
                 {
-                    foreach (var key in autyKeys2)
+                    foreach (var key in assistTypeKeys2)
                     {
                         _usedassisttype2[key] = IniTools.ReadValue("usedassisttype2", key);
                     }
                 }
 
-                var autyKeys3 = IniTools.ReadKeys("usedassisttype3", true);
-                if (autyKeys3 != null)
+                var assistTypeKeys3 = IniTools.ReadKeys("usedassisttype3", true);
+                if (assistTypeKeys3 != null)
                 {
-                    foreach (var key in autyKeys3)
+                    foreach (var key in assistTypeKeys3)
                     {
                         _usedassisttype3[key] = IniTools.ReadValue("usedassisttype3", key);
                     }
@@ -1800,9 +1800,9 @@ namespace VelmeRix.Maui
                     if (ConfigManager.Current.AutoPushWhenGEMaxLength == 1 || (!ConfigManager.Current.EmptyDing && ConfigManager.Current.AutoPushWhenGEMaxLength == 3 && ConfigManager.Current.ImeMode != 1 && (!ImeEngine.Current.PreHasNextItem || length == ConfigManager.Current.DingCodeLength + 1)))
                     {
                         Log.Warn(TAG, "自动顶屏【超过顶屏码长】.....");
-                        var em = _buffer.ToLower().Substring(length - 1);
+                        var keptCode = _buffer.ToLower().Substring(length - 1);
                         PushScreen(ImeEngine.Current.PreCandiList, 0, true, "", false, true, true);
-                        _buffer = em;
+                        _buffer = keptCode;
                         if (_embedType == 1)
                         {
                             conn.SetComposingText(_buffer, 1);
@@ -1821,9 +1821,9 @@ namespace VelmeRix.Maui
             if (ConfigManager.Current.AutoDing && ImeEngine.Current.PreCandiList != null && !ImeEngine.Current.HasNextItem && ImeEngine.Current.PreCandiList.Count > 0 && ConfigManager.Current.DingCodeLength != 0 && length > ConfigManager.Current.DingCodeLength && ConfigManager.Current.AutoPushWhenGEMaxLength == 2)
             {
                 Log.Warn(TAG, "自动顶屏【强制顶屏】.....");
-                var em = _buffer.ToLower().Substring(length - 1);
+                var keptCode = _buffer.ToLower().Substring(length - 1);
                 PushScreen(ImeEngine.Current.PreCandiList, 0, true, "", false, true, true);
-                _buffer = em;
+                _buffer = keptCode;
                 if (_embedType == 1)
                 {
                     conn.SetComposingText(_buffer, 1);
@@ -1905,9 +1905,9 @@ namespace VelmeRix.Maui
                 else if (ConfigManager.Current.EmptyDing && length > ConfigManager.Current.EmptyDingLength && ConfigManager.Current.EmptyAction == 2 && ImeEngine.Current.PreCandiList != null && ImeEngine.Current.PreCandiList.Count > 0 && ImeEngine.Current.EmptyCuted)
                 {
                     Log.Warn(TAG, "空码【超过切分顶屏码长】.....");
-                    var em = _buffer.ToLower().Substring(length - 1);
+                    var keptCode = _buffer.ToLower().Substring(length - 1);
                     PushScreen(ImeEngine.Current.PreCandiList, 0, true, "", false, false, true);
-                    _buffer = em;
+                    _buffer = keptCode;
                     if (_embedType == 1)
                     {
                         conn.SetComposingText(_buffer, 1);
@@ -1923,9 +1923,9 @@ namespace VelmeRix.Maui
                     if ((ImeEngine.Current.CandiList == null || ImeEngine.Current.CandiList.Count == 0) && ConfigManager.Current.EmptyAction == 4 && ImeEngine.Current.PreCandiList != null)
                     {
                         Log.Warn(TAG, "空码【强制顶屏】.....");
-                        var em = _buffer.ToLower().Substring(length - 1);
+                        var keptCode = _buffer.ToLower().Substring(length - 1);
                         PushScreen(ImeEngine.Current.PreCandiList, 0, true, "", false, true, true);
-                        _buffer = em;
+                        _buffer = keptCode;
                         if (_embedType == 1)
                         {
                             conn.SetComposingText(_buffer, 1);
