@@ -2409,11 +2409,11 @@ namespace VelmeRix.Maui
                     {
                         CrossInputTools.BroadcastMsg(new CrossInputMessage { Command = CrossInputCommand.InputText, InputContent = _buffer + symbol });
                     }
-                    var when1 = DateTime.Now.ToFileTimeUtc();
-                    var down = new KeyEvent(when1, when1, KeyEventActions.Down, Keycode.DpadLeft, 0);
+                    var when = DateTime.Now.ToFileTimeUtc();
+                    var down = new KeyEvent(when, when, KeyEventActions.Down, Keycode.DpadLeft, 0);
                     conn.SendKeyEvent(down);
                     down.Dispose();
-                    var up = new KeyEvent(when1, when1, KeyEventActions.Up, Keycode.DpadLeft, 0);
+                    var up = new KeyEvent(when, when, KeyEventActions.Up, Keycode.DpadLeft, 0);
                     conn.SendKeyEvent(up);
                     up.Dispose();
                     HistoryInput.Add(new HistoryInputModel { Operation = UserOperation.PUSH_WORD, Chinese = chi, Code = rawCode }, false);
@@ -3106,11 +3106,11 @@ namespace VelmeRix.Maui
 
                 if (string.IsNullOrEmpty(selectText) && string.IsNullOrEmpty(composingText))
                 {
-                    var when1 = DateTime.Now.ToFileTimeUtc();
-                    var down = new KeyEvent(when1, when1, KeyEventActions.Down, Keycode.DpadLeft, 0);
+                    var when = DateTime.Now.ToFileTimeUtc();
+                    var down = new KeyEvent(when, when, KeyEventActions.Down, Keycode.DpadLeft, 0);
                     ic.SendKeyEvent(down);
                     down.Dispose();
-                    var up = new KeyEvent(when1, when1, KeyEventActions.Up, Keycode.DpadLeft, 0);
+                    var up = new KeyEvent(when, when, KeyEventActions.Up, Keycode.DpadLeft, 0);
                     ic.SendKeyEvent(up);
                     up.Dispose();
                 }
