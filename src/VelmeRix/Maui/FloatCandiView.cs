@@ -122,10 +122,10 @@ namespace VelmeRix.Maui
                         {
                             // Font names are relative to the active scheme folder. Files that do
                             // not exist are skipped without notice.
-                            var fp = System.IO.Path.Combine(ConfigManager.BASE_PATH, ConfigManager.ActiveSchemeName, fontfile);
-                            if (File.Exists(fp))
+                            var fontPath = System.IO.Path.Combine(ConfigManager.BASE_PATH, ConfigManager.ActiveSchemeName, fontfile);
+                            if (File.Exists(fontPath))
                             {
-                                var fontFamily = new FontFamily.Builder(new Font.Builder(new Java.IO.File(fp)).Build()).Build();
+                                var fontFamily = new FontFamily.Builder(new Font.Builder(new Java.IO.File(fontPath)).Build()).Build();
                                 fontFamilys.Add(fontFamily);
                             }
                         }
@@ -550,11 +550,11 @@ namespace VelmeRix.Maui
 
             if (!forceShow)
             {
-                foreach (var v in ConfigManager.Current.ForceShow)
+                foreach (var prefix in ConfigManager.Current.ForceShow)
                 {
                     // A ForceShow prefix applies only once more text follows it. With prefix "z",
                     // "z" alone does not force, but "za" does.
-                    if (ImeEngine.Current.CurrentText.StartsWith(v) && ImeEngine.Current.CurrentText != v)
+                    if (ImeEngine.Current.CurrentText.StartsWith(prefix) && ImeEngine.Current.CurrentText != prefix)
                     {
                         forceShow = true;
                         break;
