@@ -1391,7 +1391,7 @@ namespace VelmeRix.Maui
                 }
                 else
                 {
-                    var selectText = conn?.GetSelectedText(0);
+                    var selectText = conn?.GetSelectedText(GetTextFlags.None);
                     if (!string.IsNullOrEmpty(selectText))
                     {
                         conn.CommitText("", 1);
@@ -2702,7 +2702,7 @@ namespace VelmeRix.Maui
                 var conn = CurrentInputConnection;
                 if (conn != null)
                 {
-                    if (string.IsNullOrEmpty(conn.GetSelectedText(0)))
+                    if (string.IsNullOrEmpty(conn.GetSelectedText(GetTextFlags.None)))
                     {
                         conn.SetComposingText(string.Empty, 0);
                         conn.FinishComposingText();
@@ -3092,7 +3092,7 @@ namespace VelmeRix.Maui
             }
             if (ConfigManager.PAIR_SYMBOL.TryGetValue(item, out var symbol) && isPairSymbol)
             {
-                var selectText = ic.GetSelectedText(0);
+                var selectText = ic.GetSelectedText(GetTextFlags.None);
                 var composingText = string.Empty;
                 if (!string.IsNullOrEmpty(_buffer) && ImeEngine.Current.CandiList != null && ImeEngine.Current.CandiList.Count > 0)
                 {
@@ -3487,7 +3487,7 @@ namespace VelmeRix.Maui
             else
             {
                 if (conn == null) return;
-                var text = conn.GetTextBeforeCursor(2, 0);
+                var text = conn.GetTextBeforeCursor(2, GetTextFlags.None);
                 if (!string.IsNullOrEmpty(text) && text.Length >= 1)
                 {
                     var textElements = StringInfo.GetTextElementEnumerator(text!);
