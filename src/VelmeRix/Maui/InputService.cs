@@ -219,14 +219,14 @@ namespace VelmeRix.Maui
         public void Accept(Java.Lang.Object? newLayoutInfo)
         {
             //LayoutState.FlAT为打开状态 Half_open 为半开，在为合上关闭状态时 
-            var value = (WindowLayoutInfo)newLayoutInfo;
-            if (value.DisplayFeatures.Count == 0)
+            var layoutInfo = (WindowLayoutInfo)newLayoutInfo;
+            if (layoutInfo.DisplayFeatures.Count == 0)
             {
                 isDualMode = false;
                 return;
             }
 
-            foreach (var item in value.DisplayFeatures)
+            foreach (var item in layoutInfo.DisplayFeatures)
             {
                 Log.Info(TAG, "Bounds:" + item.Bounds);
                 var fea = item.JavaCast<IFoldingFeature>();
@@ -268,10 +268,10 @@ namespace VelmeRix.Maui
                 //ocr广播处理
                 messageReceiver = new CommonMessageReceiver();
                 messageReceiver.ServiceContext = this;
-                var filter2 = new IntentFilter();
-                filter2.AddAction("com.velmerix.result.ocr");
-                filter2.AddAction("com.velmerix.result.barcode");
-                this.RegisterReceiver(messageReceiver, filter2);
+                var resultFilter = new IntentFilter();
+                resultFilter.AddAction("com.velmerix.result.ocr");
+                resultFilter.AddAction("com.velmerix.result.barcode");
+                this.RegisterReceiver(messageReceiver, resultFilter);
             }
             catch (Java.Lang.Exception lex)
             {
@@ -307,10 +307,10 @@ namespace VelmeRix.Maui
             try
             {
                 _checkGref = false;
-                var vale = Android.Provider.Settings.Secure.GetString(ContentResolver, Android.Provider.Settings.Secure.DefaultInputMethod);
-                if (string.IsNullOrEmpty(vale) || (vale.Split('/')[0].ToLower() != AppInfo.Current.PackageName.ToLower()))
+                var defaultInputMethod = Android.Provider.Settings.Secure.GetString(ContentResolver, Android.Provider.Settings.Secure.DefaultInputMethod);
+                if (string.IsNullOrEmpty(defaultInputMethod) || (defaultInputMethod.Split('/')[0].ToLower() != AppInfo.Current.PackageName.ToLower()))
                 {
-                    ConfigManager.Logger?.Log("OnDestory -> normal: "+vale+"-"+AppInfo.Current.PackageName.ToLower(), null);
+                    ConfigManager.Logger?.Log("OnDestory -> normal: "+defaultInputMethod+"-"+AppInfo.Current.PackageName.ToLower(), null);
                     //2023-09-25 华为主页面上去掉输入法,会重启输入法
                     RequestHideSelf(HideSoftInputFlags.ImplicitOnly);
                 }
@@ -407,7 +407,7 @@ namespace VelmeRix.Maui
                     dt = dt.AddDays(days);
                     return dt.ToString(format);
                 }))
-                .SetValue("getClipText", new Func<string>(() => ((ClipboardManager)_manager)?.Text))
+                .SetValue("getClipText", new Func<string>(() => _manager?.Text))
                 .SetValue("getHistoryInput", new Func<int, string>((index) =>
                 {
                     return HistoryInput.Get(index).Chinese;
@@ -416,7 +416,7 @@ namespace VelmeRix.Maui
                 {
                     if (_manager != null)
                     {
-                        ((ClipboardManager)_manager).Text = text;
+                        _manager.Text = text;
                     }
                     return true;
                 }))
@@ -452,7 +452,7 @@ namespace VelmeRix.Maui
                 if (CheckSelfPermission(Android.Manifest.Permission.ReadSms) == Permission.Granted)
                 {
                     _smsContentObserver = new SmsContentObserver(this, _msgHandler);
-                    var uri = Android.Net.Uri.Parse("content://sms");
+                    var uri = Android.Net.Uri.Parse(SmsContentObserver.SMS_URI_BOX);
                     ContentResolver.RegisterContentObserver(uri, true, _smsContentObserver);
                 }
             }
@@ -497,46 +497,46 @@ namespace VelmeRix.Maui
                         _quickTexts[key] = IniTools.ReadValue("quicktext", key);
                     }
                 }
-                var dKeys = IniTools.ReadKeys("directhandler", true);
-                if (dKeys != null)
+                var directHandlerKeys = IniTools.ReadKeys("directhandler", true);
+                if (directHandlerKeys != null)
                 {
-                    foreach (var key in dKeys)
+                    foreach (var key in directHandlerKeys)
                     {
                         _directKeyHandler[key] = IniTools.ReadValue<int>("directhandler", key);
                     }
                 }
 
-                var autyKeys = IniTools.ReadKeys("usedassisttype", true);
-                if (autyKeys != null)
+                var assistTypeKeys = IniTools.ReadKeys("usedassisttype", true);
+                if (assistTypeKeys != null)
                 {
-                    foreach (var key in autyKeys)
+                    foreach (var key in assistTypeKeys)
                     {
                         _usedassisttype[key] = IniTools.ReadValue("usedassisttype", key);
                     }
                 }
 
-                var autyKeys1 = IniTools.ReadKeys("usedassisttype1", true);
-                if (autyKeys1 != null)
+                var assistTypeKeys1 = IniTools.ReadKeys("usedassisttype1", true);
+                if (assistTypeKeys1 != null)
                 {
-                    foreach (var key in autyKeys1)
+                    foreach (var key in assistTypeKeys1)
                     {
                         _usedassisttype1[key] = IniTools.ReadValue("usedassisttype1", key);
                     }
                 }
 
-                var autyKeys2 = IniTools.ReadKeys("usedassisttype2", true);
-                if (autyKeys2 != null)
+                var assistTypeKeys2 = IniTools.ReadKeys("usedassisttype2", true);
+                if (assistTypeKeys2 != null)
                 {
-                    foreach (var key in autyKeys2)
+                    foreach (var key in assistTypeKeys2)
                     {
                         _usedassisttype2[key] = IniTools.ReadValue("usedassisttype2", key);
                     }
                 }
 
-                var autyKeys3 = IniTools.ReadKeys("usedassisttype3", true);
-                if (autyKeys3 != null)
+                var assistTypeKeys3 = IniTools.ReadKeys("usedassisttype3", true);
+                if (assistTypeKeys3 != null)
                 {
-                    foreach (var key in autyKeys3)
+                    foreach (var key in assistTypeKeys3)
                     {
                         _usedassisttype3[key] = IniTools.ReadValue("usedassisttype3", key);
                     }
@@ -584,10 +584,9 @@ namespace VelmeRix.Maui
                     if (string.IsNullOrEmpty(msg)) return;
                     if (_manager != null)
                     {
-                        var manage = _manager;
-                        if (manage.Text != msg)
+                        if (_manager.Text != msg)
                         {
-                            manage.Text = msg;
+                            _manager.Text = msg;
                         }
                     }
                 });
@@ -1065,7 +1064,7 @@ namespace VelmeRix.Maui
 
         private void ShowQuickPaste(string content, int pos = 0)
         {
-            var newCode = new MaBiaoItem
+            var pasteItem = new MaBiaoItem
             {
                 Code = string.Empty,
                 Chinese = content,
@@ -1075,7 +1074,7 @@ namespace VelmeRix.Maui
             ImeEngine.Current.CandiList.Clear();
             if (pos == 0)
             {
-                ImeEngine.Current.CandiList.Add(newCode);
+                ImeEngine.Current.CandiList.Add(pasteItem);
             }
             else
             {
@@ -1083,7 +1082,7 @@ namespace VelmeRix.Maui
                 {
                     ImeEngine.Current.CandiList.Add(new AssocMbItem { Chinese = " " });
                 }
-                ImeEngine.Current.CandiList.Add(newCode);
+                ImeEngine.Current.CandiList.Add(pasteItem);
             }
             ImeEngine.Current.FullCandiList = ImeEngine.Current.CandiList;
             if (_candiView != null)
@@ -1239,12 +1238,12 @@ namespace VelmeRix.Maui
             var inputLayoutFrameParams = frameLayout?.LayoutParameters;
             if (inputLayoutFrameParams != null)
             {
-                inputLayoutFrameParams.Height = -1; //WindowManagerLayoutParams.MatchParent;
+                inputLayoutFrameParams.Height = WindowManagerLayoutParams.MatchParent;
             }
             var paramsInputView = view?.LayoutParameters;
             if (paramsInputView != null)
             {
-                paramsInputView.Height = -1; //WindowManagerLayoutParams.MatchParent;
+                paramsInputView.Height = WindowManagerLayoutParams.MatchParent;
             }
         }
         private View CreateInputView()
@@ -1392,7 +1391,7 @@ namespace VelmeRix.Maui
                 }
                 else
                 {
-                    var selectText = conn?.GetSelectedText(0);
+                    var selectText = conn?.GetSelectedText(GetTextFlags.None);
                     if (!string.IsNullOrEmpty(selectText))
                     {
                         conn.CommitText("", 1);
@@ -1574,20 +1573,20 @@ namespace VelmeRix.Maui
             var preItemIndex = -1;
             var isSynonymCode = false;
             var maxCleanLength = ConfigManager.Current.MaxCleanScreenCount;
-            var item1 = UrlUtils.IsUrl(_buffer);
-            if (!string.IsNullOrEmpty(item1))
+            var url = UrlUtils.IsUrl(_buffer);
+            if (!string.IsNullOrEmpty(url))
             {
                 ImeEngine.Current.ResetImeEngineState();
                 maxCleanLength = 120;
                 ImeEngine.Current.CandiList?.Add(new MaBiaoItem { 
                     Code = string.Empty, 
-                    Chinese = item1,
+                    Chinese = url,
                     Index = 1
                 });
                 ImeEngine.Current.CandiList?.Add(new MaBiaoItem
                 {
                     Code = string.Empty,
-                    Chinese = item1.Replace("www.",""),
+                    Chinese = url.Replace("www.",""),
                     Index = 1
                 });
             }
@@ -1620,7 +1619,7 @@ namespace VelmeRix.Maui
                     }
                     if (pox.Length > 2)
                     {
-                        forceShowAllCandi = pox[2] == "1" ? true : false;
+                        forceShowAllCandi = pox[2] == "1";
                     }
                     isSynonymCode = preItemIndex >= 0;
                 }
@@ -1801,9 +1800,9 @@ namespace VelmeRix.Maui
                     if (ConfigManager.Current.AutoPushWhenGEMaxLength == 1 || (!ConfigManager.Current.EmptyDing && ConfigManager.Current.AutoPushWhenGEMaxLength == 3 && ConfigManager.Current.ImeMode != 1 && (!ImeEngine.Current.PreHasNextItem || length == ConfigManager.Current.DingCodeLength + 1)))
                     {
                         Log.Warn(TAG, "自动顶屏【超过顶屏码长】.....");
-                        var em = _buffer.ToLower().Substring(length - 1);
+                        var keptCode = _buffer.ToLower().Substring(length - 1);
                         PushScreen(ImeEngine.Current.PreCandiList, 0, true, "", false, true, true);
-                        _buffer = em;
+                        _buffer = keptCode;
                         if (_embedType == 1)
                         {
                             conn.SetComposingText(_buffer, 1);
@@ -1822,9 +1821,9 @@ namespace VelmeRix.Maui
             if (ConfigManager.Current.AutoDing && ImeEngine.Current.PreCandiList != null && !ImeEngine.Current.HasNextItem && ImeEngine.Current.PreCandiList.Count > 0 && ConfigManager.Current.DingCodeLength != 0 && length > ConfigManager.Current.DingCodeLength && ConfigManager.Current.AutoPushWhenGEMaxLength == 2)
             {
                 Log.Warn(TAG, "自动顶屏【强制顶屏】.....");
-                var em = _buffer.ToLower().Substring(length - 1);
+                var keptCode = _buffer.ToLower().Substring(length - 1);
                 PushScreen(ImeEngine.Current.PreCandiList, 0, true, "", false, true, true);
-                _buffer = em;
+                _buffer = keptCode;
                 if (_embedType == 1)
                 {
                     conn.SetComposingText(_buffer, 1);
@@ -1906,9 +1905,9 @@ namespace VelmeRix.Maui
                 else if (ConfigManager.Current.EmptyDing && length > ConfigManager.Current.EmptyDingLength && ConfigManager.Current.EmptyAction == 2 && ImeEngine.Current.PreCandiList != null && ImeEngine.Current.PreCandiList.Count > 0 && ImeEngine.Current.EmptyCuted)
                 {
                     Log.Warn(TAG, "空码【超过切分顶屏码长】.....");
-                    var em = _buffer.ToLower().Substring(length - 1);
+                    var keptCode = _buffer.ToLower().Substring(length - 1);
                     PushScreen(ImeEngine.Current.PreCandiList, 0, true, "", false, false, true);
-                    _buffer = em;
+                    _buffer = keptCode;
                     if (_embedType == 1)
                     {
                         conn.SetComposingText(_buffer, 1);
@@ -1924,9 +1923,9 @@ namespace VelmeRix.Maui
                     if ((ImeEngine.Current.CandiList == null || ImeEngine.Current.CandiList.Count == 0) && ConfigManager.Current.EmptyAction == 4 && ImeEngine.Current.PreCandiList != null)
                     {
                         Log.Warn(TAG, "空码【强制顶屏】.....");
-                        var em = _buffer.ToLower().Substring(length - 1);
+                        var keptCode = _buffer.ToLower().Substring(length - 1);
                         PushScreen(ImeEngine.Current.PreCandiList, 0, true, "", false, true, true);
-                        _buffer = em;
+                        _buffer = keptCode;
                         if (_embedType == 1)
                         {
                             conn.SetComposingText(_buffer, 1);
@@ -2070,9 +2069,9 @@ namespace VelmeRix.Maui
         /// </summary>
         public void DealCommit()
         {
-            int flag_multiLine = 0x40000000;
-            int flag_noEnterAction = 255;
-            int type_text = 1;
+            int noEnterAction = (int)ImeFlags.NoEnterAction;
+            int actionMask = (int)ImeAction.ImeMaskAction;
+            int actionNone = (int)ImeAction.None;
             var conn = CurrentInputConnection;
             if (!string.IsNullOrEmpty(_buffer))
             {
@@ -2095,7 +2094,7 @@ namespace VelmeRix.Maui
 
                 if (ImeEngine.Current.CurrentIemMode == ImeMode.Leader)
                     _buffer = _buffer.Substring(1);
-                conn.CommitText(_buffer, type_text);
+                conn.CommitText(_buffer, 1);
                 ClearScreen(false);
                 if (_embedType == 0)
                 {
@@ -2111,7 +2110,7 @@ namespace VelmeRix.Maui
             }
 
             //2023-07-29 主要用于编辑多行文本
-            if (CurrentInputEditorInfo != null && (((int)CurrentInputEditorInfo.ImeOptions & flag_noEnterAction) == type_text || ((int)CurrentInputEditorInfo.ImeOptions & flag_multiLine) == flag_multiLine))
+            if (CurrentInputEditorInfo != null && (((int)CurrentInputEditorInfo.ImeOptions & actionMask) == actionNone || ((int)CurrentInputEditorInfo.ImeOptions & noEnterAction) == noEnterAction))
             {
                 var when = DateTime.Now.ToFileTimeUtc();
                 var down = new KeyEvent(when, when, KeyEventActions.Down, Keycode.Enter, 0);
@@ -2125,7 +2124,7 @@ namespace VelmeRix.Maui
             }
             else
             {
-                conn.PerformEditorAction((ImeAction)((int)CurrentInputEditorInfo.ImeOptions & flag_noEnterAction));
+                conn.PerformEditorAction((ImeAction)((int)CurrentInputEditorInfo.ImeOptions & actionMask));
             }
         }
 
@@ -2238,15 +2237,15 @@ namespace VelmeRix.Maui
                 // 计算符号计算表达式
                 try
                 {
-                    var result = Math.Round(((object)_jsEngine.Evaluate($@"try {{
+                    var result = Math.Round(_jsEngine.Evaluate($@"try {{
             {input}
         }} catch (e) {{
             console.error('js异常: ' + getExceptionMessage(e));
         }}
-    ")).ToString().ToDouble(0), 5);
-                    var l = result.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                    ImeEngine.Current.CandiList?.Add(new MaBiaoItem { Chinese = $"{input}={l}", Index = 1 });
-                    ImeEngine.Current.CandiList?.Add(new MaBiaoItem { Chinese = l, Index = 1 });
+    ").ToString().ToDouble(0), 5);
+                    var resultText = result.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                    ImeEngine.Current.CandiList?.Add(new MaBiaoItem { Chinese = $"{input}={resultText}", Index = 1 });
+                    ImeEngine.Current.CandiList?.Add(new MaBiaoItem { Chinese = resultText, Index = 1 });
                 }
                 catch (Jint.Runtime.JavaScriptException)
                 {
@@ -2344,8 +2343,8 @@ namespace VelmeRix.Maui
             }
             if (list != null && list.Count > index)
             {
-                var df = list[index] as MaBiaoItem;
-                if (df == _autoWordItem)
+                var mbItem = list[index] as MaBiaoItem;
+                if (mbItem == _autoWordItem)
                 {
                     MbEditor.Current.AddItem(_autoWordItem, ConfigManager.Current.SysAutoWordFilePath, false);
                     HistoryInput.ClearAutoWordList();
@@ -2410,18 +2409,18 @@ namespace VelmeRix.Maui
                     {
                         CrossInputTools.BroadcastMsg(new CrossInputMessage { Command = CrossInputCommand.InputText, InputContent = _buffer + symbol });
                     }
-                    var when1 = DateTime.Now.ToFileTimeUtc();
-                    var down = new KeyEvent(when1, when1, KeyEventActions.Down, Keycode.DpadLeft, 0);
+                    var when = DateTime.Now.ToFileTimeUtc();
+                    var down = new KeyEvent(when, when, KeyEventActions.Down, Keycode.DpadLeft, 0);
                     conn.SendKeyEvent(down);
                     down.Dispose();
-                    var up = new KeyEvent(when1, when1, KeyEventActions.Up, Keycode.DpadLeft, 0);
+                    var up = new KeyEvent(when, when, KeyEventActions.Up, Keycode.DpadLeft, 0);
                     conn.SendKeyEvent(up);
                     up.Dispose();
                     HistoryInput.Add(new HistoryInputModel { Operation = UserOperation.PUSH_WORD, Chinese = chi, Code = rawCode }, false);
                     _buffer = string.Empty;
                     return;
                 }
-                var w = string.Empty;
+                var prefix = string.Empty;
                 var remove = false;
                 if (pushDefault)
                 {
@@ -2465,21 +2464,21 @@ namespace VelmeRix.Maui
                         }
                     }
 
-                    if (selectItem is DualMbItem)
+                    if (selectItem is DualMbItem dualItem)
                     {
-                        clean = ((DualMbItem)selectItem).RemovePrefix;
-                        w = ((DualMbItem)selectItem).Prefix;
+                        clean = dualItem.RemovePrefix;
+                        prefix = dualItem.Prefix;
                     }
-                    else if (selectItem is AssocMbItem)
+                    else if (selectItem is AssocMbItem assocItem)
                     {
-                        clean = ((AssocMbItem)selectItem).RemovePrefix;
-                        w = ((AssocMbItem)selectItem).Prefix;
+                        clean = assocItem.RemovePrefix;
+                        prefix = assocItem.Prefix;
                     }
-                    if (!string.IsNullOrEmpty(w) && clean && assocType == 1 && deleteType == 1)
+                    if (!string.IsNullOrEmpty(prefix) && clean && assocType == 1 && deleteType == 1)
                     {
-                        ConfigManager.Current.OriginItem = w;
+                        ConfigManager.Current.OriginItem = prefix;
                         ConfigManager.Current.ReplaceItem = _buffer;
-                        FixPushScreen(w, _buffer);
+                        FixPushScreen(prefix, _buffer);
                     }
                     else
                     {
@@ -2503,7 +2502,7 @@ namespace VelmeRix.Maui
                             }
                         }
                     }
-                    if (ConfigManager.Current.EmptyAction == 2 && ImeEngine.Current.EmptyCuted && !ding && string.IsNullOrEmpty(w) && !string.IsNullOrEmpty(_buffer))
+                    if (ConfigManager.Current.EmptyAction == 2 && ImeEngine.Current.EmptyCuted && !ding && string.IsNullOrEmpty(prefix) && !string.IsNullOrEmpty(_buffer))
                     {
                         //兼容码表格式|筛选器要求的形式
                         var item = ImeEngine.Current.ReplaceItem(index, list[index]);
@@ -2552,19 +2551,19 @@ namespace VelmeRix.Maui
                 }
                 else
                 {
-                    if (selectItem is DualMbItem)
+                    if (selectItem is DualMbItem dualItem)
                     {
-                        clean = ((DualMbItem)selectItem).RemovePrefix;
-                        w = ((DualMbItem)selectItem).Prefix;
+                        clean = dualItem.RemovePrefix;
+                        prefix = dualItem.Prefix;
                     }
-                    else if (selectItem is AssocMbItem)
+                    else if (selectItem is AssocMbItem assocItem)
                     {
-                        clean = ((AssocMbItem)selectItem).RemovePrefix;
-                        w = ((AssocMbItem)selectItem).Prefix;
+                        clean = assocItem.RemovePrefix;
+                        prefix = assocItem.Prefix;
                     }
-                    if (!string.IsNullOrEmpty(w) && clean && assocType == 1 && deleteType == 1)
+                    if (!string.IsNullOrEmpty(prefix) && clean && assocType == 1 && deleteType == 1)
                     {
-                        DeleteContent(w);
+                        DeleteContent(prefix);
                     }
                     ImeEngine.Current.CurrentText = string.Empty;
                     conn.CommitText("", "".Length);
@@ -2703,7 +2702,7 @@ namespace VelmeRix.Maui
                 var conn = CurrentInputConnection;
                 if (conn != null)
                 {
-                    if (string.IsNullOrEmpty(conn.GetSelectedText(0)))
+                    if (string.IsNullOrEmpty(conn.GetSelectedText(GetTextFlags.None)))
                     {
                         conn.SetComposingText(string.Empty, 0);
                         conn.FinishComposingText();
@@ -2783,10 +2782,10 @@ namespace VelmeRix.Maui
 
         public void Paste()
         {
-            var cmd = CurrentInputConnection;
+            var conn = CurrentInputConnection;
             if (_manager != null && !string.IsNullOrEmpty(_manager.Text))
             {
-                cmd.CommitText(_manager.Text, 1);
+                conn.CommitText(_manager.Text, 1);
                 HistoryInput.Add(new HistoryInputModel { Operation = UserOperation.PUSH_WORD, Chinese = _manager.Text, Code = _manager.Text }, false, false);
             }
         }
@@ -2822,18 +2821,18 @@ namespace VelmeRix.Maui
             {
                 if (direction == 2 || direction == 0)
                 {
-                    var t1 = conn.GetTextBeforeCursorFormatted(1, GetTextFlags.None);
-                    var t2 = conn.GetSelectedTextFormatted(GetTextFlags.None);
-                    if ((t1 == null || t1.Length() == 0) && (t2 == null || t2.Length() == 0))
+                    var textBefore = conn.GetTextBeforeCursorFormatted(1, GetTextFlags.None);
+                    var selected = conn.GetSelectedTextFormatted(GetTextFlags.None);
+                    if ((textBefore == null || textBefore.Length() == 0) && (selected == null || selected.Length() == 0))
                     {
                         return;
                     }
                 }
                 else if (direction == 3 || direction == 1)
                 {
-                    var t1 = conn.GetTextAfterCursorFormatted(1, GetTextFlags.None);
-                    var t2 = conn.GetSelectedTextFormatted(GetTextFlags.None);
-                    if ((t1 == null || t1.Length() == 0) && (t2 == null || t2.Length() == 0))
+                    var textAfter = conn.GetTextAfterCursorFormatted(1, GetTextFlags.None);
+                    var selected = conn.GetSelectedTextFormatted(GetTextFlags.None);
+                    if ((textAfter == null || textAfter.Length() == 0) && (selected == null || selected.Length() == 0))
                     {
                         return;
                     }
@@ -2971,8 +2970,7 @@ namespace VelmeRix.Maui
                     _buffer = rawCode + "";
                     if (push)
                     {
-                        var pushString = _buffer;
-                        AdjustPairSymbol(pushString, conn);
+                        AdjustPairSymbol(_buffer, conn);
 
                         if (assoc)
                         {
@@ -3094,7 +3092,7 @@ namespace VelmeRix.Maui
             }
             if (ConfigManager.PAIR_SYMBOL.TryGetValue(item, out var symbol) && isPairSymbol)
             {
-                var selectText = ic.GetSelectedText(0);
+                var selectText = ic.GetSelectedText(GetTextFlags.None);
                 var composingText = string.Empty;
                 if (!string.IsNullOrEmpty(_buffer) && ImeEngine.Current.CandiList != null && ImeEngine.Current.CandiList.Count > 0)
                 {
@@ -3108,11 +3106,11 @@ namespace VelmeRix.Maui
 
                 if (string.IsNullOrEmpty(selectText) && string.IsNullOrEmpty(composingText))
                 {
-                    var when1 = DateTime.Now.ToFileTimeUtc();
-                    var down = new KeyEvent(when1, when1, KeyEventActions.Down, Keycode.DpadLeft, 0);
+                    var when = DateTime.Now.ToFileTimeUtc();
+                    var down = new KeyEvent(when, when, KeyEventActions.Down, Keycode.DpadLeft, 0);
                     ic.SendKeyEvent(down);
                     down.Dispose();
-                    var up = new KeyEvent(when1, when1, KeyEventActions.Up, Keycode.DpadLeft, 0);
+                    var up = new KeyEvent(when, when, KeyEventActions.Up, Keycode.DpadLeft, 0);
                     ic.SendKeyEvent(up);
                     up.Dispose();
                 }
@@ -3364,10 +3362,8 @@ namespace VelmeRix.Maui
                 try
                 {
                     var lp = Window.Window.Attributes;
-                    var cw = (int)x;
-                    var ch = (int)y;
-                    lp.X = cw;
-                    lp.Y = ch;
+                    lp.X = (int)x;
+                    lp.Y = (int)y;
                     ConfigManager.Current.LandscapeX = lp.X;
                     ConfigManager.Current.LandscapeY = lp.Y;
                     Window?.Window?.WindowManager?.UpdateViewLayout(_inputView, lp);
@@ -3491,7 +3487,7 @@ namespace VelmeRix.Maui
             else
             {
                 if (conn == null) return;
-                var text = conn.GetTextBeforeCursor(2, 0);
+                var text = conn.GetTextBeforeCursor(2, GetTextFlags.None);
                 if (!string.IsNullOrEmpty(text) && text.Length >= 1)
                 {
                     var textElements = StringInfo.GetTextElementEnumerator(text!);
@@ -3527,8 +3523,8 @@ namespace VelmeRix.Maui
             if (_deleteChars.Count > 0)
             {
                 var conn = CurrentInputConnection;
-                var dc = _deleteChars.Pop();
-                conn.CommitText(dc, 1);
+                var deletedChar = _deleteChars.Pop();
+                conn.CommitText(deletedChar, 1);
             }
         }
 
@@ -3568,21 +3564,21 @@ namespace VelmeRix.Maui
             ClearScreen();
             var conn = CurrentInputConnection;
 
-            var ca = conn.GetTextAfterCursor(MAX_LENGTH, GetTextFlags.None);
-            var cb = conn.GetTextBeforeCursor(MAX_LENGTH, GetTextFlags.None);
+            var textAfter = conn.GetTextAfterCursor(MAX_LENGTH, GetTextFlags.None);
+            var textBefore = conn.GetTextBeforeCursor(MAX_LENGTH, GetTextFlags.None);
 
-            if (ca.Contains("\n") || ca.Contains("\r\n"))
+            if (textAfter.Contains("\n") || textAfter.Contains("\r\n"))
             {
-                ca = ca.Replace("\r\n", "\n").Split('\n')[0];
+                textAfter = textAfter.Replace("\r\n", "\n").Split('\n')[0];
             }
 
-            if (cb.Contains("\n") || cb.Contains("\r\n"))
+            if (textBefore.Contains("\n") || textBefore.Contains("\r\n"))
             {
-                var ns = cb.Replace("\r\n", "\n").Split('\n');
-                cb = ns[^1];
+                var lines = textBefore.Replace("\r\n", "\n").Split('\n');
+                textBefore = lines[^1];
             }
-            conn.DeleteSurroundingText(cb.Length, ca.Length);
-            _preDeleteContent = cb + ca;
+            conn.DeleteSurroundingText(textBefore.Length, textAfter.Length);
+            _preDeleteContent = textBefore + textAfter;
             if (string.IsNullOrEmpty(_preDeleteContent))
             {
                 _floatWebView?.Dismiss();
@@ -4078,15 +4074,15 @@ namespace VelmeRix.Maui
             var surrText = ic.GetSurroundingText(MAX_LENGTH, MAX_LENGTH, 0);
             var allText = surrText.Text;
             var selStart = surrText.SelectionStart;
-            var end = 0;
+            var lineStart = 0;
             if (selStart > 0)
             {
                 var lastLine = allText.LastIndexOf('\n', Math.Min(selStart - 1, allText.Length - 1));
-                end = (lastLine >= 0) ? (lastLine + 1) : 0;
+                lineStart = (lastLine >= 0) ? (lastLine + 1) : 0;
             }
             var nextLine = allText.IndexOf('\n', selStart);
             if (nextLine == -1) nextLine = allText.Length;
-            ic.SetSelection(end, nextLine);
+            ic.SetSelection(lineStart, nextLine);
         }
 
         public void GoUrl(string url)
