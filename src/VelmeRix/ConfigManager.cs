@@ -115,7 +115,7 @@ public partial class ConfigManager
         {
             var db = MainDb[key] as TrieTreeDb;
             var node = db.Root;
-            var val = db.MbItems;
+            var mbItems = db.MbItems;
             // 保存word码表,保证快速重新加载
             var bin_main_index_bin_name = "mb." + key + ".index.bin";
             var bin_main_index = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER, bin_main_index_bin_name);
@@ -127,19 +127,19 @@ public partial class ConfigManager
             }
 
             node.SerializeToFile(bin_main_index, CompressMbFile);
-            val.SerializeToFile(bin_main_data, CompressMbFile);
+            mbItems.SerializeToFile(bin_main_data, CompressMbFile);
         }
 
         foreach (var key in LeadDb.Keys)
         {
             var db = LeadDb[key] as TrieTreeDb;
             var node = db.Root;
-            var val = db.MbItems;
+            var mbItems = db.MbItems;
             // 保存word码表,保证快速重新加载
             var bin_lead_index_bin_name = "mb." + key + ".index.bin";
             var bin_lead_index = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER, bin_lead_index_bin_name);
-            var bin_lead_index_bin_data = "mb." + key + ".data.bin";
-            var bin_lead_data = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER, bin_lead_index_bin_data);
+            var bin_lead_data_bin_name = "mb." + key + ".data.bin";
+            var bin_lead_data = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER, bin_lead_data_bin_name);
 
             if (!MabiaoFileConfig.LeadTreeFiles.ContainsKey(key))
             {
@@ -147,7 +147,7 @@ public partial class ConfigManager
             }
 
             node.SerializeToFile(bin_lead_index, CompressMbFile);
-            val.SerializeToFile(bin_lead_data, CompressMbFile);
+            mbItems.SerializeToFile(bin_lead_data, CompressMbFile);
         }
 
         var bin_mb_file_config_path = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER, MB_FILE_CONFIG_BIN_NAME);
@@ -158,9 +158,9 @@ public partial class ConfigManager
     {
         var mainDb = _instance.MainDb;
         List<MaBiaoItem> mains = [];
-        if (mainDb.TryGetValue(MAIN_MB_NAME, out IMaBiaoDb value))
+        if (mainDb.TryGetValue(MAIN_MB_NAME, out IMaBiaoDb mainMb))
         {
-            mains = value.Search("", value.MaxCount, true).ToList();
+            mains = mainMb.Search("", mainMb.MaxCount, true).ToList();
         }
         if (mainDb.TryGetValue(ASSIST_MB_NAME, out IMaBiaoDb assistdb))
         {
@@ -432,8 +432,8 @@ public partial class ConfigManager
     void SerializeTempMb()
     {
         SerializeObjToBinFile(HISTORYMB_BIN_NAME, _historyMb);
-        var hisDB_path = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER, DUALMB_BIN_NAME);
-        _dualMb.SerializeToFile(hisDB_path, CompressMbFile);
+        var dual_path = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER, DUALMB_BIN_NAME);
+        _dualMb.SerializeToFile(dual_path, CompressMbFile);
         SerializeObjToBinFile(ASSOCMB_BIN_NAME, _assocMb);
         SerializeObjToBinFile(FIXMB_BIN_NAME, _fixmb);
     }
@@ -461,9 +461,9 @@ public partial class ConfigManager
             {
                 //试探性加载二进制码表
                 //主词码表数据
-                foreach (var bin_index_bin in fileConfig.MainTreeFiles.Keys)
+                foreach (var mbName in fileConfig.MainTreeFiles.Keys)
                 {
-                    var prefixname = fileConfig.MainTreeFiles[bin_index_bin];
+                    var prefixname = fileConfig.MainTreeFiles[mbName];
                     var bin_index_bin_name = prefixname + ".index.bin";
                     var bin_index_bin_path = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER, bin_index_bin_name);
                     var bin_data_bin_name = prefixname + ".data.bin";
@@ -479,7 +479,7 @@ public partial class ConfigManager
                             MbItems = mbdata
                         };
                         db.Root?.TrimExcess();
-                        _instance.MainDb.TryAdd(bin_index_bin, db);
+                        _instance.MainDb.TryAdd(mbName, db);
                     }
                 }
                 //谐音码表树数据
@@ -530,9 +530,9 @@ public partial class ConfigManager
                 {
                     //试探性加载二进制码表
                     //主词码表数据
-                    foreach (var bin_index_bin in fileConfig.MainTreeFiles.Keys)
+                    foreach (var mbName in fileConfig.MainTreeFiles.Keys)
                     {
-                        var prefixname = fileConfig.MainTreeFiles[bin_index_bin];
+                        var prefixname = fileConfig.MainTreeFiles[mbName];
                         var bin_index_bin_name = prefixname + ".index.bin";
                         var bin_index_bin_path = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER, bin_index_bin_name);
                         var bin_data_bin_name = prefixname + ".data.bin";
@@ -548,7 +548,7 @@ public partial class ConfigManager
                                 MbItems = mbdata
                             };
                             db.Root?.TrimExcess();
-                            _instance.MainDb.TryAdd(bin_index_bin, db);
+                            _instance.MainDb.TryAdd(mbName, db);
                         }
                     }
                     //谐音码表树数据
@@ -620,14 +620,14 @@ public partial class ConfigManager
             {
                 var db = new SqliteDb();
                 db.OpenDb(0);
-                _instance.MainDb.TryAdd("main", db);
+                _instance.MainDb.TryAdd(MAIN_MB_NAME, db);
             }
             var assistdb = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER, "mb_0_1.db");
             if (File.Exists(assistdb))
             {
                 var db = new SqliteDb();
                 db.OpenDb(1);
-                _instance.MainDb.TryAdd("assist", db);
+                _instance.MainDb.TryAdd(ASSIST_MB_NAME, db);
             }
 
             foreach (var item in fileConfig?.LeadKeys)
@@ -789,8 +789,8 @@ public partial class ConfigManager
                        {
                            Console.WriteLine(o.ToString());
                        }));
-                    var fileNames2 = Directory.GetFiles(scriptPath, "*.js");
-                    foreach (var file in fileNames2)
+                    var jsFileNames = Directory.GetFiles(scriptPath, "*.js");
+                    foreach (var file in jsFileNames)
                     {
                         var text = File.ReadAllText(file);
                         engine.Execute(text);
