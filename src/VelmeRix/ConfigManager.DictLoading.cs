@@ -810,54 +810,54 @@ public partial class ConfigManager
     IEnumerable<MaBiaoItem> ResetCandiList(IEnumerable<BaseItem> originList)
     {
         var list = originList.Cast<MaBiaoItem>();
-        var lists = list.Where((MaBiaoItem item) => { return item.Code.EndsWith("#固"); }).OrderBy(item => item.Index).ToList();
+        var pinned = list.Where((MaBiaoItem item) => { return item.Code.EndsWith("#固"); }).OrderBy(item => item.Index).ToList();
         var destroyed = list.Where((MaBiaoItem item) => { return item.Code.EndsWith("#删"); }).ToList();
-        var lists2 = list.Where((MaBiaoItem item) => { return !item.Code.EndsWith("#固") && !item.Code.EndsWith("#删"); }).ToList();
+        var others = list.Where((MaBiaoItem item) => { return !item.Code.EndsWith("#固") && !item.Code.EndsWith("#删"); }).ToList();
 
-        // The walk runs backwards so that removing from lists2 does not skip the next element.
-        for(int i = lists2.Count - 1; i >= 0; i--)
+        // The walk runs backwards so that removing from others does not skip the next element.
+        for(int i = others.Count - 1; i >= 0; i--)
         {
-            var item1 = lists2[i];
+            var item1 = others[i];
             //去掉空词条
             if(string.IsNullOrEmpty(item1.Chinese))
             {
-                lists2.Remove(item1);
+                others.Remove(item1);
             }
             //去掉被删除的词条
             foreach(var item2 in destroyed)
             {
                 if(item1.Chinese == item2.Chinese && item1.Code == item2.Code.Replace("#删", ""))
                 {
-                    lists2.Remove(item1);
+                    others.Remove(item1);
                 }
             }
             //去掉已经固定位置的词条
-            foreach(var item2 in lists)
+            foreach(var item2 in pinned)
             {
                 // A plain entry duplicated by a pinned one is dropped. For example, "ab" 我 is
                 // removed when "ab#固" 我 exists, and only the pinned copy is kept.
                 if(item1.Chinese == item2.Chinese && item1.Code == item2.Code.Replace("#固", ""))
                 {
-                    lists2.Remove(item1);
+                    others.Remove(item1);
                 }
             }
         }
-        for(int i = lists.Count - 1; i >= 0; i--)
+        for(int i = pinned.Count - 1; i >= 0; i--)
         {
-            var item1 = lists[i];
+            var item1 = pinned[i];
             //去掉已经删除的词条
             foreach(var item2 in destroyed)
             {
                 // A pinned entry is also dropped if a delete marker has the same code and text.
                 if(item1.Chinese == item2.Chinese && item1.Code.Replace("#固", "") == item2.Code.Replace("#删", ""))
                 {
-                    lists.Remove(item1);
+                    pinned.Remove(item1);
                 }
             }
         }
         // Distinct relies on MabiaoItemComparer for what counts as equal. The first occurrence
         // wins, which keeps the pinned ordering.
-        return lists.Concat(lists2).Distinct(new MabiaoItemComparer());
+        return pinned.Concat(others).Distinct(new MabiaoItemComparer());
     }
 
     private void DealFixLine(string line)
@@ -937,10 +937,10 @@ public partial class ConfigManager
                 // next matchcode header. The header line itself is also passed to DealAssocLine.
                 if(line.StartsWith("----"))
                 {
-                    var str2 = line.Replace("----", "").Split('=');
-                    if(str2[0].ToLower() == "matchcode")
+                    var header = line.Replace("----", "").Split('=');
+                    if(header[0].ToLower() == "matchcode")
                     {
-                        prefix = str2[1].Trim();
+                        prefix = header[1].Trim();
                     }
                 }
                 try
@@ -966,10 +966,10 @@ public partial class ConfigManager
             {
                 if(line.StartsWith("----"))
                 {
-                    var str2 = line.Replace("----", "").Split('=');
-                    if(str2[0].ToLower() == "matchcode")
+                    var header = line.Replace("----", "").Split('=');
+                    if(header[0].ToLower() == "matchcode")
                     {
-                        prefix = str2[1].Trim();
+                        prefix = header[1].Trim();
                     }
                 }
                 try
