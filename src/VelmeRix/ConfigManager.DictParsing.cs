@@ -130,69 +130,69 @@ public partial class ConfigManager
         line = line.Replace("\\r", "\r").Replace("\\n", "\n").Replace("\\t", "\t");
         // '#' is the normal separator. A line with no '#' is retried with '&' as a combine line,
         // which needs at least five fields.
-        string[] array = line.Split('#');
+        string[] fields = line.Split('#');
         bool combineWord = false;
-        if (array.Length < 2)
+        if (fields.Length < 2)
         {
-            array = line.Split('&');
+            fields = line.Split('&');
             //词组代替模式
             combineWord = true;
-            if (array.Length < 5)
+            if (fields.Length < 5)
                 return;
         }
 
         // Exactly two '#' fields make a history entry, and an unparsable index leaves Index at its
         // default. Three or four '#' fields match neither branch and are ignored.
-        if (array.Length == 2)
+        if (fields.Length == 2)
         {
             HistoryMbItem item = new HistoryMbItem();
-            item.Chinese = array[0];
-            if (int.TryParse(array[1], out int res))
-                item.Index = res;
+            item.Chinese = fields[0];
+            if (int.TryParse(fields[1], out int index))
+                item.Index = index;
 
             _historyMb.Add(item);
             return;
         }
 
-        if (array.Length >= 5)
+        if (fields.Length >= 5)
         {
             if (combineWord)
             {
-                DealCombineAssocLine(matchCode, array);
+                DealCombineAssocLine(matchCode, fields);
             }
             else
             {
-                DealAssocNormalLine(matchCode, array);
+                DealAssocNormalLine(matchCode, fields);
             }
         }
     }
     /// <summary>
     /// 所有词为分词编码，可组成新词
     /// </summary>
-    private void DealCombineAssocLine(string matchCode, string[] array)
+    private void DealCombineAssocLine(string matchCode, string[] fields)
     {
         // Every field before the last four is a prefix in turn, and the last three are code, index
         // and remove flag. An empty code gives an association to the next field only; a non-empty
         // code gives a dual entry for all fields up to the code. So "p&甲&乙&c&2&0" gives "p" to
         // "甲乙" and "甲" to "乙".
-        for (int i = 0; i < array.Length - 4; i++)
+        for (int i = 0; i < fields.Length - 4; i++)
         {
             // A field ending in a bracketed character such as "[x]" shares it with the next field
             // when that field starts with the same token. The 3-char slices require the token to
             // be one UTF-16 character in brackets.
             string fstChar = string.Empty;
-            if (array[i].Contains("[") && array[i].EndsWith("]"))
+            if (fields[i].Contains("[") && fields[i].EndsWith("]"))
             {
-                fstChar = array[i].Substring(array[i].Length - 3).Replace("[", "").Replace("]", "");
+                fstChar = fields[i].Substring(fields[i].Length - 3).Replace("[", "").Replace("]", "");
             }
             string trdChar = string.Empty;
-            if (array[i + 1].StartsWith("[") && array[i + 1].Contains("]"))
+            if (fields[i + 1].StartsWith("[") && fields[i + 1].Contains("]"))
             {
-                trdChar = array[i + 1].Substring(0, 3).Replace("[", "").Replace("]", "");
+                trdChar = fields[i + 1].Substring(0, 3).Replace("[", "").Replace("]", "");
             }
-            string firstPrefix = array[i];
-            string secondChinese = array[i + 1].Replace("[", "").Replace("]", "");
-            string code = array[array.Length - 3];
+            string firstPrefix = fields[i];
+            string secondChinese = fields[i + 1].Replace("[", "").Replace("]", "");
+            string code = fields[fields.Length - 3];
             // Prefixes anchored with '^' or '$' are taken as written; only other prefixes that
             // hold brackets are expanded.
             var prefixs = new List<OptionPrefix>();
@@ -201,11 +201,11 @@ public partial class ConfigManager
             {
                 if (!string.IsNullOrEmpty(trdChar))
                 {
-                    secondChinese = array[i + 1].Replace("[", "").Replace("]", "");
+                    secondChinese = fields[i + 1].Replace("[", "").Replace("]", "");
                 }
                 // This is the next field without its leading shared token, used when the expanded
                 // code already ends with the shared character.
-                string addChinese = string.IsNullOrEmpty(trdChar) ? string.Empty : array[i + 1].Substring(3).Replace("[", "").Replace("]", "");
+                string addChinese = string.IsNullOrEmpty(trdChar) ? string.Empty : fields[i + 1].Substring(3).Replace("[", "").Replace("]", "");
                 //解析可能的变化
                 OptionPrefix opitonPrefix = new OptionPrefix();
                 bool hasStart = false;
@@ -243,14 +243,14 @@ public partial class ConfigManager
                                     continue;
                                 }
                                 // 寻找下一个分隔符
-                                string v = c.ToString();
+                                string option = c.ToString();
                                 while (nextTmpChar != '|' && nextTmpChar != ']' && j + 1 < firstPrefix.Length)
                                 {
-                                    v += nextTmpChar;
+                                    option += nextTmpChar;
                                     j++;
                                     nextTmpChar = firstPrefix[j + 1];
                                 }
-                                opitonPrefix.Options.Add(v);
+                                opitonPrefix.Options.Add(option);
                                 continue;
                             }
                             else
@@ -270,8 +270,7 @@ public partial class ConfigManager
                 // This starts from one empty code so the first literal or option has something to
                 // build on.
                 var prefixList = new List<string>();
-                string tmp = "";
-                prefixList.Add(tmp);
+                prefixList.Add("");
                 string legalTmp = "";
                 // Each bracket group is optional. Every existing code is kept, and one copy per
                 // option is added. So "a[b|c]d" yields "ad", "abd" and "acd", and legalTmp ends as
@@ -310,7 +309,7 @@ public partial class ConfigManager
                     }
                 }
                 //不希望直接匹配词条时，删掉合法编码的记录
-                if (array[0].EndsWith("_"))
+                if (fields[0].EndsWith("_"))
                 {
                     // The trailing '_' is read from the first field even when firstPrefix is a
                     // later one. This drops the form with no option taken and any code that is one
@@ -339,7 +338,7 @@ public partial class ConfigManager
                 {
                     if (!string.IsNullOrEmpty(item))
                     {
-                        if (string.IsNullOrEmpty(array[array.Length - 3]))
+                        if (string.IsNullOrEmpty(fields[fields.Length - 3]))
                         {
                             AssocMbItem dao = new AssocMbItem();
                             // When the fields share a character and the code already ends with it,
@@ -362,11 +361,11 @@ public partial class ConfigManager
                                 dao.Prefix = item.RemoveEscapeChar();
                                 dao.Chinese = secondChinese;
                             }
-                            if (int.TryParse(array[array.Length - 2], out int index))
+                            if (int.TryParse(fields[fields.Length - 2], out int index))
                             {
                                 dao.Index = index;
                             }
-                            if (int.TryParse(array[array.Length - 1], out int indexRemove))
+                            if (int.TryParse(fields[fields.Length - 1], out int indexRemove))
                             {
                                 dao.RemovePrefix = indexRemove == 1;
                             }
@@ -383,11 +382,11 @@ public partial class ConfigManager
                                 // trailing token when the next field starts with it. "[x]b[y]"
                                 // followed by "[y]c" gives "xbyc", and a code ending in x then
                                 // gets "byc".
-                                for (int j = i + 1; j < array.Length - 3; j++)
+                                for (int j = i + 1; j < fields.Length - 3; j++)
                                 {
-                                    string cur = array[j];
-                                    string next = array[j + 1];
-                                    if (j + 1 == array.Length - 3)
+                                    string cur = fields[j];
+                                    string next = fields[j + 1];
+                                    if (j + 1 == fields.Length - 3)
                                     {
                                         cons += cur;
                                         break;
@@ -420,13 +419,13 @@ public partial class ConfigManager
                                 daoDual.Prefix = item.RemoveEscapeChar();
                                 // Without a shared character, the Chinese is every field after
                                 // this one up to the code field, with brackets removed.
-                                daoDual.Chinese = string.Join("", array.Skip(i + 1).Take(array.Length - 3 - i - 1)).Replace("[", "").Replace("]", "");
+                                daoDual.Chinese = string.Join("", fields.Skip(i + 1).Take(fields.Length - 3 - i - 1)).Replace("[", "").Replace("]", "");
                             }
-                            if (int.TryParse(array[array.Length - 2], out int index))
+                            if (int.TryParse(fields[fields.Length - 2], out int index))
                             {
                                 daoDual.Index = index;
                             }
-                            if (int.TryParse(array[array.Length - 1], out int indexRemove))
+                            if (int.TryParse(fields[fields.Length - 1], out int indexRemove))
                             {
                                 daoDual.RemovePrefix = indexRemove == 1;
                             }
@@ -476,16 +475,16 @@ public partial class ConfigManager
             }
 
 
-            if (string.IsNullOrEmpty(array[array.Length - 3]))
+            if (string.IsNullOrEmpty(fields[fields.Length - 3]))
             {
                 AssocMbItem dao = new AssocMbItem();
                 dao.Prefix = firstPrefix.RemoveEscapeChar();
                 dao.Chinese = secondChinese;
-                if (int.TryParse(array[array.Length - 2], out int index))
+                if (int.TryParse(fields[fields.Length - 2], out int index))
                 {
                     dao.Index = index;
                 }
-                if (int.TryParse(array[array.Length - 1], out int indexRemove))
+                if (int.TryParse(fields[fields.Length - 1], out int indexRemove))
                 {
                     dao.RemovePrefix = indexRemove == 1;
                 }
@@ -493,12 +492,12 @@ public partial class ConfigManager
             }
             else//带排列词
             {
-                DualMbItem daoDual = new DualMbItem() { Prefix = firstPrefix.RemoveEscapeChar(), Chinese = string.Join("", array.Skip(i + 1).Take(array.Length - 3 - i - 1)).Replace("[", "").Replace("]", ""), Code = code };
-                if (int.TryParse(array[array.Length - 2], out int index))
+                DualMbItem daoDual = new DualMbItem() { Prefix = firstPrefix.RemoveEscapeChar(), Chinese = string.Join("", fields.Skip(i + 1).Take(fields.Length - 3 - i - 1)).Replace("[", "").Replace("]", ""), Code = code };
+                if (int.TryParse(fields[fields.Length - 2], out int index))
                 {
                     daoDual.Index = index;
                 }
-                if (int.TryParse(array[array.Length - 1], out int indexRemove))
+                if (int.TryParse(fields[fields.Length - 1], out int indexRemove))
                 {
                     daoDual.RemovePrefix = indexRemove == 1;
                 }
@@ -530,13 +529,13 @@ public partial class ConfigManager
     /// fourth-last field. "ab#cd#词#code#3#1" gives prefixes "ab" and "cd", code "code", index 3 and
     /// RemovePrefix true.
     /// </summary>
-    private void DealAssocNormalLine(string matchCode, string[] array)
+    private void DealAssocNormalLine(string matchCode, string[] fields)
     {
-        for (int i = 0; i < array.Length - 4; i++)
+        for (int i = 0; i < fields.Length - 4; i++)
         {
-            string firstPrefix = array[i];
-            string secondPart = array[array.Length - 4];
-            string code = array[array.Length - 3];
+            string firstPrefix = fields[i];
+            string secondPart = fields[fields.Length - 4];
+            string code = fields[fields.Length - 3];
             string[] chinesePart = null;
             // A bracketed Chinese field lists alternatives, so "[甲|乙]" adds one entry per word for
             // each prefix.
@@ -589,14 +588,14 @@ public partial class ConfigManager
                                     continue;
                                 }
                                 // 寻找下一个分隔符
-                                string v = c.ToString();
+                                string option = c.ToString();
                                 while (nextTmpChar != '|' && nextTmpChar != ']' && j + 1 < firstPrefix.Length)
                                 {
-                                    v += nextTmpChar;
+                                    option += nextTmpChar;
                                     j++;
                                     nextTmpChar = firstPrefix[j + 1];
                                 }
-                                opitonPrefix.Options.Add(v);
+                                opitonPrefix.Options.Add(option);
                                 continue;
                             }
                             else
@@ -614,8 +613,7 @@ public partial class ConfigManager
                     });
                 }
                 var prefixList = new List<string>();
-                string tmp = "";
-                prefixList.Add(tmp);
+                prefixList.Add("");
                 string legalTmp = "";
                 // This is the same expansion as the combine form. With n codes so far, a group of
                 // m options leaves n*(m+1) codes: "x[1|2]" gives "x", "x1" and "x2".
@@ -649,7 +647,7 @@ public partial class ConfigManager
                     }
                 }
                 //不希望直接匹配词条时，删掉合法编码的记录
-                if (array[0].EndsWith("_"))
+                if (fields[0].EndsWith("_"))
                 {
                     // This drops the no-option form and one-letter literal codes when the first
                     // field ends with '_'.
@@ -680,18 +678,18 @@ public partial class ConfigManager
                     {
                         // An empty code field makes association entries; otherwise dual entries go
                         // under matchCode.
-                        if (string.IsNullOrEmpty(array[array.Length - 3]))
+                        if (string.IsNullOrEmpty(fields[fields.Length - 3]))
                         {
                             foreach (var itemChs in chinesePart)
                             {
                                 AssocMbItem item2 = new AssocMbItem();
                                 item2.Prefix = item.RemoveEscapeChar();
                                 item2.Chinese = itemChs;
-                                if (int.TryParse(array[array.Length - 2], out int index))
+                                if (int.TryParse(fields[fields.Length - 2], out int index))
                                 {
                                     item2.Index = index;
                                 }
-                                if (int.TryParse(array[array.Length - 1], out int indexRemove))
+                                if (int.TryParse(fields[fields.Length - 1], out int indexRemove))
                                 {
                                     item2.RemovePrefix = indexRemove == 1;
                                 }
@@ -707,11 +705,11 @@ public partial class ConfigManager
                                 item2.Code = code;
                                 item2.Prefix = item.RemoveEscapeChar();
                                 item2.Chinese = itemChs;
-                                if (int.TryParse(array[array.Length - 2], out int index))
+                                if (int.TryParse(fields[fields.Length - 2], out int index))
                                 {
                                     item2.Index = index;
                                 }
-                                if (int.TryParse(array[array.Length - 1], out int indexRemove))
+                                if (int.TryParse(fields[fields.Length - 1], out int indexRemove))
                                 {
                                     item2.RemovePrefix = indexRemove == 1;
                                 }
@@ -733,18 +731,18 @@ public partial class ConfigManager
 
 
             //都是不带前缀的情况
-            if (string.IsNullOrEmpty(array[array.Length - 3]))
+            if (string.IsNullOrEmpty(fields[fields.Length - 3]))
             {
                 foreach (var itemChs in chinesePart)
                 {
                     AssocMbItem item2 = new AssocMbItem();
                     item2.Prefix = firstPrefix.RemoveEscapeChar();
                     item2.Chinese = itemChs;
-                    if (int.TryParse(array[array.Length - 2], out int index))
+                    if (int.TryParse(fields[fields.Length - 2], out int index))
                     {
                         item2.Index = index;
                     }
-                    if (int.TryParse(array[array.Length - 1], out int indexRemove))
+                    if (int.TryParse(fields[fields.Length - 1], out int indexRemove))
                     {
                         item2.RemovePrefix = indexRemove == 1;
                     }
@@ -761,11 +759,11 @@ public partial class ConfigManager
                     item2.Prefix = firstPrefix.RemoveEscapeChar();
                     item2.Chinese = itemChs;
                     item2.Code = code;
-                    if (int.TryParse(array[array.Length - 2], out int index))
+                    if (int.TryParse(fields[fields.Length - 2], out int index))
                     {
                         item2.Index = index;
                     }
-                    if (int.TryParse(array[array.Length - 1], out int indexRemove))
+                    if (int.TryParse(fields[fields.Length - 1], out int indexRemove))
                     {
                         item2.RemovePrefix = indexRemove == 1;
                     }
@@ -1040,9 +1038,9 @@ public partial class ConfigManager
                         int offset = 0;
                         if (leadKeyTmp.Contains("-"))
                         {
-                            var tmp = leadKeyTmp.Split('-');
-                            leadKeyTmp = tmp[0];
-                            offset = tmp[1].ToInt32(0) - 1;
+                            var keyAndOffset = leadKeyTmp.Split('-');
+                            leadKeyTmp = keyAndOffset[0];
+                            offset = keyAndOffset[1].ToInt32(0) - 1;
                         }
                         uint leadKey = 0;
                         if (!uint.TryParse(leadKeyTmp, out leadKey))
