@@ -324,13 +324,13 @@ public partial class ConfigManager
                 var keyCodes = new List<uint>();
                 foreach (var item in keys)
                 {
-                    if (uint.TryParse(item.ToString(), out var res))
+                    if (uint.TryParse(item, out var keyCode))
                     {
-                        keyCodes.Add(res);
+                        keyCodes.Add(keyCode);
                     }
                     else
                     {
-                        keyCodes.Add(UtilTools.FindKeyByChar(item.ToString()));
+                        keyCodes.Add(UtilTools.FindKeyByChar(item));
                     }
 
                 }
@@ -348,9 +348,9 @@ public partial class ConfigManager
                 var keyCodes = new List<uint>();
                 foreach (var item in keyStr)
                 {
-                    if (uint.TryParse(item.ToString(), out var res))
+                    if (uint.TryParse(item.ToString(), out var keyCode))
                     {
-                        keyCodes.Add(res);
+                        keyCodes.Add(keyCode);
                     }
                     else
                     {
