@@ -363,7 +363,7 @@ public partial class ConfigManager
                         var currLastWriteTime = sLastWriteTime;
                         //文件已经下载了将比较时间检查是否需要下载，这里要获取UID以防止覆盖第三方工具创建的文件
 
-                        var currUID = ((Context)GlobalContext.InputService)?.ApplicationInfo.Uid;
+                        var currUID = GlobalContext.InputService?.ApplicationInfo.Uid;
                         var fileUID = 0;
                         try
                         {
@@ -399,7 +399,7 @@ public partial class ConfigManager
                         {
                             // The body is buffered fully in memory in 1 KB reads, because the MD5
                             // comparison and the .merge write both need the complete bytes.
-                            byte[] bytes1 = new byte[1024];
+                            byte[] buffer = new byte[1024];
                             int readLength = 0;
 
                             MemoryStream ms = new MemoryStream();
@@ -407,8 +407,8 @@ public partial class ConfigManager
 
                             do
                             {
-                                readLength = fileResponse.Stream.Read(bytes1, 0, bytes1.Length);
-                                ms.Write(bytes1, 0, readLength);
+                                readLength = fileResponse.Stream.Read(buffer, 0, buffer.Length);
+                                ms.Write(buffer, 0, readLength);
                                 totalLength += readLength;
                             } while (readLength > 0);
 
