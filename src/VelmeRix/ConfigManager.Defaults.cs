@@ -65,21 +65,21 @@ public partial class ConfigManager
 
                 pinyinList += sm + ym;
             }
-            var sb2 = new StringBuilder();
+            var wordBuilder = new StringBuilder();
             if (MainDb.TryGetValue(MAIN_MB_NAME, out var mbDb))
             {
                 
                 var cr = mbDb.Cut(pinyinList);
-                foreach (var list2 in cr.SplitResult)
+                foreach (var segment in cr.SplitResult)
                 {
-                    var resetList = ResetCandiList(list2);
+                    var resetList = ResetCandiList(segment);
                     if (resetList == null || !resetList.Any()) continue;
                     var data = resetList.FirstOrDefault();
-                    sb2.Append(data?.Chinese);
+                    wordBuilder.Append(data?.Chinese);
                 }
             }
 
-            var word = sb2.ToString();
+            var word = wordBuilder.ToString();
             if (wl.Word==word || word.Contains("$cmd(")) continue;
             var fixData = new FixMbItem();
             fixData.Chinese = wl.Word;
