@@ -423,10 +423,10 @@ public partial class ConfigManager
         return ClassExtensions.DeserializeListFromFile<T>(Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER, fileName), CompressMbFile);
     }
 
-    void SerializeObjToBinFile<T>(string fileName, List<T> item)
+    void SerializeObjToBinFile<T>(string fileName, List<T> items)
     {
         var file_path = Path.Combine(BASE_PATH, ActiveSchemeName, BINARY_MB_FOLDER, fileName);
-        item.SerializeToFile(file_path, CompressMbFile);
+        items.SerializeToFile(file_path, CompressMbFile);
     }
 
     void SerializeTempMb()
