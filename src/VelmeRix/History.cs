@@ -214,7 +214,7 @@ public class HistoryInput
 		{
 			// With SymbolToHistory off, any text that occurs as a substring of this list, such as
 			// "," or "12", is not recorded.
-			if (" 1234567890,;.'\"[]|\\/?{}!@#$%^&*()+=-`~_；：‘’“”《》【】，。、？！￥（）——-……".Contains(item.Chinese))
+			if (ConfigManager.SymbolListWithNum.Contains(item.Chinese))
 			{
 				return;
 			}

@@ -123,10 +123,10 @@ namespace VelmeRix
             var hasDefault = false;
             if (!ConfigManager.Current.DualMb.TryGetValue(code, out dualMb))
             {
-                if (ConfigManager.Current.DualMb.ContainsKey("default"))
+                if (ConfigManager.Current.DualMb.ContainsKey(ConfigManager.DEFAULT_DUAL_NAME))
                 {
                     hasDefault = true;
-                    dualMb = ConfigManager.Current.DualMb["default"];
+                    dualMb = ConfigManager.Current.DualMb[ConfigManager.DEFAULT_DUAL_NAME];
                 }
             };
             if (dualMb == null)
@@ -165,7 +165,7 @@ namespace VelmeRix
             {
                 if (!hasDefault)
                 {
-                    if (ConfigManager.Current.DualMb.TryGetValue("default", out dualMb) == true)
+                    if (ConfigManager.Current.DualMb.TryGetValue(ConfigManager.DEFAULT_DUAL_NAME, out dualMb) == true)
                     {
                         if (ConfigManager.Current.DualShowCode)
                         {
@@ -1318,7 +1318,7 @@ namespace VelmeRix
             var checkCommon = false;
             foreach (var item in text)
             {
-                if (item == "`"[0])
+                if (item == ConfigManager.OmniKeyChar[0])
                 {
                     all = true;
                     checkCommon = true;
@@ -1404,7 +1404,7 @@ namespace VelmeRix
                 List<int> commonIndex = new List<int>();
                 for (int i = 0; i < c.Length; i++)
                 {
-                    if (c[i] != "`"[0])
+                    if (c[i] != ConfigManager.OmniKeyChar[0])
                     {
                         commonIndex.Add(i);
                     }
