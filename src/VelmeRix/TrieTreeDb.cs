@@ -39,8 +39,7 @@ namespace VelmeRix
             }
             if (node.MbItemIndexs.Length > 0)
             {
-                var indexs = node.MbItemIndexs.Where(idx => MbItems[idx]?.Chinese != chinese).ToArray();
-                node.MbItemIndexs = indexs;
+                node.MbItemIndexs = node.MbItemIndexs.Where(idx => MbItems[idx]?.Chinese != chinese).ToArray();
             }
             else if (node.MbIndex != -1)
             {
@@ -1423,14 +1422,13 @@ namespace VelmeRix
 
         private static bool CheckItem(string code, string input, List<int> commonIndex, char[] charArray)
         {
-            var cInput = code;
             if (code.Length != input.Length)
             {
                 return false;
             }
             foreach (var index in commonIndex)
             {
-                if (cInput[index] != charArray[index])
+                if (code[index] != charArray[index])
                 {
                     return false;
                 }
@@ -1490,8 +1488,7 @@ namespace VelmeRix
                 }
                 else
                 {
-                    var t = result;
-                    values = t;
+                    values = result;
                 }
                 // In pattern mode, only codes as long as the typed pattern are kept.
                 if (_omini)
