@@ -373,7 +373,7 @@ namespace VelmeRix
                         break;
                     }
                 }
-                (MaBiaoItem? Item1, List<MaBiaoItem>? Item2) item2 = (null, null);
+                (MaBiaoItem? Item1, List<MaBiaoItem>? Item2) pair = (null, null);
                 if (text.Length >= cut)
                 {
                     var searchText = text.Substring(0, cut);
@@ -388,46 +388,46 @@ namespace VelmeRix
                         if (_prevItems != null)
                         {
                             string phraseText = string.Empty;
-                            item2 = EmptyCutter.PhraseExist(_prevItems, items);
-                            if (item2.Item1 != null && item2.Item2 != null)
+                            pair = EmptyCutter.PhraseExist(_prevItems, items);
+                            if (pair.Item1 != null && pair.Item2 != null)
                             {
                                 if (!hasCutDown)
                                 {
                                     hasCutDown = true;
                                 }
-                                var pretem = item2.Item1;
-                                var list4 = item2.Item2;
+                                var pretem = pair.Item1;
+                                var pairItems = pair.Item2;
                                 List<MaBiaoItem?>? items2 = null;
                                 searchLen = cut;
                                 // Extends the prefix one key at a time while the context still
-                                // pairs with it, keeping the last pair found in pretem and list4.
+                                // pairs with it, keeping the last pair found in pretem and pairItems.
                                 // It stops past min(remaining keys, MAX_COUNT).
-                                while (item2.Item1 != null && item2.Item2 != null)
+                                while (pair.Item1 != null && pair.Item2 != null)
                                 {
                                     searchLen++;
-                                    var len2 = text.Length > MAX_COUNT ? MAX_COUNT : text.Length;
-                                    if (searchLen > len2)
+                                    var maxLen = text.Length > MAX_COUNT ? MAX_COUNT : text.Length;
+                                    if (searchLen > maxLen)
                                     {
                                         break;
                                     }
                                     phraseText = text.Substring(0, searchLen);
                                     var lastNode2 = Search(node, phraseText);
                                     items2 = GetNodeMbList(lastNode2);
-                                    item2 = EmptyCutter.PhraseExist(_prevItems, items2);
-                                    if (item2.Item1 != null)
+                                    pair = EmptyCutter.PhraseExist(_prevItems, items2);
+                                    if (pair.Item1 != null)
                                     {
-                                        pretem = item2.Item1;
+                                        pretem = pair.Item1;
                                     }
-                                    if (item2.Item2 != null)
+                                    if (pair.Item2 != null)
                                     {
-                                        list4 = item2.Item2;
+                                        pairItems = pair.Item2;
                                     }
                                 }
 
                                 if (items2 != null && items2.Any())
                                 {
-                                    list.Add(list4);
-                                    codes.Add(list4[0].Code);
+                                    list.Add(pairItems);
+                                    codes.Add(pairItems[0].Code);
                                     _prevItems = GetCombineList(list, 0, list.Count);
                                     // searchLen ends one past the last length tried that paired.
                                     // If lengths 1 and 2 pair and 3 does not, searchLen is 3 and
@@ -439,7 +439,7 @@ namespace VelmeRix
                                 }
                                 if (searchLen > text.Length)
                                 {
-                                    if (item2.Item1 != null && item2.Item2 != null)
+                                    if (pair.Item1 != null && pair.Item2 != null)
                                     {
                                         if (!hasCutDown)
                                         {
@@ -458,8 +458,8 @@ namespace VelmeRix
                                                 }
                                             }
                                         }
-                                        list.Add(item2.Item2);
-                                        codes.Add(item2.Item2[0].Code);
+                                        list.Add(pair.Item2);
+                                        codes.Add(pair.Item2[0].Code);
                                     }
                                     else if (items.Count > 0)
                                     {
@@ -482,8 +482,8 @@ namespace VelmeRix
                                 while (searchLen <= text.Length)
                                 {
                                     searchLen++;
-                                    var len2 = text.Length > MAX_COUNT ? MAX_COUNT : text.Length;
-                                    if (searchLen > len2)
+                                    var maxLen = text.Length > MAX_COUNT ? MAX_COUNT : text.Length;
+                                    if (searchLen > maxLen)
                                     {
                                         break;
                                     }
@@ -494,15 +494,15 @@ namespace VelmeRix
                                         var items2 = GetNodeMbList(lastNode2);
                                         if (items2.Count != 0)
                                         {
-                                            item2 = EmptyCutter.PhraseExist(_prevItems, items2);
-                                            if (item2.Item1 != null && item2.Item2 != null)
+                                            pair = EmptyCutter.PhraseExist(_prevItems, items2);
+                                            if (pair.Item1 != null && pair.Item2 != null)
                                             {
                                                 if (!hasCutDown)
                                                 {
                                                     hasCutDown = true;
                                                 }
-                                                pretem = item2.Item1;
-                                                prelist = item2.Item2;
+                                                pretem = pair.Item1;
+                                                prelist = pair.Item2;
                                                 list.Add(prelist);
                                                 codes.Add(prelist[0].Code);
                                                 _prevItems = GetCombineList(list, 0, list.Count);
@@ -531,18 +531,18 @@ namespace VelmeRix
                                     // by one key and the tails are tried again, starting from
                                     // the cut keys the current candidates belong to.
                                     searchLen = cut;
-                                    var list5 = GetCombineList(list, n, list.Count);
+                                    var tail = GetCombineList(list, n, list.Count);
                                     while (n < list.Count)
                                     {
-                                        item2 = EmptyCutter.PhraseExist(list5, items);
-                                        if (item2.Item1 != null && item2.Item2 != null)
+                                        pair = EmptyCutter.PhraseExist(tail, items);
+                                        if (pair.Item1 != null && pair.Item2 != null)
                                         {
                                             if (!hasCutDown)
                                             {
                                                 hasCutDown = true;
                                             }
-                                            pretem = item2.Item1;
-                                            prelist = item2.Item2;
+                                            pretem = pair.Item1;
+                                            prelist = pair.Item2;
                                             if (list[list.Count - 1].Count > 1)
                                             {
                                                 for (int i = list[list.Count - 1].Count - 1; i >= 0; i--)
@@ -569,8 +569,8 @@ namespace VelmeRix
                                         {
                                             n = 1;
                                             searchLen++;
-                                            var len2 = text.Length > MAX_COUNT ? MAX_COUNT : text.Length;
-                                            if (searchLen > len2)
+                                            var maxLen = text.Length > MAX_COUNT ? MAX_COUNT : text.Length;
+                                            if (searchLen > maxLen)
                                             {
                                                 break;
                                             }
@@ -579,7 +579,7 @@ namespace VelmeRix
                                             var lastNode2 = Search(node, phraseText);
                                             items = GetNodeMbList(lastNode2);
                                         }
-                                        list5 = GetCombineList(list, n, list.Count);
+                                        tail = GetCombineList(list, n, list.Count);
                                     }
                                     if (hasDown)
                                     {
@@ -655,17 +655,17 @@ namespace VelmeRix
                         // No context pairing. This looks for the keys after the first cut keys
                         // that pair with the prefix's candidates. The loop does not stop at a
                         // match, so the longest pairing length wins.
-                        if (item2.Item1 == null && item2.Item2 == null)
+                        if (pair.Item1 == null && pair.Item2 == null)
                         {
                             searchLen = 0;
                             var searchText2 = string.Empty;
-                            (MaBiaoItem item, List<MaBiaoItem> list4) pretem = (null, null);
-                            var searchLen2 = 0;
+                            (MaBiaoItem item, List<MaBiaoItem> items) pretem = (null, null);
+                            var pairLen = 0;
                             while (cut + searchLen <= text.Length)
                             {
                                 searchLen++;
-                                var len2 = text.Length > MAX_COUNT ? MAX_COUNT : text.Length;
-                                if (cut + searchLen > len2)
+                                var maxLen = text.Length > MAX_COUNT ? MAX_COUNT : text.Length;
+                                if (cut + searchLen > maxLen)
                                 {
                                     break;
                                 }
@@ -676,30 +676,30 @@ namespace VelmeRix
                                     var items2 = GetNodeMbList(lastNode2);
                                     if (items2.Count != 0)
                                     {
-                                        item2 = EmptyCutter.PhraseExist(items, items2);
-                                        if (item2.Item1 != null && item2.Item2 != null)
+                                        pair = EmptyCutter.PhraseExist(items, items2);
+                                        if (pair.Item1 != null && pair.Item2 != null)
                                         {
                                             if (!hasCutDown)
                                             {
                                                 hasCutDown = true;
                                             }
-                                            pretem.item = item2.Item1;
-                                            pretem.list4 = item2.Item2;
-                                            searchLen2 = searchLen;
+                                            pretem.item = pair.Item1;
+                                            pretem.items = pair.Item2;
+                                            pairLen = searchLen;
                                         }
                                     }
                                 }
                             }
-                            if (pretem.item != null && pretem.list4 != null)
+                            if (pretem.item != null && pretem.items != null)
                             {
                                 list.Add(new List<MaBiaoItem>() { pretem.item });
-                                list.Add(pretem.list4);
+                                list.Add(pretem.items);
                                 codes.Add(pretem.item.Code);
-                                codes.Add(pretem.list4[0].Code);
+                                codes.Add(pretem.items[0].Code);
                                 _prevItems = GetCombineList(list, 0, list.Count);
                                 // Consumes the prefix and the paired keys together. If that runs
                                 // past the end, the cut stops with both segments added.
-                                cut = cut + searchLen2;
+                                cut = cut + pairLen;
                                 if (cut > text.Length)
                                 {
                                     break;
@@ -712,19 +712,19 @@ namespace VelmeRix
                             {
                                 var n = 1;
                                 searchLen = cut;
-                                var list4 = GetCombineList(list, n, list.Count);
+                                var tail = GetCombineList(list, n, list.Count);
                                 bool hasDown = false;
                                 while (n < list.Count)
                                 {
-                                    item2 = EmptyCutter.PhraseExist(list4, items);
-                                    if (item2.Item1 != null && item2.Item2 != null)
+                                    pair = EmptyCutter.PhraseExist(tail, items);
+                                    if (pair.Item1 != null && pair.Item2 != null)
                                     {
                                         if (!hasCutDown)
                                         {
                                             hasCutDown = true;
                                         }
-                                        pretem.item = item2.Item1;
-                                        pretem.list4 = item2.Item2;
+                                        pretem.item = pair.Item1;
+                                        pretem.items = pair.Item2;
                                         if (items != null)
                                         {
                                             if (list[list.Count - 1].Count > 1)
@@ -737,8 +737,8 @@ namespace VelmeRix
                                                     }
                                                 }
                                             }
-                                            list.Add(pretem.list4);
-                                            codes.Add(pretem.list4[0].Code);
+                                            list.Add(pretem.items);
+                                            codes.Add(pretem.items[0].Code);
                                             _prevItems = GetCombineList(list, 0, list.Count);
                                             text = text.Substring(searchLen);
                                             cut = 1;
@@ -763,7 +763,7 @@ namespace VelmeRix
                                         var lastNode2 = Search(node, searchText2);
                                         items = GetNodeMbList(lastNode2);
                                     }
-                                    list4 = GetCombineList(list, n, list.Count);
+                                    tail = GetCombineList(list, n, list.Count);
                                 }
                                 if (!hasDown)
                                 {
@@ -821,8 +821,8 @@ namespace VelmeRix
                             while (n < text.Length)
                             {
                                 n++;
-                                var len2 = text.Length > MAX_COUNT ? MAX_COUNT : text.Length;
-                                if (n > len2)
+                                var maxLen = text.Length > MAX_COUNT ? MAX_COUNT : text.Length;
+                                if (n > maxLen)
                                 {
                                     break;
                                 }
@@ -1129,8 +1129,8 @@ namespace VelmeRix
         {
             if (text.Length == 1)
             {
-                var list3 = Search(text);
-                return new EmptyCutModel() { SplitCodes = new() { text }, SplitResult = new() { list3 } };
+                var items = Search(text);
+                return new EmptyCutModel() { SplitCodes = new() { text }, SplitResult = new() { items } };
             }
             return PositiveCut(node, text);
         }
@@ -1194,16 +1194,16 @@ namespace VelmeRix
                         }
                     }
 
-                    var list2 = new List<MaBiaoItem>();
+                    var candidates = new List<MaBiaoItem>();
 
                     if (dualIndex == 0)
                     {
-                        list2.Add(dualMbItem);
+                        candidates.Add(dualMbItem);
                         if (ConfigManager.Current.DualReplaceOrder == false)
                         {
                             var lastNode = Search(Root, dualText);
                             var items = GetNodeMbList(lastNode);
-                            list2.AddRange(items);
+                            candidates.AddRange(items);
                         }
 
                     }
@@ -1226,9 +1226,9 @@ namespace VelmeRix
                         {
                             items.Add(dualMbItem);
                         }
-                        list2.AddRange(items);
+                        candidates.AddRange(items);
                     }
-                    list.Add(list2);
+                    list.Add(candidates);
                     return;
                 }
             }
@@ -1294,9 +1294,9 @@ namespace VelmeRix
                 {
                     return null;
                 }
-                if (n.ChildNode.TryGetValue(index, out var item2))
+                if (n.ChildNode.TryGetValue(index, out var child))
                 {
-                    n = item2;
+                    n = child;
                 }
                 else
                 {
@@ -1345,7 +1345,7 @@ namespace VelmeRix
             // capped at maxCount.
             if (!all && node != null)
             {
-                var list2 = new List<MaBiaoItem>();
+                var items = new List<MaBiaoItem>();
 
                 int[] indexs = null;
                 if (node.MbItemIndexs != null && node.MbItemIndexs.Length > 0)
@@ -1364,7 +1364,7 @@ namespace VelmeRix
                 {
                     foreach (var idx in indexs)
                     {
-                        if (list2.Count >= maxCount)
+                        if (items.Count >= maxCount)
                         {
                             break;
                         }
@@ -1373,7 +1373,7 @@ namespace VelmeRix
                             var item = MbItems[idx];
                             if (item.Code.RawCode() == text)
                             {
-                                list2.Add(item);
+                                items.Add(item);
                             }
                         }
                     }
@@ -1382,9 +1382,9 @@ namespace VelmeRix
                 {
                     // With phrase off, only items whose Chinese is one text element are kept.
                     // StringInfo counts a surrogate pair or a combined sequence as one.
-                    list2 = list2.Where(item => new StringInfo(item.Chinese).LengthInTextElements == 1).ToList();
+                    items = items.Where(item => new StringInfo(item.Chinese).LengthInTextElements == 1).ToList();
                 }
-                return list2;
+                return items;
             }
 
             var list = new List<MaBiaoItem>();
