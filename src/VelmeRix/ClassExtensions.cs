@@ -41,8 +41,7 @@ public static class ClassExtensions
             var data = MemoryPackSerializer.Serialize(obj);
             if (compress)
             {
-                var data2 = data.Compress();
-                File.WriteAllBytes(path, data2);
+                File.WriteAllBytes(path, data.Compress());
             }
             else
             {
@@ -305,15 +304,15 @@ public static class ClassExtensions
     /// <summary>
     /// 把dpi转换成px像素
     /// </summary>
-    /// <param name="spValue"></param>
+    /// <param name="dpValue"></param>
     /// <returns></returns>
-    public static float Dpi2Px(this float spValue)
+    public static float Dpi2Px(this float dpValue)
     {
         // Uses Density only, unaffected by font scaling: 10 * 2.625 + 0.5 = 26.75.
-        float fontScale = Android.App.Application.Context.Resources.DisplayMetrics.Density;
-        return (spValue * fontScale + 0.5f);
+        float density = Android.App.Application.Context.Resources.DisplayMetrics.Density;
+        return (dpValue * density + 0.5f);
     }
-    public static float Dpi2Px(this int spValue) => ((float)spValue).Dpi2Px();
+    public static float Dpi2Px(this int dpValue) => ((float)dpValue).Dpi2Px();
 
     /// <summary>
     /// 把像素转换成DPi
@@ -323,8 +322,8 @@ public static class ClassExtensions
     public static float Px2Dpi(this float pxValue)
     {
         // Example: 100px at density 2.625 gives 38.095, shown as 38 (whole dp, so values typed and re-saved do not drift).
-        float fontScale = Android.App.Application.Context.Resources.DisplayMetrics.Density;
-        return MathF.Round(pxValue / fontScale);
+        float density = Android.App.Application.Context.Resources.DisplayMetrics.Density;
+        return MathF.Round(pxValue / density);
     }
 
     /// <summary>
@@ -439,9 +438,9 @@ public static class ClassExtensions
     public static int IndexOf(this IEnumerable<string> array, string check)
     {
         int i = 0;
-        foreach (var check2 in array)
+        foreach (var item in array)
         {
-            if (check2 == check)
+            if (item == check)
                 return i;
             i++;
         };
@@ -454,10 +453,10 @@ public static class ClassExtensions
     public static string Get(this IEnumerable<string> array, int index)
     {
         int i = 0;
-        foreach (var check in array)
+        foreach (var item in array)
         {
             if (i == index)
-                return check;
+                return item;
             i++;
         };
         return null;
@@ -697,14 +696,14 @@ public static class ClassExtensions
     {
         if (string.IsNullOrEmpty(str)) return 0;
         str = str.Replace(" ", "").PadLeft(8, '0');
-        int num = (str.Length % 2 == 0 ? (str.Length / 2) : ((str.Length + 1) / 2));
-        var bytearr = new byte[num];
+        int byteCount = (str.Length % 2 == 0 ? (str.Length / 2) : ((str.Length + 1) / 2));
+        var bytearr = new byte[byteCount];
 
         if (str.Length % 2 != 0)
         {
             str = "0" + str;
         }
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < byteCount; i++)
         {
             bytearr[i] = (byte)Convert.ToInt16(str.Substring(i * 2, 2), 16);
         }
@@ -720,14 +719,14 @@ public static class ClassExtensions
     {
         if (string.IsNullOrEmpty(str)) return 0;
         str = str.Replace(" ", "");
-        int num = (str.Length % 2 == 0 ? (str.Length / 2) : ((str.Length + 1) / 2));
-        var bytearr = new byte[num];
+        int byteCount = (str.Length % 2 == 0 ? (str.Length / 2) : ((str.Length + 1) / 2));
+        var bytearr = new byte[byteCount];
 
         if (str.Length % 2 != 0)
         {
             str = "0" + str;
         }
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < byteCount; i++)
         {
             bytearr[i] = (byte)Convert.ToInt16(str.Substring(i * 2, 2), 16);
         }
@@ -744,14 +743,14 @@ public static class ClassExtensions
         // Returns null for null or empty input. "ABC" is padded to "0ABC" and gives [0x0A, 0xBC].
         if (string.IsNullOrEmpty(str)) return null;
         str = str.Replace(" ", "");
-        int num = (str.Length % 2 == 0 ? (str.Length / 2) : ((str.Length + 1) / 2));
-        var bytes = new byte[num];
+        int byteCount = (str.Length % 2 == 0 ? (str.Length / 2) : ((str.Length + 1) / 2));
+        var bytes = new byte[byteCount];
 
         if (str.Length % 2 != 0)
         {
             str = "0" + str;
         }
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < byteCount; i++)
         {
             bytes[i] = (byte)Convert.ToInt16(str.Substring(i * 2, 2), 16);
         }
