@@ -39,13 +39,13 @@ public class DualHistoryTools
                 var lines = await File.ReadAllLinesAsync(dualMonthFile);
                 foreach (var item in lines)
                 {
-                    var f = item.Split('\t');
+                    var fields = item.Split('\t');
                     // The first line for a code wins, and later duplicates in the merged file are
-                    // ignored. A line without a tab makes f[1] throw, and the catch then ends the
+                    // ignored. A line without a tab makes fields[1] throw, and the catch then ends the
                     // merge before any daily file is touched.
-                    if (!dict.ContainsKey(f[0]))
+                    if (!dict.ContainsKey(fields[0]))
                     {
-                        dict.Add(f[0], f[1].ToInt32());
+                        dict.Add(fields[0], fields[1].ToInt32());
                     }
                 }
             }

@@ -49,31 +49,31 @@ public class FixTools
             // "好[\w\W]([\w\W][\w\W])".
             if (item.Syntax.Contains("#"))
             {
-                var sp1 = item.Syntax.Split("#");
-                foreach (var sp2 in sp1)
+                var parts = item.Syntax.Split("#");
+                foreach (var part in parts)
                 {
-                    if (sp2.Length == 1 && sp2[0] >= '\u4E00' && sp2[0] <= '\u9FA5')
+                    if (part.Length == 1 && part[0] >= '\u4E00' && part[0] <= '\u9FA5')
                     {
-                        regexString += sp2;
+                        regexString += part;
                         singleWordCodeList.Add(string.Empty);
                         continue;
                     }
 
                     // Empty segments, from a leading, trailing or doubled '#', add nothing to the
                     // regex or the code list.
-                    if (!sp2.Contains("_") && sp2.Length >= 1)//# ## 直接忽略
+                    if (!part.Contains("_") && part.Length >= 1)//# ## 直接忽略
                     {
                         isSingleWordMatch = true;
                         regexString += @"[\w\W]";
-                        singleWordCodeList.Add(sp2);
+                        singleWordCodeList.Add(part);
                     }
-                    else if (sp2.Contains("_"))
+                    else if (part.Contains("_"))
                     {
                         singleWordCodeList.Add(string.Empty);
                         regexString += "(";
-                        foreach (var sp3 in sp2)
+                        foreach (var ch in part)
                         {
-                            if (sp3 == '_')
+                            if (ch == '_')
                             {
                                 regexString += @"[\w\W]";
                             }
@@ -132,16 +132,16 @@ public class FixTools
                         {
                             // A matched char passes when any of its table entries has a code
                             // containing the segment.
-                            var m = _singleWordMb?.Where(t => t.Chinese == matchWord.ToString());
-                            if(m == null)
+                            var entries = _singleWordMb?.Where(t => t.Chinese == matchWord.ToString());
+                            if(entries == null)
                             {
                                 haveFixSucess = false;
                                 break;
                             }
                             haveFixSucess = false;
-                            foreach (var item2 in m)
+                            foreach (var entry in entries)
                             {
-                                if (item2.Code.Contains(code))
+                                if (entry.Code.Contains(code))
                                 {
                                     haveFixSucess = true;
                                     break;

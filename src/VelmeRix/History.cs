@@ -289,13 +289,13 @@ public class HistoryInput
 			{
 				return;
 			}
-			if (TempDictionary.TryGetValue(code, out var value2))
+			if (TempDictionary.TryGetValue(code, out var phrases))
 			{
-				if (value2.Contains(itemStr))
+				if (phrases.Contains(itemStr))
 				{
 					continue;
 				}
-				value2.Add(itemStr);
+				phrases.Add(itemStr);
 			}
 			else
 			{
