@@ -64,9 +64,8 @@ public class UtilTools
     {
         // Each of the length positions is drawn on its own from the 74-char alphabet with the
         // cryptographic RNG. Length 0 gives an empty string; a negative length throws.
-        var randomPassword = new string(Enumerable.Repeat("ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789!@#$%^&*()_+", length)
+        return new string(Enumerable.Repeat("ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789!@#$%^&*()_+", length)
             .Select(s => s[RandomNumberGenerator.GetInt32(s.Length)]).ToArray());
-        return randomPassword;
     }
 
     /// <summary>
@@ -102,8 +101,7 @@ public class UtilTools
         var len = srcText.Length / 6;
         for (var i = 0; i <= len - 1; i++)
         {
-            var str = "";
-            str = src.Substring(0, 6).Substring(2);
+            var str = src.Substring(0, 6).Substring(2);
             src = src.Substring(6);
             var bytes = new byte[2];
             // Bytes go back in little-endian order to mirror StringToUnicode.
@@ -222,8 +220,8 @@ public class UtilTools
         {
             responese = request.GetResponse();
 
-            var stream2 = responese.GetResponseStream();
-            var reader = new StreamReader(stream2);
+            var responseStream = responese.GetResponseStream();
+            var reader = new StreamReader(responseStream);
             // The response body is read to the end and discarded, and the response is closed; a
             // failure closes it too and reaches the caller.
             reader.ReadToEnd();

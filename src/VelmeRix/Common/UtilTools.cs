@@ -21,9 +21,9 @@ public class UtilTools
       // byte array representation of that string
       MD5CryptoServiceProvider crypto = new MD5CryptoServiceProvider();
       //need UTF8 encoding
-      byte[] encodedPassword = System.Text.Encoding.UTF8.GetBytes(str);
+      byte[] strBytes = System.Text.Encoding.UTF8.GetBytes(str);
       //Compute Hash
-      byte[] hash = crypto.ComputeHash(encodedPassword);
+      byte[] hash = crypto.ComputeHash(strBytes);
       // Clear releases the provider's state; the hash bytes stay valid because they have already
       // been copied into the returned array.
       crypto.Clear();
@@ -134,9 +134,9 @@ public class UtilTools
          // The response body is read and then discarded, and the response is closed. A failure
          // closes the response too and reaches the caller.
          wresponse = request.GetResponse();
-         Stream stream2 = wresponse.GetResponseStream();
-         StreamReader reader2 = new StreamReader(stream2);
-         var res = reader2.ReadToEnd();
+         Stream responseStream = wresponse.GetResponseStream();
+         StreamReader reader = new StreamReader(responseStream);
+         reader.ReadToEnd();
          wresponse.Close();
       }
       catch (Exception ex)
