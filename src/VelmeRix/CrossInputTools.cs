@@ -123,7 +123,7 @@ internal class CrossInputTools
         {
             if(_service==null)return;
             if(!_service.CrossInputMode)return;
-            var data2 = msg.Serialize().Compress();
+            var data = msg.Serialize().Compress();
             foreach (var ip in ConfigManager.Current.CrossInputIps)
             {
                 if (_client != null)
@@ -131,7 +131,7 @@ internal class CrossInputTools
                     try
                     {
                         ConfigManager.Logger?.Log($"跨屏输入,向{ip}->发送:{msg}");
-                        _client?.Send(data2, new IPEndPoint(IPAddress.Parse(ip), _port));
+                        _client?.Send(data, new IPEndPoint(IPAddress.Parse(ip), _port));
                     }
                     catch (Exception e)
                     {

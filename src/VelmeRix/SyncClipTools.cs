@@ -88,8 +88,8 @@ public class SyncClipTools
 			var Nics = NetworkInterface.GetAllNetworkInterfaces();
 			foreach (var Nic in Nics) {
 				if (Nic.OperationalStatus == OperationalStatus.Up && Nic.NetworkInterfaceType != NetworkInterfaceType.Loopback) {
-					var ips2 = Nic.GetIPProperties().UnicastAddresses;
-					foreach (var ip in ips2) {
+					var addresses = Nic.GetIPProperties().UnicastAddresses;
+					foreach (var ip in addresses) {
 						if (ip.Address.AddressFamily == AddressFamily.InterNetwork) {
 							ips.Add(ip.Address);
 						}
