@@ -214,7 +214,7 @@ public class HistoryInput
 		{
 			// With SymbolToHistory off, any text that occurs as a substring of this list, such as
 			// "," or "12", is not recorded.
-			if (" 1234567890,;.'\"[]|\\/?{}!@#$%^&*()+=-`~_；：‘’“”《》【】，。、？！￥（）——-……".Contains(item.Chinese))
+			if (ConfigManager.SymbolListWithNum.Contains(item.Chinese))
 			{
 				return;
 			}
@@ -289,13 +289,13 @@ public class HistoryInput
 			{
 				return;
 			}
-			if (TempDictionary.TryGetValue(code, out var value2))
+			if (TempDictionary.TryGetValue(code, out var phrases))
 			{
-				if (value2.Contains(itemStr))
+				if (phrases.Contains(itemStr))
 				{
 					continue;
 				}
-				value2.Add(itemStr);
+				phrases.Add(itemStr);
 			}
 			else
 			{
