@@ -1379,20 +1379,19 @@ internal class KeyboardLoader
             key.Color = copyedKeyboard.DefaultColor;
         }
         //区分大小写
-        var _section = section;
-        if (_textColors.ContainsKey(_section))
+        if (_textColors.ContainsKey(section))
         {
-            if (_textColors[_section].Length == 1)
+            if (_textColors[section].Length == 1)
             {
                 // A one-element override is widened to two elements by taking the second element
                 // from the template keyboard's DefaultColor. This requires that array to hold at
                 // least two entries. The same padding rule is used for border, back, small-text
                 // and click colours below, each with its own keyboard default.
-                key.Color = new Color[] { _textColors[_section][0], copyedKeyboard.DefaultColor[1] };
+                key.Color = new Color[] { _textColors[section][0], copyedKeyboard.DefaultColor[1] };
             }
             else
             {
-                key.Color = _textColors[_section];
+                key.Color = _textColors[section];
             }
         }
         // Colour overrides are looked up in three passes, and each later hit replaces the earlier
@@ -1441,16 +1440,15 @@ internal class KeyboardLoader
         {
             key.BorderColor = copyedKeyboard.BtnBorderColor;
         }
-        _section = section;
-        if (_borderColors.ContainsKey(_section))
+        if (_borderColors.ContainsKey(section))
         {
-            if (_borderColors[_section].Length == 1)
+            if (_borderColors[section].Length == 1)
             {
-                key.BorderColor = new Color[] { _borderColors[_section][0], copyedKeyboard.BtnBorderColor[1] };
+                key.BorderColor = new Color[] { _borderColors[section][0], copyedKeyboard.BtnBorderColor[1] };
             }
             else
             {
-                key.BorderColor = _borderColors[_section];
+                key.BorderColor = _borderColors[section];
             }
         }
         that_section = $"{section.Split('_')[0]}_{firstCodeLabel}";
@@ -1508,22 +1506,21 @@ internal class KeyboardLoader
             key.BackColor = copyedKeyboard.BtnBackColor;
         }
 
-        _section = section;
-        if (_backColors.ContainsKey(_section))
+        if (_backColors.ContainsKey(section))
         {
-            if (_backColors[_section].Length == 1)
+            if (_backColors[section].Length == 1)
             {
-                key.BackColor = new Color[] { _backColors[_section][0], copyedKeyboard.BtnBackColor[1] };
+                key.BackColor = new Color[] { _backColors[section][0], copyedKeyboard.BtnBackColor[1] };
             }
             else
             {
-                key.BackColor = _backColors[_section];
+                key.BackColor = _backColors[section];
             }
         }
-        if (_colorImages.TryGetValue(_section, out Bitmap[] image2))
+        if (_colorImages.TryGetValue(section, out Bitmap[] image2))
             key.BtnBackImage = image2;
 
-        if (_backColorImages.TryGetValue(_section, out image2))
+        if (_backColorImages.TryGetValue(section, out image2))
             key.BtnBackImage = image2;
 
         that_section = $"{section.Split('_')[0]}_{firstCodeLabel}";
@@ -1615,16 +1612,15 @@ internal class KeyboardLoader
         {
             key.SmallTextColor = copyedKeyboard.SmallColor;
         }
-        _section = section;
-        if (_smallTextColor.ContainsKey(_section))
+        if (_smallTextColor.ContainsKey(section))
         {
-            if (_smallTextColor[_section].Length == 1)
+            if (_smallTextColor[section].Length == 1)
             {
-                key.SmallTextColor = new Color[] { _smallTextColor[_section][0], copyedKeyboard.SmallColor[1] };
+                key.SmallTextColor = new Color[] { _smallTextColor[section][0], copyedKeyboard.SmallColor[1] };
             }
             else
             {
-                key.SmallTextColor = _smallTextColor[_section];
+                key.SmallTextColor = _smallTextColor[section];
             }
         }
         that_section = $"{section.Split('_')[0]}_{firstCodeLabel}";
@@ -1678,16 +1674,15 @@ internal class KeyboardLoader
             key.TextClickColor = copyedKeyboard.DefaultClickColor;
         }
 
-        _section = section;
-        if (_clickTextColor.ContainsKey(_section))
+        if (_clickTextColor.ContainsKey(section))
         {
-            if (_clickTextColor[_section].Length == 1)
+            if (_clickTextColor[section].Length == 1)
             {
-                key.TextClickColor = new Color[] { _clickTextColor[_section][0], copyedKeyboard.DefaultClickColor[1] };
+                key.TextClickColor = new Color[] { _clickTextColor[section][0], copyedKeyboard.DefaultClickColor[1] };
             }
             else
             {
-                key.TextClickColor = _clickTextColor[_section];
+                key.TextClickColor = _clickTextColor[section];
             }
         }
         that_section = $"{section.Split('_')[0]}_{firstCodeLabel}";
@@ -1739,22 +1734,21 @@ internal class KeyboardLoader
             key.BtnClickColor = copyedKeyboard.BtnClickColor;
         }
 
-        _section = section;
-        if (_clickColors.ContainsKey(_section))
+        if (_clickColors.ContainsKey(section))
         {
-            if (_clickColors[_section].Length == 1)
+            if (_clickColors[section].Length == 1)
             {
-                key.BtnClickColor = new Color[] { _clickColors[_section][0], copyedKeyboard.BtnClickColor[1] };
+                key.BtnClickColor = new Color[] { _clickColors[section][0], copyedKeyboard.BtnClickColor[1] };
             }
             else
             {
-                key.BtnClickColor = _clickColors[_section];
+                key.BtnClickColor = _clickColors[section];
             }
         }
-        if (_colorImages.TryGetValue(_section, out Bitmap[] image3))
+        if (_colorImages.TryGetValue(section, out Bitmap[] image3))
             key.BtnClickImage = image3;
 
-        if (_clickColorImages.TryGetValue(_section, out image3))
+        if (_clickColorImages.TryGetValue(section, out image3))
             key.BtnClickImage = image3;
 
         that_section = $"{section.Split('_')[0]}_{firstCodeLabel}";
