@@ -941,9 +941,9 @@ internal class KeyboardLoader
             var key_template = IniTools.ReadValue(section, "key");
             // Templates are found only if their key_ section was created earlier in ReadSections
             // order. Keys in the later status and grid passes can refer to any of them.
-            if (_keys.TryGetValue(key_template, out CustomKey key2))
+            if (_keys.TryGetValue(key_template, out CustomKey templateKey))
             {
-                key = key2.CloneKey();
+                key = templateKey.CloneKey();
                 copyed = true;
             }
             else
@@ -1517,11 +1517,11 @@ internal class KeyboardLoader
                 key.BackColor = _backColors[section];
             }
         }
-        if (_colorImages.TryGetValue(section, out Bitmap[] image2))
-            key.BtnBackImage = image2;
+        if (_colorImages.TryGetValue(section, out Bitmap[] backImages))
+            key.BtnBackImage = backImages;
 
-        if (_backColorImages.TryGetValue(section, out image2))
-            key.BtnBackImage = image2;
+        if (_backColorImages.TryGetValue(section, out backImages))
+            key.BtnBackImage = backImages;
 
         that_section = $"{section.Split('_')[0]}_{firstCodeLabel}";
         if (_backColors.ContainsKey(that_section))
@@ -1535,11 +1535,11 @@ internal class KeyboardLoader
                 key.BackColor = _backColors[that_section];
             }
         }
-        if (_colorImages.TryGetValue(that_section, out image2))
-            key.BtnBackImage = image2;
+        if (_colorImages.TryGetValue(that_section, out backImages))
+            key.BtnBackImage = backImages;
 
-        if (_backColorImages.TryGetValue(that_section, out image2))
-            key.BtnBackImage = image2;
+        if (_backColorImages.TryGetValue(that_section, out backImages))
+            key.BtnBackImage = backImages;
 
         that_section = $"{section.Split('_')[0]}_{firstCode}";
         if (_backColors.ContainsKey(that_section))
@@ -1553,11 +1553,11 @@ internal class KeyboardLoader
                 key.BackColor = _backColors[that_section];
             }
         }
-        if (_colorImages.TryGetValue(that_section, out image2))
-            key.BtnBackImage = image2;
+        if (_colorImages.TryGetValue(that_section, out backImages))
+            key.BtnBackImage = backImages;
 
-        if (_backColorImages.TryGetValue(that_section, out image2))
-            key.BtnBackImage = image2;
+        if (_backColorImages.TryGetValue(that_section, out backImages))
+            key.BtnBackImage = backImages;
 
         if (IniTools.ContainsValue(section, "small"))
         {
@@ -1745,11 +1745,11 @@ internal class KeyboardLoader
                 key.BtnClickColor = _clickColors[section];
             }
         }
-        if (_colorImages.TryGetValue(section, out Bitmap[] image3))
-            key.BtnClickImage = image3;
+        if (_colorImages.TryGetValue(section, out Bitmap[] clickImages))
+            key.BtnClickImage = clickImages;
 
-        if (_clickColorImages.TryGetValue(section, out image3))
-            key.BtnClickImage = image3;
+        if (_clickColorImages.TryGetValue(section, out clickImages))
+            key.BtnClickImage = clickImages;
 
         that_section = $"{section.Split('_')[0]}_{firstCodeLabel}";
         if (_clickColors.ContainsKey(that_section))
@@ -1763,11 +1763,11 @@ internal class KeyboardLoader
                 key.BtnClickColor = _clickColors[that_section];
             }
         }
-        if (_colorImages.TryGetValue(that_section, out image3))
-            key.BtnClickImage = image3;
+        if (_colorImages.TryGetValue(that_section, out clickImages))
+            key.BtnClickImage = clickImages;
 
-        if (_clickColorImages.TryGetValue(that_section, out image3))
-            key.BtnClickImage = image3;
+        if (_clickColorImages.TryGetValue(that_section, out clickImages))
+            key.BtnClickImage = clickImages;
 
         that_section = $"{section.Split('_')[0]}_{firstCode}";
         if (_clickColors.ContainsKey(that_section))
@@ -1781,11 +1781,11 @@ internal class KeyboardLoader
                 key.BtnClickColor = _clickColors[that_section];
             }
         }
-        if (_colorImages.TryGetValue(that_section, out image3))
-            key.BtnClickImage = image3;
+        if (_colorImages.TryGetValue(that_section, out clickImages))
+            key.BtnClickImage = clickImages;
 
-        if (_clickColorImages.TryGetValue(that_section, out image3))
-            key.BtnClickImage = image3;
+        if (_clickColorImages.TryGetValue(that_section, out clickImages))
+            key.BtnClickImage = clickImages;
 
         // A name that matches an entry in the colour or back-colour image maps reuses those
         // bitmaps. Otherwise the value is treated as one or more file names. Status keys read
@@ -1926,11 +1926,11 @@ internal class KeyboardLoader
             {
                 // LandscapeWidth is either a percentage of the window width, where 0% means the
                 // full width, or a dp value. Example: 60% of 2400 px is 1440 px.
-                var ori = ConfigManager.Current.LandscapeWidth;
+                var landscapeWidth = ConfigManager.Current.LandscapeWidth;
                 float width = 0;
-                if (ori.Contains('%'))
+                if (landscapeWidth.Contains('%'))
                 {
-                    float x = ori.Replace("%", "").ToFloat();
+                    float x = landscapeWidth.Replace("%", "").ToFloat();
                     if (x == 0)
                         width = _windowWidth;
                     else
@@ -1939,7 +1939,7 @@ internal class KeyboardLoader
                 }
                 else
                 {
-                    width = ori.ToFloat();
+                    width = landscapeWidth.ToFloat();
                     keyboard.Width = Dpi2px(width);
                 }
 
