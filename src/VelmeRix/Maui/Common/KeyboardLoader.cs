@@ -473,17 +473,17 @@ internal class KeyboardLoader
             //计算各按键坐标及宽度
             for (var row = 0; row < rows; row++)
             {
-                float x2 = 0;
-                float x3 = 0;
+                float key_x = 0;
+                float min_x = 0;
 
                 //跳过结尾没有按键的某行
                 if (row > row_width_arr.Count - 1 || row > row_autowidth_count.Count - 1)
                     break;
 
                 //设置按键宽度                                     
-                float spare_width2 = 0, spare_width3 = 0;
+                float right_xpos_sum = 0, spare_width = 0;
 
-                spare_width3 = row_width_arr[row];
+                spare_width = row_width_arr[row];
                 var autowidth_cnt = row_autowidth_count[row];////各行自动拉伸按键个数
                 // This is the width shared out among the row's zero-width keys. Example: a usable
                 // width of 1080, eight keys of width 100 with HGap 5 (840), and two zero-width
@@ -491,7 +491,7 @@ internal class KeyboardLoader
                 // With no stretched keys this divides by zero and yields infinity or NaN. That
                 // result is only read for keys whose Width is 0, and when the count is zero there
                 // are none.
-                float avg_width = spare_width3 / autowidth_cnt;
+                float avg_width = spare_width / autowidth_cnt;
 
                 for (var col = 0; col < 20; col++)
                 {
@@ -509,46 +509,46 @@ internal class KeyboardLoader
                         if (key.Width == 0) key.Width = avg_width;
 
                         // Column 1 restarts the cursor from the gap and both paddings. If a row
-                        // has no column-1 section, x3 keeps the 0 it was given at the start of the
+                        // has no column-1 section, min_x keeps the 0 it was given at the start of the
                         // row, so that row's flowing keys start at X = 0.
                         if (col == 0)
                         {
                             if (key.HGap != keyboard.DefaultHGap)
-                                x2 = key.HGap;
+                                key_x = key.HGap;
                             else
-                                x2 = keyboard.DefaultHGap;
+                                key_x = keyboard.DefaultHGap;
 
-                            x2 += ConfigManager.Current.PaddingLeft + key.PaddingLeft;//ConfigManager.Current.PaddingLeft用来设置左边无边距
-                            x3 = keyboard.DefaultHGap + key.PaddingLeft + ConfigManager.Current.PaddingLeft;
+                            key_x += ConfigManager.Current.PaddingLeft + key.PaddingLeft;//ConfigManager.Current.PaddingLeft用来设置左边无边距
+                            min_x = keyboard.DefaultHGap + key.PaddingLeft + ConfigManager.Current.PaddingLeft;
                         }
                         else
-                            x2 = x3;
+                            key_x = min_x;
 
                         // The same three position rules apply here as for status keys. A
-                        // position-0 key does not advance x3, so the next flowing key begins where
+                        // position-0 key does not advance min_x, so the next flowing key begins where
                         // the previous flowing key ended, not after the pinned key.
                         var pos = key.Position;
                         if (pos == -1)
                         {
-                            key.X = x2;
-                            x3 += key.Width + key.HGap;
+                            key.X = key_x;
+                            min_x += key.Width + key.HGap;
                         }
                         else if (pos == 0)
                         {
                             if (key.HGap != keyboard.DefaultHGap)
-                                x2 = key.HGap;
+                                key_x = key.HGap;
                             else
-                                x2 = keyboard.DefaultHGap;
-                            key.X = x2 + ConfigManager.Current.PaddingLeft;
+                                key_x = keyboard.DefaultHGap;
+                            key.X = key_x + ConfigManager.Current.PaddingLeft;
                         }
                         else if (pos == 1)
                         {
                             // Right-aligned grid keys are placed inward from the right edge, after
                             // subtracting the offset already used.
-                            key.X = keyboard.Width - key.PaddingRight - ConfigManager.Current.PaddingRight - key.Width - spare_width2;
-                            if (row == 0 && spare_width2 == 0)
-                                spare_width2 = ConfigManager.Current.PaddingRight;
-                            spare_width2 += key.Width + key.HGap + key.PaddingRight;
+                            key.X = keyboard.Width - key.PaddingRight - ConfigManager.Current.PaddingRight - key.Width - right_xpos_sum;
+                            if (row == 0 && right_xpos_sum == 0)
+                                right_xpos_sum = ConfigManager.Current.PaddingRight;
+                            right_xpos_sum += key.Width + key.HGap + key.PaddingRight;
                         }
 
                         index++;
