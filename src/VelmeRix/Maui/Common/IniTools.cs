@@ -60,29 +60,29 @@ public class IniTools
     /// <returns></returns>
     static ConcurrentDictionary<string, ConcurrentDictionary<string, string>> ReadFile(string fileName)
     {
-        ConcurrentDictionary<string, ConcurrentDictionary<string, string>> _data = new();
+        ConcurrentDictionary<string, ConcurrentDictionary<string, string>> data = new();
         if (!File.Exists(fileName))
         {
             _lines = new();
             _sectionKeys = new();
-            return _data;
+            return data;
         }
         _lines = File.ReadAllLines(fileName).ToList();
         _sectionKeys = new();
         using FileStream fs = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite);
         using StreamReader sr = new StreamReader(fs, Encoding.UTF8);
-        ReadLines(sr, _data);
+        ReadLines(sr, data);
         sr.Close();
         sr.Dispose();
         fs.Close();
         fs.Dispose();
-        return _data;
+        return data;
     }
 
     /// <summary>
-    /// Parses the ini text of sr into _data and _sectionKeys (shared by Init and InitFromStream).
+    /// Parses the ini text of sr into data and _sectionKeys (shared by Init and InitFromStream).
     /// </summary>
-    static void ReadLines(StreamReader sr, ConcurrentDictionary<string, ConcurrentDictionary<string, string>> _data)
+    static void ReadLines(StreamReader sr, ConcurrentDictionary<string, ConcurrentDictionary<string, string>> data)
     {
         bool hasSection = false;
         ConcurrentDictionary<string, string> section = null;
@@ -117,7 +117,7 @@ public class IniTools
                 string newSec = newLine.Replace("[", string.Empty).Replace("]", string.Empty).ToLower();
                 // A header that appears again turns parsing off until the next new header. Its
                 // lines are not merged into the earlier section.
-                if (_data.TryGetValue(newSec, out section))
+                if (data.TryGetValue(newSec, out section))
                 {
                     hasSection = false;
                     continue;
@@ -125,7 +125,7 @@ public class IniTools
                 keys = new List<string>();
                 _sectionKeys.TryAdd(newSec, keys);
                 section = new();
-                _data.TryAdd(newSec, section);
+                data.TryAdd(newSec, section);
 
                 hasSection = true;
             }
