@@ -988,7 +988,7 @@ namespace VelmeRix.Maui.Common
             // opaque. The loop below then overwrites all of them with the source's values. None of
             // these defaults survive in the clone, and the clone ends up sharing the source's
             // BackLightColor array instead of owning the fresh one.
-            CustomKeyboard key = new CustomKeyboard();
+            CustomKeyboard keyboard = new CustomKeyboard();
             // Covers all public properties, so a property added later is cloned without changes to
             // this method. This holds only if the property has a public setter; a get-only
             // property would make SetValue throw on the first clone.
@@ -1002,17 +1002,17 @@ namespace VelmeRix.Maui.Common
                 var value = prop.GetValue(this);
                 // On the pass that reaches Keys, this briefly gives the clone the source's own key
                 // list. The step after the loop replaces it.
-                prop.SetValue(key, value);
+                prop.SetValue(keyboard, value);
             }
             // This must stay after the loop. If moved before it, the loop would put the source's
             // list back. Without this line, the clone and the source would hold one
             // List<CustomKey>, so adding or removing a key on either keyboard would change both.
             // The new list is empty, and keys are not cloned here; a caller that wants them must
             // add them, for example through CustomKey.CloneKey.
-            key.Keys = new List<CustomKey>();
+            keyboard.Keys = new List<CustomKey>();
             // The returned keyboard always has zero keys, whatever the source held. A source with
             // 30 keys gives a clone with 0, and the source keeps all 30.
-            return key;
+            return keyboard;
         }
     }
 }
