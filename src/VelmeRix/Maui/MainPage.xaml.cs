@@ -521,14 +521,14 @@ public partial class MainPage : ContentPage
            // follow the same choice.
            int theme= Application.Current.UserAppTheme switch
             {
-                AppTheme.Light => (int) AppCompatDelegate.ModeNightNo, // 设置为亮主题
-                AppTheme.Dark => (int) AppCompatDelegate.ModeNightYes, // 设置为暗主题
-              _=>  (int) AppCompatDelegate.ModeNightFollowSystem //跟随
+                AppTheme.Light => AppCompatDelegate.ModeNightNo, // 设置为亮主题
+                AppTheme.Dark => AppCompatDelegate.ModeNightYes, // 设置为暗主题
+              _=>  AppCompatDelegate.ModeNightFollowSystem //跟随
             };
            
             // 应用用户切换后的夜间模式
             AndroidX.AppCompat.App.AppCompatDelegate.DefaultNightMode = theme;
-            global::Android.App.Activity activity = (global::Android.App.Activity)GlobalContext.CurrentActivity;
+            global::Android.App.Activity activity = GlobalContext.CurrentActivity;
             // The system bars are recoloured from the table's background so they match the chosen
             // theme.
             activity?.Window.SetStatusBarColor(MainView.BackgroundColor.ToPlatform());
