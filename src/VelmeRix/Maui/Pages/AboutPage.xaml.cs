@@ -28,11 +28,11 @@ public partial class AboutPage
         // key repeats, the last line wins.
         BtnGoHome.Text = "官网:https://velmerix.example";
         BtnVersion.Text = "当前版本:" + AppInfo.VersionString;
-        var s = FileSystem.OpenAppPackageFileAsync("config.ini").Result;
-        StreamReader str = new StreamReader(s);
-        while (!str.EndOfStream)
+        var stream = FileSystem.OpenAppPackageFileAsync("config.ini").Result;
+        StreamReader reader = new StreamReader(stream);
+        while (!reader.EndOfStream)
         {
-            var line = str.ReadLine();
+            var line = reader.ReadLine();
             if (!line.StartsWith("#"))
             {
                 // The limit of 2 keeps any '=' inside a URL as part of the value. Keys and values
@@ -69,8 +69,8 @@ public partial class AboutPage
             }
         }
 
-        str.Dispose();
-        s.Dispose();
+        reader.Dispose();
+        stream.Dispose();
     }
 
     private async void BtnGoPageClicked(object? sender, EventArgs e)
