@@ -13,8 +13,7 @@ public partial class EditContentPage : ContentPage
     private void EditContentPage_OnLoaded(object sender, EventArgs e)
     {
         // FilePath is filled from the "path" query parameter before the page loads.
-        var str = File.ReadAllText(FilePath, System.Text.Encoding.UTF8);
-        MainEditor.Text = str;
+        MainEditor.Text = File.ReadAllText(FilePath, System.Text.Encoding.UTF8);
 
     }
 

@@ -41,16 +41,14 @@ public partial class FileExplorerPage : ContentPage
                 }
 
                 // The list is rebuilt from disk so the deleted entry disappears.
-                var files = LoadFiles();
-                FolderView.ItemsSource = files;
+                FolderView.ItemsSource = LoadFiles();
             }
         }
     }
 
     private async void FileExplorerPage_OnLoaded(object sender, EventArgs e)
     {
-        var files = LoadFiles();
-        FolderView.ItemsSource = files;
+        FolderView.ItemsSource = LoadFiles();
     }
 
     /// <summary>
