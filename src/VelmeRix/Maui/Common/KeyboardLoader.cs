@@ -107,8 +107,8 @@ internal class KeyboardLoader
             //找到了配色包方案
             var options = new ReaderOptions();
             options.ArchiveEncoding.Default = System.Text.Encoding.Default;
-            using ZipArchive __archive = ZipArchive.Open(scheme_xpa_file_name, options);
-            foreach (var entry in __archive.Entries)
+            using ZipArchive scheme_archive = ZipArchive.Open(scheme_xpa_file_name, options);
+            foreach (var entry in scheme_archive.Entries)
             {
                 var ext = System.IO.Path.GetExtension(entry.Key);
                 if (ext == ".ini")
@@ -132,7 +132,7 @@ internal class KeyboardLoader
             // NightWebpFile, AnmationScript and the animation lists keep whatever an earlier load
             // left in them.
             WebpFile = null; NightWebpFile = null;
-            foreach (var entry in __archive.Entries)
+            foreach (var entry in scheme_archive.Entries)
             {
                 // Only the first entry with this exact file name is used, whatever its folder.
                 if (System.IO.Path.GetFileName(entry.Key) == "01.webp")
@@ -145,7 +145,7 @@ internal class KeyboardLoader
                 }
             }
 
-            foreach (var entry in __archive.Entries)
+            foreach (var entry in scheme_archive.Entries)
             {
                 if (System.IO.Path.GetFileName(entry.Key) == "01n.webp")
                 {
@@ -159,7 +159,7 @@ internal class KeyboardLoader
 
             // The script is decoded as UTF-8.
             AnmationScript = string.Empty;
-            foreach (var entry in __archive.Entries)
+            foreach (var entry in scheme_archive.Entries)
             {
                 if (System.IO.Path.GetFileName(entry.Key) == "01.jsx")
                 {
@@ -190,9 +190,9 @@ internal class KeyboardLoader
         {
             var options = new ReaderOptions();
             options.ArchiveEncoding.Default = System.Text.Encoding.Default;
-            using ZipArchive __archive = ZipArchive.Open(xpa_file_name, options);
+            using ZipArchive skin_archive = ZipArchive.Open(xpa_file_name, options);
 
-            foreach (var entry in __archive.Entries)
+            foreach (var entry in skin_archive.Entries)
             {
                 var ext = System.IO.Path.GetExtension(entry.Key);
                 if (ext == ".ini")
