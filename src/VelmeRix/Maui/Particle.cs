@@ -57,16 +57,16 @@ public class Particle(Engine jsEngine)
             if (!jsResult.IsObject()) return null;
 
             // A missing or non-numeric field throws here and ends in the catch, returning null.
-            dynamic obj = jsResult.ToObject();
+            dynamic particle = jsResult.ToObject();
 
             return new ParticleDrawData
             {
-                X = (float)obj.x,
-                Y = (float)obj.y,
-                Index = (int)obj.index,
-                Rotation = (float)obj.rotation,
-                Scale = (float)obj.scale,
-                Alpha = (float)obj.alpha
+                X = (float)particle.x,
+                Y = (float)particle.y,
+                Index = (int)particle.index,
+                Rotation = (float)particle.rotation,
+                Scale = (float)particle.scale,
+                Alpha = (float)particle.alpha
             };
         }
         catch (Exception e)
