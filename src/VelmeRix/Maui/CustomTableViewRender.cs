@@ -88,10 +88,10 @@ public class CustomTableViewModelRenderer(Android.Content.Context context, ListV
         // unstyled.
         try
         {
-            Cell mAuiCell = GetCellForPosition(position);
+            Cell mauiCell = GetCellForPosition(position);
 
             // 判断Cell类型并设置背景色
-            if (mAuiCell is ImageCell)
+            if (mauiCell is ImageCell)
             {
                 LinearLayout cellLayout = cellView as LinearLayout;
                 if (cellLayout != null)
@@ -104,7 +104,7 @@ public class CustomTableViewModelRenderer(Android.Content.Context context, ListV
                         detailImage?.SetBackgroundColor(Color.Transparent);
                     }
             }
-            else if (mAuiCell is TextCell || mAuiCell is SwitchCell || mAuiCell is EntryCell)
+            else if (mauiCell is TextCell || mauiCell is SwitchCell || mauiCell is EntryCell)
             {
                 LinearLayout cellLayout = cellView as LinearLayout;
                 if (cellLayout != null)
