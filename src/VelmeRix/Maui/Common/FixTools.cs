@@ -65,9 +65,9 @@ namespace VelmeRix.Maui.Common
                             {
                                 conditions.Add("");
                                 pettern += "(";
-                                foreach (char t1 in t)
+                                foreach (char ch in t)
                                 {
-                                    if (t1 == '_')
+                                    if (ch == '_')
                                     {
                                         pettern += "[\\w\\W]";
                                     }
@@ -145,8 +145,8 @@ namespace VelmeRix.Maui.Common
                                     string f = item.Chinese;
                                     if (f.Contains("$1"))
                                     {
-                                        Regex regex2 = new Regex(pettern);
-                                        f = regex2.Replace(value, f);
+                                        Regex replaceRegex = new Regex(pettern);
+                                        f = replaceRegex.Replace(value, f);
                                     }
                                     Log.Debug("VelmeRix", "AutoFix " + item.Syntax);
                                     str = str.Replace(value, f);
