@@ -107,8 +107,8 @@ internal class KeyboardLoader
             //找到了配色包方案
             var options = new ReaderOptions();
             options.ArchiveEncoding.Default = System.Text.Encoding.Default;
-            using ZipArchive __archive = ZipArchive.Open(scheme_xpa_file_name, options);
-            foreach (var entry in __archive.Entries)
+            using ZipArchive scheme_archive = ZipArchive.Open(scheme_xpa_file_name, options);
+            foreach (var entry in scheme_archive.Entries)
             {
                 var ext = System.IO.Path.GetExtension(entry.Key);
                 if (ext == ".ini")
@@ -132,7 +132,7 @@ internal class KeyboardLoader
             // NightWebpFile, AnmationScript and the animation lists keep whatever an earlier load
             // left in them.
             WebpFile = null; NightWebpFile = null;
-            foreach (var entry in __archive.Entries)
+            foreach (var entry in scheme_archive.Entries)
             {
                 // Only the first entry with this exact file name is used, whatever its folder.
                 if (System.IO.Path.GetFileName(entry.Key) == "01.webp")
@@ -145,7 +145,7 @@ internal class KeyboardLoader
                 }
             }
 
-            foreach (var entry in __archive.Entries)
+            foreach (var entry in scheme_archive.Entries)
             {
                 if (System.IO.Path.GetFileName(entry.Key) == "01n.webp")
                 {
@@ -159,7 +159,7 @@ internal class KeyboardLoader
 
             // The script is decoded as UTF-8.
             AnmationScript = string.Empty;
-            foreach (var entry in __archive.Entries)
+            foreach (var entry in scheme_archive.Entries)
             {
                 if (System.IO.Path.GetFileName(entry.Key) == "01.jsx")
                 {
@@ -190,9 +190,9 @@ internal class KeyboardLoader
         {
             var options = new ReaderOptions();
             options.ArchiveEncoding.Default = System.Text.Encoding.Default;
-            using ZipArchive __archive = ZipArchive.Open(xpa_file_name, options);
+            using ZipArchive skin_archive = ZipArchive.Open(xpa_file_name, options);
 
-            foreach (var entry in __archive.Entries)
+            foreach (var entry in skin_archive.Entries)
             {
                 var ext = System.IO.Path.GetExtension(entry.Key);
                 if (ext == ".ini")
@@ -473,17 +473,17 @@ internal class KeyboardLoader
             //计算各按键坐标及宽度
             for (var row = 0; row < rows; row++)
             {
-                float x2 = 0;
-                float x3 = 0;
+                float key_x = 0;
+                float min_x = 0;
 
                 //跳过结尾没有按键的某行
                 if (row > row_width_arr.Count - 1 || row > row_autowidth_count.Count - 1)
                     break;
 
                 //设置按键宽度                                     
-                float spare_width2 = 0, spare_width3 = 0;
+                float right_xpos_sum = 0, spare_width = 0;
 
-                spare_width3 = row_width_arr[row];
+                spare_width = row_width_arr[row];
                 var autowidth_cnt = row_autowidth_count[row];////各行自动拉伸按键个数
                 // This is the width shared out among the row's zero-width keys. Example: a usable
                 // width of 1080, eight keys of width 100 with HGap 5 (840), and two zero-width
@@ -491,7 +491,7 @@ internal class KeyboardLoader
                 // With no stretched keys this divides by zero and yields infinity or NaN. That
                 // result is only read for keys whose Width is 0, and when the count is zero there
                 // are none.
-                float avg_width = spare_width3 / autowidth_cnt;
+                float avg_width = spare_width / autowidth_cnt;
 
                 for (var col = 0; col < 20; col++)
                 {
@@ -509,46 +509,46 @@ internal class KeyboardLoader
                         if (key.Width == 0) key.Width = avg_width;
 
                         // Column 1 restarts the cursor from the gap and both paddings. If a row
-                        // has no column-1 section, x3 keeps the 0 it was given at the start of the
+                        // has no column-1 section, min_x keeps the 0 it was given at the start of the
                         // row, so that row's flowing keys start at X = 0.
                         if (col == 0)
                         {
                             if (key.HGap != keyboard.DefaultHGap)
-                                x2 = key.HGap;
+                                key_x = key.HGap;
                             else
-                                x2 = keyboard.DefaultHGap;
+                                key_x = keyboard.DefaultHGap;
 
-                            x2 += ConfigManager.Current.PaddingLeft + key.PaddingLeft;//ConfigManager.Current.PaddingLeft用来设置左边无边距
-                            x3 = keyboard.DefaultHGap + key.PaddingLeft + ConfigManager.Current.PaddingLeft;
+                            key_x += ConfigManager.Current.PaddingLeft + key.PaddingLeft;//ConfigManager.Current.PaddingLeft用来设置左边无边距
+                            min_x = keyboard.DefaultHGap + key.PaddingLeft + ConfigManager.Current.PaddingLeft;
                         }
                         else
-                            x2 = x3;
+                            key_x = min_x;
 
                         // The same three position rules apply here as for status keys. A
-                        // position-0 key does not advance x3, so the next flowing key begins where
+                        // position-0 key does not advance min_x, so the next flowing key begins where
                         // the previous flowing key ended, not after the pinned key.
                         var pos = key.Position;
                         if (pos == -1)
                         {
-                            key.X = x2;
-                            x3 += key.Width + key.HGap;
+                            key.X = key_x;
+                            min_x += key.Width + key.HGap;
                         }
                         else if (pos == 0)
                         {
                             if (key.HGap != keyboard.DefaultHGap)
-                                x2 = key.HGap;
+                                key_x = key.HGap;
                             else
-                                x2 = keyboard.DefaultHGap;
-                            key.X = x2 + ConfigManager.Current.PaddingLeft;
+                                key_x = keyboard.DefaultHGap;
+                            key.X = key_x + ConfigManager.Current.PaddingLeft;
                         }
                         else if (pos == 1)
                         {
                             // Right-aligned grid keys are placed inward from the right edge, after
                             // subtracting the offset already used.
-                            key.X = keyboard.Width - key.PaddingRight - ConfigManager.Current.PaddingRight - key.Width - spare_width2;
-                            if (row == 0 && spare_width2 == 0)
-                                spare_width2 = ConfigManager.Current.PaddingRight;
-                            spare_width2 += key.Width + key.HGap + key.PaddingRight;
+                            key.X = keyboard.Width - key.PaddingRight - ConfigManager.Current.PaddingRight - key.Width - right_xpos_sum;
+                            if (row == 0 && right_xpos_sum == 0)
+                                right_xpos_sum = ConfigManager.Current.PaddingRight;
+                            right_xpos_sum += key.Width + key.HGap + key.PaddingRight;
                         }
 
                         index++;
@@ -941,9 +941,9 @@ internal class KeyboardLoader
             var key_template = IniTools.ReadValue(section, "key");
             // Templates are found only if their key_ section was created earlier in ReadSections
             // order. Keys in the later status and grid passes can refer to any of them.
-            if (_keys.TryGetValue(key_template, out CustomKey key2))
+            if (_keys.TryGetValue(key_template, out CustomKey templateKey))
             {
-                key = key2.CloneKey();
+                key = templateKey.CloneKey();
                 copyed = true;
             }
             else
@@ -1379,20 +1379,19 @@ internal class KeyboardLoader
             key.Color = copyedKeyboard.DefaultColor;
         }
         //区分大小写
-        var _section = section;
-        if (_textColors.ContainsKey(_section))
+        if (_textColors.ContainsKey(section))
         {
-            if (_textColors[_section].Length == 1)
+            if (_textColors[section].Length == 1)
             {
                 // A one-element override is widened to two elements by taking the second element
                 // from the template keyboard's DefaultColor. This requires that array to hold at
                 // least two entries. The same padding rule is used for border, back, small-text
                 // and click colours below, each with its own keyboard default.
-                key.Color = new Color[] { _textColors[_section][0], copyedKeyboard.DefaultColor[1] };
+                key.Color = new Color[] { _textColors[section][0], copyedKeyboard.DefaultColor[1] };
             }
             else
             {
-                key.Color = _textColors[_section];
+                key.Color = _textColors[section];
             }
         }
         // Colour overrides are looked up in three passes, and each later hit replaces the earlier
@@ -1441,16 +1440,15 @@ internal class KeyboardLoader
         {
             key.BorderColor = copyedKeyboard.BtnBorderColor;
         }
-        _section = section;
-        if (_borderColors.ContainsKey(_section))
+        if (_borderColors.ContainsKey(section))
         {
-            if (_borderColors[_section].Length == 1)
+            if (_borderColors[section].Length == 1)
             {
-                key.BorderColor = new Color[] { _borderColors[_section][0], copyedKeyboard.BtnBorderColor[1] };
+                key.BorderColor = new Color[] { _borderColors[section][0], copyedKeyboard.BtnBorderColor[1] };
             }
             else
             {
-                key.BorderColor = _borderColors[_section];
+                key.BorderColor = _borderColors[section];
             }
         }
         that_section = $"{section.Split('_')[0]}_{firstCodeLabel}";
@@ -1508,23 +1506,22 @@ internal class KeyboardLoader
             key.BackColor = copyedKeyboard.BtnBackColor;
         }
 
-        _section = section;
-        if (_backColors.ContainsKey(_section))
+        if (_backColors.ContainsKey(section))
         {
-            if (_backColors[_section].Length == 1)
+            if (_backColors[section].Length == 1)
             {
-                key.BackColor = new Color[] { _backColors[_section][0], copyedKeyboard.BtnBackColor[1] };
+                key.BackColor = new Color[] { _backColors[section][0], copyedKeyboard.BtnBackColor[1] };
             }
             else
             {
-                key.BackColor = _backColors[_section];
+                key.BackColor = _backColors[section];
             }
         }
-        if (_colorImages.TryGetValue(_section, out Bitmap[] image2))
-            key.BtnBackImage = image2;
+        if (_colorImages.TryGetValue(section, out Bitmap[] backImages))
+            key.BtnBackImage = backImages;
 
-        if (_backColorImages.TryGetValue(_section, out image2))
-            key.BtnBackImage = image2;
+        if (_backColorImages.TryGetValue(section, out backImages))
+            key.BtnBackImage = backImages;
 
         that_section = $"{section.Split('_')[0]}_{firstCodeLabel}";
         if (_backColors.ContainsKey(that_section))
@@ -1538,11 +1535,11 @@ internal class KeyboardLoader
                 key.BackColor = _backColors[that_section];
             }
         }
-        if (_colorImages.TryGetValue(that_section, out image2))
-            key.BtnBackImage = image2;
+        if (_colorImages.TryGetValue(that_section, out backImages))
+            key.BtnBackImage = backImages;
 
-        if (_backColorImages.TryGetValue(that_section, out image2))
-            key.BtnBackImage = image2;
+        if (_backColorImages.TryGetValue(that_section, out backImages))
+            key.BtnBackImage = backImages;
 
         that_section = $"{section.Split('_')[0]}_{firstCode}";
         if (_backColors.ContainsKey(that_section))
@@ -1556,11 +1553,11 @@ internal class KeyboardLoader
                 key.BackColor = _backColors[that_section];
             }
         }
-        if (_colorImages.TryGetValue(that_section, out image2))
-            key.BtnBackImage = image2;
+        if (_colorImages.TryGetValue(that_section, out backImages))
+            key.BtnBackImage = backImages;
 
-        if (_backColorImages.TryGetValue(that_section, out image2))
-            key.BtnBackImage = image2;
+        if (_backColorImages.TryGetValue(that_section, out backImages))
+            key.BtnBackImage = backImages;
 
         if (IniTools.ContainsValue(section, "small"))
         {
@@ -1615,16 +1612,15 @@ internal class KeyboardLoader
         {
             key.SmallTextColor = copyedKeyboard.SmallColor;
         }
-        _section = section;
-        if (_smallTextColor.ContainsKey(_section))
+        if (_smallTextColor.ContainsKey(section))
         {
-            if (_smallTextColor[_section].Length == 1)
+            if (_smallTextColor[section].Length == 1)
             {
-                key.SmallTextColor = new Color[] { _smallTextColor[_section][0], copyedKeyboard.SmallColor[1] };
+                key.SmallTextColor = new Color[] { _smallTextColor[section][0], copyedKeyboard.SmallColor[1] };
             }
             else
             {
-                key.SmallTextColor = _smallTextColor[_section];
+                key.SmallTextColor = _smallTextColor[section];
             }
         }
         that_section = $"{section.Split('_')[0]}_{firstCodeLabel}";
@@ -1678,16 +1674,15 @@ internal class KeyboardLoader
             key.TextClickColor = copyedKeyboard.DefaultClickColor;
         }
 
-        _section = section;
-        if (_clickTextColor.ContainsKey(_section))
+        if (_clickTextColor.ContainsKey(section))
         {
-            if (_clickTextColor[_section].Length == 1)
+            if (_clickTextColor[section].Length == 1)
             {
-                key.TextClickColor = new Color[] { _clickTextColor[_section][0], copyedKeyboard.DefaultClickColor[1] };
+                key.TextClickColor = new Color[] { _clickTextColor[section][0], copyedKeyboard.DefaultClickColor[1] };
             }
             else
             {
-                key.TextClickColor = _clickTextColor[_section];
+                key.TextClickColor = _clickTextColor[section];
             }
         }
         that_section = $"{section.Split('_')[0]}_{firstCodeLabel}";
@@ -1739,23 +1734,22 @@ internal class KeyboardLoader
             key.BtnClickColor = copyedKeyboard.BtnClickColor;
         }
 
-        _section = section;
-        if (_clickColors.ContainsKey(_section))
+        if (_clickColors.ContainsKey(section))
         {
-            if (_clickColors[_section].Length == 1)
+            if (_clickColors[section].Length == 1)
             {
-                key.BtnClickColor = new Color[] { _clickColors[_section][0], copyedKeyboard.BtnClickColor[1] };
+                key.BtnClickColor = new Color[] { _clickColors[section][0], copyedKeyboard.BtnClickColor[1] };
             }
             else
             {
-                key.BtnClickColor = _clickColors[_section];
+                key.BtnClickColor = _clickColors[section];
             }
         }
-        if (_colorImages.TryGetValue(_section, out Bitmap[] image3))
-            key.BtnClickImage = image3;
+        if (_colorImages.TryGetValue(section, out Bitmap[] clickImages))
+            key.BtnClickImage = clickImages;
 
-        if (_clickColorImages.TryGetValue(_section, out image3))
-            key.BtnClickImage = image3;
+        if (_clickColorImages.TryGetValue(section, out clickImages))
+            key.BtnClickImage = clickImages;
 
         that_section = $"{section.Split('_')[0]}_{firstCodeLabel}";
         if (_clickColors.ContainsKey(that_section))
@@ -1769,11 +1763,11 @@ internal class KeyboardLoader
                 key.BtnClickColor = _clickColors[that_section];
             }
         }
-        if (_colorImages.TryGetValue(that_section, out image3))
-            key.BtnClickImage = image3;
+        if (_colorImages.TryGetValue(that_section, out clickImages))
+            key.BtnClickImage = clickImages;
 
-        if (_clickColorImages.TryGetValue(that_section, out image3))
-            key.BtnClickImage = image3;
+        if (_clickColorImages.TryGetValue(that_section, out clickImages))
+            key.BtnClickImage = clickImages;
 
         that_section = $"{section.Split('_')[0]}_{firstCode}";
         if (_clickColors.ContainsKey(that_section))
@@ -1787,11 +1781,11 @@ internal class KeyboardLoader
                 key.BtnClickColor = _clickColors[that_section];
             }
         }
-        if (_colorImages.TryGetValue(that_section, out image3))
-            key.BtnClickImage = image3;
+        if (_colorImages.TryGetValue(that_section, out clickImages))
+            key.BtnClickImage = clickImages;
 
-        if (_clickColorImages.TryGetValue(that_section, out image3))
-            key.BtnClickImage = image3;
+        if (_clickColorImages.TryGetValue(that_section, out clickImages))
+            key.BtnClickImage = clickImages;
 
         // A name that matches an entry in the colour or back-colour image maps reuses those
         // bitmaps. Otherwise the value is treated as one or more file names. Status keys read
@@ -1932,11 +1926,11 @@ internal class KeyboardLoader
             {
                 // LandscapeWidth is either a percentage of the window width, where 0% means the
                 // full width, or a dp value. Example: 60% of 2400 px is 1440 px.
-                var ori = ConfigManager.Current.LandscapeWidth;
+                var landscapeWidth = ConfigManager.Current.LandscapeWidth;
                 float width = 0;
-                if (ori.Contains('%'))
+                if (landscapeWidth.Contains('%'))
                 {
-                    float x = ori.Replace("%", "").ToFloat();
+                    float x = landscapeWidth.Replace("%", "").ToFloat();
                     if (x == 0)
                         width = _windowWidth;
                     else
@@ -1945,7 +1939,7 @@ internal class KeyboardLoader
                 }
                 else
                 {
-                    width = ori.ToFloat();
+                    width = landscapeWidth.ToFloat();
                     keyboard.Width = Dpi2px(width);
                 }
 
