@@ -20,7 +20,9 @@ namespace Android
         public static class Id
         {
             public const int Content = 16908290;
+            public const int Copy = 16908321;
             public const int InputArea = 16908318;
+            public const int SelectAll = 16908319;
         }
     }
 }

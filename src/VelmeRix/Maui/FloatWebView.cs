@@ -71,12 +71,12 @@ namespace VelmeRix.Maui
             root.AddView(navLinearLayout);
 
             _webView = new WebView(_context);
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 _webView.Settings.MixedContentMode = MixedContentHandling.AlwaysAllow;
             }
             _webView.Settings.CacheMode = CacheModes.NoCache;
-            if ((int)Android.OS.Build.VERSION.SdkInt < (int)BuildVersionCodes.O)
+            if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.O)
             {
                 _webView.Settings.SetAppCacheEnabled(false);
             }
@@ -92,7 +92,7 @@ namespace VelmeRix.Maui
             _webView.LayoutParameters = linearLayoutParams;
             root.AddView(_webView);
             ContentView = root;
-            if ((int)Android.OS.Build.VERSION.SdkInt >= (int)BuildVersionCodes.O)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 // Lays out the root at the popup's current Width and Height as soon as it is
                 // built, and only on API 26 and later.

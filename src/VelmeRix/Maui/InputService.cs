@@ -2759,7 +2759,7 @@ namespace VelmeRix.Maui
         public void Copy()
         {
             var inputConnection = CurrentInputConnection;
-            var copyMode = 16908321;
+            var copyMode = global::Android.Resource.Id.Copy;
             inputConnection.PerformContextMenuAction(copyMode);
             var et = inputConnection.GetExtractedText(new ExtractedTextRequest(), GetTextFlags.None);
             if (et != null)
@@ -2805,7 +2805,7 @@ namespace VelmeRix.Maui
         public void SelectAll()
         {
             var inputConnection = CurrentInputConnection;
-            var selectMode = 16908319;
+            var selectMode = global::Android.Resource.Id.SelectAll;
             inputConnection.PerformContextMenuAction(selectMode);
         }
 

@@ -35,7 +35,7 @@ namespace Android.OS
         }
     }
 
-    public enum BuildVersionCodes { O = 26, P = 28, Q = 29, R = 30, S = 31, Tiramisu = 33 }
+    public enum BuildVersionCodes { Lollipop = 21, N = 24, O = 26, P = 28, Q = 29, R = 30, S = 31, Tiramisu = 33 }
 
     public static class Environment
     {

@@ -238,7 +238,7 @@ public partial class SyncSettingPage : ContentPage
 			global::Android.Net.Uri uri = global::Android.Net.Uri.Empty;
 			// From API 24 a FileProvider content URI is used. Its authority is the lower-cased
 			// package name plus ".fileProvider".
-			if ((int)Build.VERSION.SdkInt >= 24)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
 			{
 				uri = AndroidX.Core.Content.FileProvider.GetUriForFile(Android.App.Application.Context,
 				                                                       AppInfo.Current.PackageName.ToLower() + ".fileProvider",
