@@ -1504,7 +1504,7 @@ namespace VelmeRix.Maui
         public bool CrossInputMode { get; set; }
         public void AppendInputBuffer(char input)
         {
-            if (ImeEngine.Current.CurrentIemMode == ImeMode.Leader && ("1234567890".Contains(input) && _buffer.Length == 1 && _buffer == "'" || _numberAfterLead))
+            if (ImeEngine.Current.CurrentIemMode == ImeMode.Leader && (ConfigManager.NumberList.Contains(input) && _buffer.Length == 1 && _buffer == "'" || _numberAfterLead))
             {
                 _numberAfterLead = true;
                 _buffer += input;
@@ -2080,10 +2080,10 @@ namespace VelmeRix.Maui
                     var quan = string.Empty;
                     foreach (char dChar in _buffer)
                     {
-                        var index = " +-*/,.#&$'<>%_`^{}()[]:~|abcdefghijklmnopqrstuvwxyz1234567890ABCDEFGHIJKLMNOPQRSTUVWXYZ@\\".IndexOf(dChar, StringComparison.InvariantCulture);
+                        var index = ConfigManager.BanJiaoList.IndexOf(dChar, StringComparison.InvariantCulture);
                         if (index >= 0)
                         {
-                            quan += "\u3000＋－＊／，．＃＆＄＇＜＞％＿｀＾｛｝（）［］：～｜ａｂｃｄｅｆｇｈｉｊｋｌｍｎｏｐｑｒｓｔｕｖｗｘｙｚ１２３４５６７８９０ＡＢＣＤＥＦＧＨＩＪＫＬＭＮＯＰＱＲＳＴＵＶＷＸＹＺ＠＼"[index];
+                            quan += ConfigManager.QuanJiaoList[index];
                         }
                     }
                     if (!string.IsNullOrEmpty(quan))
@@ -2304,7 +2304,7 @@ namespace VelmeRix.Maui
         /// <param name="assocAfterPush"></param>
         public void PushString(string item, bool addHistory = true, bool assocAfterPush = true)
         {
-            if (ImeEngine.Current.CurrentIemMode == ImeMode.Leader && ("1234567890".Contains(item) && _buffer.Length == 1 && _buffer == "'" || _numberAfterLead))
+            if (ImeEngine.Current.CurrentIemMode == ImeMode.Leader && (ConfigManager.NumberList.Contains(item) && _buffer.Length == 1 && _buffer == "'" || _numberAfterLead))
             {
                 _numberAfterLead = true;
                 _buffer += item;
@@ -2636,10 +2636,10 @@ namespace VelmeRix.Maui
                     //2024-04-08 快捷键
                     if (ConfigManager.Current.EnableQuan)
                     {
-                        var quanIndex = " +-*/,.#&$'<>%_`^{}()[]:~|abcdefghijklmnopqrstuvwxyz1234567890ABCDEFGHIJKLMNOPQRSTUVWXYZ@\\".IndexOf(emptyAppendChar, StringComparison.Ordinal);
+                        var quanIndex = ConfigManager.BanJiaoList.IndexOf(emptyAppendChar, StringComparison.Ordinal);
                         if (quanIndex >= 0)
                         {
-                            emptyAppendChar = "\u3000＋－＊／，．＃＆＄＇＜＞％＿｀＾｛｝（）［］：～｜ａｂｃｄｅｆｇｈｉｊｋｌｍｎｏｐｑｒｓｔｕｖｗｘｙｚ１２３４５６７８９０ＡＢＣＤＥＦＧＨＩＪＫＬＭＮＯＰＱＲＳＴＵＶＷＸＹＺ＠＼"[quanIndex].ToString();
+                            emptyAppendChar = ConfigManager.QuanJiaoList[quanIndex].ToString();
                         }
                     }
                     conn.CommitText(emptyAppendChar, 1);
@@ -2895,7 +2895,7 @@ namespace VelmeRix.Maui
         {
             if (ConfigManager.Current.AutoDing)
             {
-                if (ImeEngine.Current.CurrentIemMode == ImeMode.Leader && ("1234567890".Contains(pushString) && _buffer.Length == 1 && _buffer == "'" || _numberAfterLead))
+                if (ImeEngine.Current.CurrentIemMode == ImeMode.Leader && (ConfigManager.NumberList.Contains(pushString) && _buffer.Length == 1 && _buffer == "'" || _numberAfterLead))
                 {
                     _numberAfterLead = true;
                     _buffer += pushString;
@@ -2950,7 +2950,7 @@ namespace VelmeRix.Maui
         {
             if (ConfigManager.Current.AutoDing)
             {
-                if (ImeEngine.Current.CurrentIemMode == ImeMode.Leader && ("1234567890".Contains(rawCode) && _buffer.Length == 1 && _buffer == "'" || _numberAfterLead))
+                if (ImeEngine.Current.CurrentIemMode == ImeMode.Leader && (ConfigManager.NumberList.Contains(rawCode) && _buffer.Length == 1 && _buffer == "'" || _numberAfterLead))
                 {
                     _numberAfterLead = true;
                     _buffer += rawCode;
@@ -3077,10 +3077,10 @@ namespace VelmeRix.Maui
 
             if (ConfigManager.Current.EnableQuan && item.Length == 1)
             {
-                var index = " +-*/,.#&$'<>%_`^{}()[]:~|abcdefghijklmnopqrstuvwxyz1234567890ABCDEFGHIJKLMNOPQRSTUVWXYZ@\\".IndexOf(item, StringComparison.Ordinal);
+                var index = ConfigManager.BanJiaoList.IndexOf(item, StringComparison.Ordinal);
                 if (index >= 0)
                 {
-                    item = "\u3000＋－＊／，．＃＆＄＇＜＞％＿｀＾｛｝（）［］：～｜ａｂｃｄｅｆｇｈｉｊｋｌｍｎｏｐｑｒｓｔｕｖｗｘｙｚ１２３４５６７８９０ＡＢＣＤＥＦＧＨＩＪＫＬＭＮＯＰＱＲＳＴＵＶＷＸＹＺ＠＼"[index].ToString();
+                    item = ConfigManager.QuanJiaoList[index].ToString();
                 }
             }
 
@@ -3241,7 +3241,7 @@ namespace VelmeRix.Maui
                         }
                     }
                 }
-                else if ("1234567890".Contains(item))
+                else if (ConfigManager.NumberList.Contains(item))
                 {
                     _prevSymbol.Clear();
                 }
@@ -3252,7 +3252,7 @@ namespace VelmeRix.Maui
             }
             else
             {
-                if (" 1234567890,;.'\"[]|\\/?{}!@#$%^&*()+=-`~_；：‘’“”《》【】，。、？！￥（）——-……".Contains(item))
+                if (ConfigManager.SymbolListWithNum.Contains(item))
                 {
                     _prevSymbol.Clear();
                 }
@@ -4117,7 +4117,7 @@ namespace VelmeRix.Maui
 
         public void RaiseKeyDown(float x, float y, RectF rect, string keyChar, int keyCode)
         {
-            if (!string.IsNullOrEmpty(keyChar) && ("abcdefghijklmnopqrstuvwxyz".Contains(keyChar.ToLower()) || (keyCode >= 'A' && keyCode <= 'Z') || (keyCode >= 'a' && keyCode <= 'z')))
+            if (!string.IsNullOrEmpty(keyChar) && (ConfigManager.EnCharList.Contains(keyChar.ToLower()) || (keyCode >= 'A' && keyCode <= 'Z') || (keyCode >= 'a' && keyCode <= 'z')))
             {
                 _particleView?.TriggerKeyDown(x, y, rect);
             } 

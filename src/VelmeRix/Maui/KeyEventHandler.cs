@@ -545,7 +545,7 @@ namespace VelmeRix.Maui
 
                         // A lone digit is remembered so that a following NumberChangedSymbols key
                         // can switch form.
-                        if ("1234567890".Contains(keyChar))
+                        if (ConfigManager.NumberList.Contains(keyChar))
                         {
                             _prevInput.Clear();
                             _prevInput.Add(keyChar);
@@ -582,7 +582,7 @@ namespace VelmeRix.Maui
                                 HistoryInputModel? second;
 
                                 //判断上次上屏是否数字
-                                if (_prevInput.Count == 1 && "1234567890".Contains(_prevInput[0]))
+                                if (_prevInput.Count == 1 && ConfigManager.NumberList.Contains(_prevInput[0]))
                                 {
                                     _prevInput.Clear();
                                     // Right after a digit, the symbol is typed in its CN_EN_MAP
@@ -598,7 +598,7 @@ namespace VelmeRix.Maui
 
                                 //修改历史上屏
                                 if (second != null && first != null && second.Operation == default &&
-                                        "1234567890".Contains(second.Chinese) && first.Operation == default &&
+                                        ConfigManager.NumberList.Contains(second.Chinese) && first.Operation == default &&
                                         ConfigManager.Current.NumberChangedSymbols.Contains(first.Chinese) &&
                                         vitualKey == first.Chinese)
                                 {
@@ -639,7 +639,7 @@ namespace VelmeRix.Maui
                         {
 
                             //判断'后的第一个字符是否数字,直接上屏
-                            if ("1234567890".Contains(keyChar) || (_numberAfterLead && "1234567890.+-*/".Contains(vitualKey)))
+                            if (ConfigManager.NumberList.Contains(keyChar) || (_numberAfterLead && ConfigManager.CalcList.Contains(vitualKey)))
                             {
                                 _numberAfterLead = true;
                                 _service.AppendInputBuffer(vitualKey[0]);
@@ -722,7 +722,7 @@ namespace VelmeRix.Maui
                                 _service.AppendInputBuffer(vitualKey[0]);
                             }
                         }
-                        else if ("1234567890,;:.'<>\"[]|\\/?{}!@#$%^&*()+=-`~_".Contains(vitualKey))
+                        else if (ConfigManager.EnSymbolListWithNum.Contains(vitualKey))
                         {
                             _numberAfterLead = false;
                             _service.DingString(keyChar);

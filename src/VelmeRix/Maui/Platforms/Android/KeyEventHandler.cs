@@ -452,7 +452,7 @@ internal class KeyEventHandler
 
                   // Punctuation with pending code commits the candidate and the symbol together;
                   // keys not covered here are dropped without any output.
-                  if (",;.'\"[]|\\/?{}!@#$%^&*()+=-`~_".Contains(enKey))
+                  if (ConfigManager.EnSymbolList.Contains(enKey))
                   {
                      _service.DingString(key);
                      return;
