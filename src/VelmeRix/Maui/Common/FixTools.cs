@@ -95,11 +95,12 @@ namespace VelmeRix.Maui.Common
                                 if (hasLas)
                                 {
                                     isConfitionMatch = true;
+                                    // The i-th condition belongs to the i-th non-empty segment of the syntax.
+                                    var segments = item.Syntax.Split('#', StringSplitOptions.RemoveEmptyEntries);
                                     for (int i = 0; i < conditions.Count; i++)
                                     {
                                         string condition = conditions[i];
-                                        // The i-th condition belongs to the i-th non-empty segment of the syntax.
-                                        char fixPosWord = item.Syntax.Split('#', StringSplitOptions.RemoveEmptyEntries)[i][0];
+                                        char fixPosWord = segments[i][0];
                                         char matchWord = value[i];
                                         if (string.IsNullOrEmpty(condition) && fixPosWord != matchWord)
                                         {
